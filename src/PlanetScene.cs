@@ -1,0 +1,10 @@
+using GameConfigurationManager;
+using UnityEngine;
+
+namespace SpaceCraft
+{
+    public class PlanetScene : MonoBehaviour
+    {
+        public PlanetList planetList;
+    }
+}

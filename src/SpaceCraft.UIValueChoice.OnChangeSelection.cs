@@ -1,0 +1,7 @@
+namespace SpaceCraft
+{
+    /// <summary>
+    /// Callback carrying the index of the newly chosen value.
+    /// </summary>
+    public delegate void OnChangeSelection(int indexOfSelection);
+}
