@@ -109,7 +109,8 @@ namespace SpaceCraft
 
         public override void OnHoverOut()
         {
-            // Clears only an empty code, which matches the text set during hover.
+            // Clears the code set during hover: "UI_Deconstruct", or empty with a controller.
+            _hudHandler.CleanCursorTextIfCode("UI_Deconstruct");
             _hudHandler.CleanCursorTextIfCode("");
             GamepadConfig.Instance.SetGamepadHintButtonVisible("Deconstruct", false);
             base.OnHoverOut();
@@ -117,6 +118,7 @@ namespace SpaceCraft
 
         private void OnDestroy()
         {
+            _hudHandler.CleanCursorTextIfCode("UI_Deconstruct");
             _hudHandler.CleanCursorTextIfCode("");
             if (GamepadConfig.Instance != null)
             {

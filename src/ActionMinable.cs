@@ -96,11 +96,11 @@ namespace SpaceCraft
             }
         }
 
-        void StopMining()
+        void StopMining(bool miningComplete = false)
         {
             if (_mining)
             {
-                playerSource.GetMultitool().GetMultiToolMine().StopMining();
+                playerSource.GetMultitool().GetMultiToolMine().StopMining(miningComplete);
                 playerSource.GetPlayerShareState().StopMining();
                 itemWorldDisplayer.Hide();
                 playerAnimations.AnimateRecolt(false);
@@ -122,7 +122,7 @@ namespace SpaceCraft
             {
                 // Reset so the next mining again waits one interval before the first shrink.
                 firstReduceDelay = false;
-                StopMining();
+                StopMining(true);
 
                 if (GetComponent<WorldObjectAssociated>() != null && GetComponent<WorldObjectAssociated>().GetWorldObject()!= null)
                     InventoriesHandler.Instance.AddWorldObjectToInventory(GetComponent<WorldObjectAssociated>().GetWorldObject(), playerSource.GetPlayerBackpack().GetInventory());

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Managers;
 using UnityEngine;
 
 namespace SpaceCraft
@@ -35,7 +34,7 @@ namespace SpaceCraft
             }
             
             DataConfig.GameSettingDyingConsequences settingDyingConsequences = 
-                Managers.Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences();
+                Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences();
             if (settingDyingConsequences == DataConfig.GameSettingDyingConsequences.None)
             {
                 return Status.None;
@@ -150,7 +149,7 @@ namespace SpaceCraft
                     // scene; a remote player is disconnected and their state removed.
                     if (playerMainController.OwnerClientId == Unity.Netcode.NetworkManager.Singleton.LocalClientId)
                     {
-                        JSONExport.DeleteSaveFile(Managers.Managers.GetManager<SavedDataHandler>().GetCurrentSaveFileName());
+                        JSONExport.DeleteSaveFile(Managers.GetManager<SavedDataHandler>().GetCurrentSaveFileName());
                         CursorStateManager.SetLockCursorStatus(false);
                         // Reset in case time was paused, since the next scene keeps timeScale.
                         Time.timeScale = 1;
@@ -159,7 +158,7 @@ namespace SpaceCraft
                     else
                     {
                         Unity.Netcode.NetworkManager.Singleton.DisconnectClient(playerMainController.OwnerClientId);
-                        Managers.Managers.GetManager<SavedDataHandler>().RemovePlayerStateData(playerMainController);
+                        Managers.GetManager<SavedDataHandler>().RemovePlayerStateData(playerMainController);
                     }
 
                     return Status.Quit;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Managers;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;
@@ -91,7 +90,7 @@ namespace SpaceCraft
 
         public void ChangeGenerationForGroups()
         {
-            GroupConstructible[] groups = GroupsHandler.GetGroupsConstructible();
+            List<GroupConstructible> groups = GroupsHandler.GetGroupsConstructible();
             foreach (var g in groups)
             {
                 // Power modifier scales only groups that consume energy (negative generation);
@@ -140,9 +139,9 @@ namespace SpaceCraft
             _gameSettings.SetFreeCraft(!_gameSettings.GetFreeCraft());
             _gameSettings.SetEverythingUnlocked(_gameSettings.GetFreeCraft());
             // Leaving creative restores the gauge drain from the settings modifier.
-            _gameSettings.SetGaugeDrain(_gameSettings.GetFreeCraft() ? 0 : Managers.Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain());
+            _gameSettings.SetGaugeDrain(_gameSettings.GetFreeCraft() ? 0 : Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain());
             string txt = _gameSettings.GetFreeCraft() ? "Creative mode ON" : "Creative mode OFF";
-            Managers.Managers.GetManager<DisplayersHandler>().GetInformationsDisplayer().AddInformation(0.75f, txt);
+            Managers.GetManager<DisplayersHandler>().GetInformationsDisplayer().AddInformation(0.75f, txt);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Managers;
 
 namespace SpaceCraft
 {
@@ -15,19 +14,19 @@ namespace SpaceCraft
         public static float GetOxygenConsumptionRate()
         {
             return baseOxygenChangeValuePerSec * 
-                   Managers.Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain();
+                   Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain();
         }
         
         public static float GetHealthConsumptionRate()
         {
             return baseHealthChangeValuePerSec * 
-                   Managers.Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain();
+                   Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain();
         }
         
         public static float GetThirstConsumptionRate()
         {
             return baseThirstChangeValuePerSec * 
-                   Managers.Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain();
+                   Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetModifierGaugeDrain();
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
 using Unity.Netcode;
-using static DataConfig;
+using static SpaceCraft.DataConfig;
 using Random = UnityEngine.Random;
 
 namespace SpaceCraft

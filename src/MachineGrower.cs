@@ -268,7 +268,7 @@ namespace SpaceCraft
             WorldObject vegetableWorldObject = _inventory.GetInsideWorldObjects()[0];
             InventoriesHandler.Instance.RemoveItemFromInventory(vegetableWorldObject, _inventory, false);
             // Chance of obtaining Seed 2 times More
-            if (chanceOfGettingSeedsOnHundred >= Random.Range(0, 100))
+            if (chanceOfGettingSeedsOnHundred >= UnityEngine.Random.Range(0, 100))
             {
                 vegetableWorldObject.SetLockInInventoryTime(0);
                 InventoriesHandler.Instance.AddItemToInventory(vegetableWorldObject, _inventory);

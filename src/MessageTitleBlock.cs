@@ -1,4 +1,3 @@
-using Managers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -32,9 +31,9 @@ namespace SpaceCraft
 
         public void OnPointerDown(PointerEventData eventData)
         {
-            (Managers.Managers.GetManager<WindowsHandler>().
+            (Managers.GetManager<WindowsHandler>().
                 GetWindowViaUiId(DataConfig.UiType.Messages) as UiWindowMessages).ClickOnItem(indexInList);
-            Managers.Managers.GetManager<GlobalAudioHandler>().PlayUiSelectElement();
+            Managers.GetManager<GlobalAudioHandler>().PlayUiSelectElement();
             // Icons flip locally at once; this does not itself mark the message read on the
             // server.
             notReadIcon.SetActive(false);

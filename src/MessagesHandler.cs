@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Managers;
 using Unity.Netcode;
 using UnityEngine;
 
@@ -100,7 +99,7 @@ namespace SpaceCraft
         [ClientRpc]
         void AddNewReceivedMessageClientRpc()
         {
-            Managers.Managers.GetManager<PopupsHandler>().PopupNewMessage();
+            Managers.GetManager<PopupsHandler>().PopupNewMessage();
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace SpaceCraft
 {
     public static class Metrics
     {
-        private static string baseUrl = "https://metrics.example/metrics/";
+        private static string baseUrl => GameConfig.metricsUrl;
         private static bool disableMetrics = false;
     
         public static void CallPlayerMetrics()
@@ -16,7 +16,7 @@ namespace SpaceCraft
             MetricsData.timePlayed = (Time.time / 60).ToString();
             MetricsData.v = Application.version;
             MetricsData.quality = QualitySettings.GetQualityLevel();
-            MetricsData.playerPos = Managers.Managers.GetManager<PlayersManager>().GetActivePlayerController().gameObject.transform.position.ToString();
+            MetricsData.playerPos = Managers.GetManager<PlayersManager>().GetActivePlayerController().gameObject.transform.position.ToString();
             MetricsData.constructions = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Count;
             MetricsData.crafts = CraftManager.GetTotalCraftedObjects();
             MakeCall(baseUrl + GetStringWithAllMetricsData());

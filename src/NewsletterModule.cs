@@ -6,7 +6,7 @@ namespace SpaceCraft
 {
 	public class NewsletterModule : MonoBehaviour
 	{
-		private string _urlNewsletter = "http://203.0.113.10:4000/subscribe?mail=";
+		private string _urlNewsletter => GameConfig.newsletterUrl;
 		private string _urlNewsletterSource = "&source=PlanetCrafterInGame";
 		
 		public TMP_InputField emailInput;

@@ -75,7 +75,7 @@ namespace SpaceCraft
                 {
                     if (previousWasActive)
                     {
-                        tabsContent[i].GetComponentInChildren<Selectable>().Select();
+                        tabsContent[i].GetComponentInChildren<Selectable>(true).Select();
                     }
                     tabsContent[i].SetActive(previousWasActive);
                     previousWasActive = false;
@@ -107,7 +107,7 @@ namespace SpaceCraft
                 {
                     if (previousWasActive)
                     {
-                        tabsContent[i].GetComponentInChildren<Selectable>().Select();
+                        tabsContent[i].GetComponentInChildren<Selectable>(true).Select();
                     }
                     tabsContent[i].SetActive(previousWasActive);
                     previousWasActive = false;

@@ -1,4 +1,3 @@
-using GameConfigurationManager;
 using Unity.Netcode;
 
 namespace SpaceCraft

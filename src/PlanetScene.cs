@@ -1,4 +1,3 @@
-using GameConfigurationManager;
 using UnityEngine;
 
 namespace SpaceCraft

@@ -206,7 +206,7 @@ namespace SpaceCraft
 
         void CheckAndRemoveInventoryForGeneratedObjects(Inventory inventory)
         {
-            if ((Managers.GetManager<GameSettingsHandler>() != null) && (Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings() != null) && (Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences() == GameSettings.DyingConsequences.Nothing))
+            if ((Managers.GetManager<GameSettingsHandler>() != null) && (Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings() != null) && (Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetDyingConsequences() == DataConfig.GameSettingDyingConsequences.None))
                 return;
 
             var worldObjects = inventory.GetInsideWorldObjects();

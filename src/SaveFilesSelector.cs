@@ -243,7 +243,7 @@ namespace SpaceCraft
                 }
             }
 
-            filesListContainer.GetComponentInChildren<ScrollRectAutoScroll>().Refresh();
+            filesListContainer.GetComponentInChildren<ScrollRectAutoScroll>(true).Refresh();
         }
 
         public void OpenNewFile()
@@ -252,7 +252,7 @@ namespace SpaceCraft
 
             filesListContainer.SetActive(false);
 
-            newGameContainer.GetComponentInChildren<SaveFilesCreateNew>().Init();
+            newGameContainer.GetComponentInChildren<SaveFilesCreateNew>(true).Init();
 
             newGameContainer.SetActive(true);
         }
@@ -294,7 +294,7 @@ namespace SpaceCraft
 
         /// <summary>
         /// Strips the data folder and extension, then the leading separator, e.g.
-        /// "&lt;data&gt;\slot1.json" becomes "slot1". WebGL paths use '/', other platforms '\'.
+        /// "&lt;data&gt;\slot1.json" becomes "slot1". WebGL paths use '/', other platforms their own separator.
         /// </summary>
         public string GetNameOfSave(string file)
         {
@@ -306,7 +306,7 @@ namespace SpaceCraft
             }
             else
             {
-                fileName = fileName.Split('\\')[1];
+                fileName = fileName.Split(Path.DirectorySeparatorChar)[1];
             }
             
             return fileName;

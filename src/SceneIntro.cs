@@ -49,7 +49,7 @@ namespace SpaceCraft
 
         void Start()
         {
-            Managers.GetManager<PlayerMainController>().GetComponent<PlayerCameraShake>().SetShaking(true, 0.03f);
+            Managers.GetManager<PlayerMainController>().GetComponent<PlayerCameraShake>().SetShaking(true, 0.03f, 0);
 
             volume.GetComponent<Volume>().profile.TryGet(out colorsVolume);
             // The skybox material is shared, so exposure changes persist past this scene; it is

@@ -98,6 +98,7 @@ namespace SpaceCraft
 
             Managers.GetManager<StaticDataHandler>().LoadStaticData();
             Managers.GetManager<SavedDataHandler>().LoadSavedData();
+            Managers.GetManager<PlayersManager>().RegisterToLocalPlayerStarted(() => StartCoroutine(CallMetrics(_autoSaveIntervalInMin * 60.0f)));
 
             if (NetworkManager.Singleton.IsServer)
             {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using static DataConfig;
+using static SpaceCraft.DataConfig;
 
 namespace SpaceCraft
 {
@@ -90,6 +90,7 @@ namespace SpaceCraft
 
             float maxValue = 0f;
             float minValue = float.MaxValue;
+            nextGlobalStage = null;
             foreach (TerraformStage terraformStage in allGlobalTerraStage)
             {
                 if (currentGlobalTerraformation >= terraformStage.GetStageStartValue() && terraformStage.GetStageStartValue() >= maxValue)

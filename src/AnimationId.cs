@@ -1,0 +1,4 @@
+namespace SpaceCraft
+{
+    public enum AnimationId { None, Pet }
+}

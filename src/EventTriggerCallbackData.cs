@@ -1,0 +1,10 @@
+using UnityEngine.EventSystems;
+
+namespace SpaceCraft
+{
+    public class EventTriggerCallbackData
+    {
+        public Group group;
+        public PointerEventData pointerEventData;
+    }
+}

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SpaceCraft
+{
+    /// <summary>
+    /// Shows a game's settings, one row a setting (switches for the on/off ones), read-only for an
+    /// existing save or editable for a new one. Validating edited switches makes the settings Custom.
+    /// </summary>
+    public class GameSettingsUi : MonoBehaviour
+    {
+        public TextMeshProUGUI titleText;
+        public GameObject rowsContainer;
+        public Button validateButton;
+        public List<JsonableGameState> presets;
+        public OnValidateSettings onValidateSettings;
+
+        private JsonableGameState _settings;
+        private GameObject _hiddenWhileShown;
+        private bool _editable;
+
+        public List<JsonableGameState> GetAllAvailableGameSettings()
+        {
+            // Copies, so a chosen preset can be changed without changing the preset itself.
+            List<JsonableGameState> copies = new List<JsonableGameState>();
+            foreach (JsonableGameState preset in presets)
+            {
+                JsonableGameState copy = Instantiate(preset);
+                copy.ConvertStringsToEnum();
+                copies.Add(copy);
+            }
+            return copies;
+        }
+
+        public void SetPresets(JsonableGameState settings)
+        {
+            _settings = settings;
+            DisplaySettings();
+        }
+
+        public void ShowGameSettingsUi(bool editable, GameObject hiddenWhileShown, string title)
+        {
+            _editable = editable;
+            _hiddenWhileShown = hiddenWhileShown;
+            _hiddenWhileShown.SetActive(false);
+            titleText.text = title;
+            validateButton.gameObject.SetActive(editable);
+            gameObject.SetActive(true);
+            DisplaySettings();
+        }
+
+        public void OnHideGameSettingsUi()
+        {
+            gameObject.SetActive(false);
+            if (_hiddenWhileShown != null)
+            {
+                _hiddenWhileShown.SetActive(true);
+            }
+        }
+
+        public void OnClickValidate()
+        {
+            for (int i = 0; i < rowsContainer.transform.childCount; i++)
+            {
+                Transform row = rowsContainer.transform.GetChild(i);
+                Toggle toggle = row.GetComponent<Toggle>();
+                FieldInfo field = typeof(JsonableGameState).GetField(row.name);
+                if (toggle != null && (bool)field.GetValue(_settings) != toggle.isOn)
+                {
+                    field.SetValue(_settings, toggle.isOn);
+                    _settings.gameMode = DataConfig.GameSettingMode.Custom;
+                }
+            }
+            onValidateSettings(_settings);
+            OnHideGameSettingsUi();
+        }
+
+        private void DisplaySettings()
+        {
+            for (int i = rowsContainer.transform.childCount - 1; i >= 0; i--)
+            {
+                DestroyImmediate(rowsContainer.transform.GetChild(i).gameObject);
+            }
+
+            foreach (FieldInfo field in typeof(JsonableGameState).GetFields())
+            {
+                if (field.FieldType != typeof(bool) && field.FieldType != typeof(float) && field.Name != nameof(JsonableGameState.dyingConsequencesLabel))
+                {
+                    continue;
+                }
+                GameObject row = new GameObject(field.Name);
+                row.transform.SetParent(rowsContainer.transform);
+                row.AddComponent<TextMeshProUGUI>().text = Readable.GetGameSettingsLabel(field.Name) + " : " + field.GetValue(_settings);
+                if (field.FieldType == typeof(bool))
+                {
+                    Toggle toggle = row.AddComponent<Toggle>();
+                    toggle.isOn = (bool)field.GetValue(_settings);
+                    toggle.interactable = _editable;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace SpaceCraft
+{
+    [Serializable]
+    public class JsonableStoryEvent
+    {
+        public string id;
+    }
+}

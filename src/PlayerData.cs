@@ -1,0 +1,7 @@
+namespace SpaceCraft
+{
+    public struct PlayerData
+    {
+        public string name;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace SpaceCraft
+{
+    [Serializable]
+    public class ServerConfiguration
+    {
+        public string hostPlayerName;
+        public ushort hostPort;
+    }
+}

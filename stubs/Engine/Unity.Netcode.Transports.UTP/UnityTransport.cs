@@ -1,0 +1,23 @@
+// Stand-in for Unity Transport: a plain component holding the connection data (no sockets are opened).
+using System;
+using Unity.Netcode;
+namespace Unity.Netcode.Transports.UTP
+{
+    public class UnityTransport : NetworkTransport
+    {
+        [Serializable]
+        public struct ConnectionAddressData
+        {
+            public string Address;
+            public ushort Port;
+            public string ServerListenAddress;
+        }
+
+        public ConnectionAddressData ConnectionData = new ConnectionAddressData { Address = "127.0.0.1", Port = 7777 };
+
+        public void SetConnectionData(string ipv4Address, ushort port, string listenAddress = null)
+        {
+            ConnectionData = new ConnectionAddressData { Address = ipv4Address, Port = port, ServerListenAddress = listenAddress };
+        }
+    }
+}

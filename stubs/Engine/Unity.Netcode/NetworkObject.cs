@@ -1,0 +1,149 @@
+// Stand-in for Netcode for GameObjects: NetworkObject and NetworkBehaviour spawned in place on the local host.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+namespace Unity.Netcode
+{
+    [DisallowMultipleComponent]
+    public class NetworkObject : MonoBehaviour
+    {
+        public bool DontDestroyWithOwner;
+        [field: NonSerialized] public bool IsSpawned { get; private set; }
+        [field: NonSerialized] public bool IsPlayerObject { get; private set; }
+        [field: NonSerialized] public bool? IsSceneObject { get; private set; }
+        public bool DestroyWithScene { get; set; }
+        [field: NonSerialized] public ulong NetworkObjectId { get; private set; }
+        [field: NonSerialized] public ulong OwnerClientId { get; private set; }
+        public NetworkManager NetworkManager => NetworkManager.Singleton;
+        public bool IsOwner => NetworkManager != null && OwnerClientId == NetworkManager.LocalClientId;
+        public bool IsLocalPlayer => IsPlayerObject && IsOwner;
+        public bool IsOwnedByServer => OwnerClientId == NetworkManager.ServerClientId;
+
+        public void Spawn(bool destroyWithScene = false) => SpawnInternal(NetworkManager.ServerClientId, false, false, destroyWithScene);
+        public void SpawnWithOwnership(ulong clientId, bool destroyWithScene = false) => SpawnInternal(clientId, false, false, destroyWithScene);
+        public void SpawnAsPlayerObject(ulong clientId, bool destroyWithScene = false) => SpawnInternal(clientId, true, false, destroyWithScene);
+
+        internal void SpawnInternal(ulong ownerClientId, bool playerObject, bool sceneObject, bool destroyWithScene)
+        {
+            var manager = NetworkManager;
+            if (manager == null || !manager.IsListening)
+                throw new NotListeningException($"{nameof(NetworkManager)} is not listening, start a server or host before spawning objects");
+            if (!manager.IsServer)
+                throw new NotServerException($"Only server can spawn {nameof(NetworkObject)}s");
+            if (IsSpawned)
+            {
+                Debug.LogError($"[Netcode] {name} is already spawned");
+                return;
+            }
+            IsSpawned = true;
+            IsPlayerObject = playerObject;
+            IsSceneObject = sceneObject;
+            DestroyWithScene = destroyWithScene;
+            OwnerClientId = ownerClientId;
+            NetworkObjectId = manager.SpawnManager.NextId++;
+            manager.SpawnManager.SpawnedObjects[NetworkObjectId] = this;
+            manager.SpawnManager.SpawnedObjectsList.Add(this);
+            if (playerObject)
+                manager.RegisterPlayerObject(ownerClientId, this);
+            foreach (var behaviour in ChildBehaviours())
+                if (behaviour.gameObject.activeInHierarchy)
+                    behaviour.OnNetworkSpawn();
+        }
+
+        public void Despawn(bool destroy = true)
+        {
+            if (!IsSpawned)
+                throw new SpawnStateException("Object is not spawned");
+            if (!NetworkManager.IsServer)
+                throw new NotServerException($"Only server can despawn {nameof(NetworkObject)}s");
+            DespawnInternal();
+            if (destroy)
+                Destroy(gameObject);
+        }
+
+        internal void DespawnOnShutdown()
+        {
+            DespawnInternal();
+            if (IsSceneObject != true)
+                Destroy(gameObject);
+        }
+
+        void DespawnInternal()
+        {
+            if (!IsSpawned)
+                return;
+            var manager = NetworkManager;
+            if (manager != null)
+            {
+                manager.SpawnManager.SpawnedObjects.Remove(NetworkObjectId);
+                manager.SpawnManager.SpawnedObjectsList.Remove(this);
+                if (IsPlayerObject)
+                    manager.RegisterPlayerObject(OwnerClientId, null);
+            }
+            foreach (var behaviour in ChildBehaviours())
+                behaviour.OnNetworkDespawn();
+            IsSpawned = false;
+        }
+
+        public void ChangeOwnership(ulong newOwnerClientId)
+        {
+            if (!NetworkManager.IsServer)
+                throw new NotServerException("Only the server can change ownership");
+            if (!IsSpawned)
+                throw new SpawnStateException("Object is not spawned");
+            if (OwnerClientId == newOwnerClientId)
+                return;
+            var behaviours = ChildBehaviours();
+            bool wasOwner = IsOwner;
+            OwnerClientId = newOwnerClientId;
+            foreach (var behaviour in behaviours)
+                if (wasOwner && !IsOwner)
+                    behaviour.OnLostOwnership();
+                else if (!wasOwner && IsOwner)
+                    behaviour.OnGainedOwnership();
+        }
+
+        public void RemoveOwnership() => ChangeOwnership(NetworkManager.ServerClientId);
+
+        public bool IsNetworkVisibleTo(ulong clientId) => IsSpawned && NetworkManager != null && NetworkManager.ConnectedClients.ContainsKey(clientId);
+
+        List<NetworkBehaviour> ChildBehaviours()
+        {
+            var list = new List<NetworkBehaviour>();
+            foreach (var behaviour in GetComponentsInChildren<NetworkBehaviour>(true))
+                if (behaviour.GetComponentInParent<NetworkObject>(true) == this)
+                    list.Add(behaviour);
+            return list;
+        }
+
+        void OnDestroy()
+        {
+            if (IsSpawned)
+                DespawnInternal();
+        }
+    }
+
+    public class SpawnStateException : Exception { public SpawnStateException(string message) : base(message) { } }
+
+    public abstract class NetworkBehaviour : MonoBehaviour
+    {
+        [NonSerialized] NetworkObject _networkObject;
+        public NetworkObject NetworkObject => _networkObject != null ? _networkObject : (_networkObject = GetComponentInParent<NetworkObject>(true));
+        public NetworkManager NetworkManager => NetworkManager.Singleton;
+        public bool IsServer => NetworkManager != null && NetworkManager.IsServer;
+        public bool IsClient => NetworkManager != null && NetworkManager.IsClient;
+        public bool IsHost => NetworkManager != null && NetworkManager.IsHost;
+        public bool IsSpawned => NetworkObject != null && NetworkObject.IsSpawned;
+        public bool IsOwner => NetworkObject != null && NetworkObject.IsOwner;
+        public bool IsLocalPlayer => NetworkObject != null && NetworkObject.IsLocalPlayer;
+        public bool IsOwnedByServer => NetworkObject != null && NetworkObject.IsOwnedByServer;
+        public ulong OwnerClientId => NetworkObject != null ? NetworkObject.OwnerClientId : 0;
+        public ulong NetworkObjectId => NetworkObject != null ? NetworkObject.NetworkObjectId : 0;
+
+        public virtual void OnNetworkSpawn() { }
+        public virtual void OnNetworkDespawn() { }
+        public virtual void OnGainedOwnership() { }
+        public virtual void OnLostOwnership() { }
+        public virtual void OnDestroy() { }
+    }
+}

@@ -1,0 +1,116 @@
+// Stand-in for Netcode for GameObjects: network variables and lists holding the host's value, with change events.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+namespace Unity.Netcode
+{
+    public enum NetworkVariableReadPermission { Everyone, Owner }
+    public enum NetworkVariableWritePermission { Server, Owner }
+
+    [Serializable]
+    public class NetworkVariable<T>
+    {
+        public delegate void OnValueChangedDelegate(T previousValue, T newValue);
+        [NonSerialized] public OnValueChangedDelegate OnValueChanged;
+        T _value;
+
+        public NetworkVariable(T value = default, NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone,
+            NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server)
+            => _value = value;
+
+        public T Value
+        {
+            get => _value;
+            set
+            {
+                if (EqualityComparer<T>.Default.Equals(_value, value))
+                    return;
+                var previous = _value;
+                _value = value;
+                OnValueChanged?.Invoke(previous, value);
+            }
+        }
+    }
+
+    public struct NetworkListEvent<T>
+    {
+        public enum EventType : byte { Add, Insert, Remove, RemoveAt, Value, Clear, Full }
+        public EventType Type;
+        public T Value;
+        public T PreviousValue;
+        public int Index;
+    }
+
+    public class NetworkList<T> : IEnumerable<T>, IDisposable
+    {
+        public delegate void OnListChangedDelegate(NetworkListEvent<T> changeEvent);
+        public event OnListChangedDelegate OnListChanged;
+        readonly List<T> _list = new List<T>();
+
+        public NetworkList() { }
+        public NetworkList(IEnumerable<T> values = default, NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone,
+            NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server)
+        {
+            if (values != null)
+                _list.AddRange(values);
+        }
+
+        void Raise(NetworkListEvent<T>.EventType type, T value, int index, T previous = default) =>
+            OnListChanged?.Invoke(new NetworkListEvent<T> { Type = type, Value = value, Index = index, PreviousValue = previous });
+
+        public int Count => _list.Count;
+
+        public T this[int index]
+        {
+            get => _list[index];
+            set
+            {
+                var previous = _list[index];
+                _list[index] = value;
+                if (!EqualityComparer<T>.Default.Equals(previous, value))
+                    Raise(NetworkListEvent<T>.EventType.Value, value, index, previous);
+            }
+        }
+
+        public void Add(T item)
+        {
+            _list.Add(item);
+            Raise(NetworkListEvent<T>.EventType.Add, item, _list.Count - 1);
+        }
+
+        public void Insert(int index, T item)
+        {
+            _list.Insert(index, item);
+            Raise(NetworkListEvent<T>.EventType.Insert, item, index);
+        }
+
+        public bool Remove(T item)
+        {
+            int index = _list.IndexOf(item);
+            if (index < 0)
+                return false;
+            _list.RemoveAt(index);
+            Raise(NetworkListEvent<T>.EventType.Remove, item, index);
+            return true;
+        }
+
+        public void RemoveAt(int index)
+        {
+            var value = _list[index];
+            _list.RemoveAt(index);
+            Raise(NetworkListEvent<T>.EventType.RemoveAt, value, index);
+        }
+
+        public void Clear()
+        {
+            _list.Clear();
+            Raise(NetworkListEvent<T>.EventType.Clear, default, 0);
+        }
+
+        public int IndexOf(T item) => _list.IndexOf(item);
+        public bool Contains(T item) => _list.Contains(item);
+        public IEnumerator<T> GetEnumerator() => _list.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        public void Dispose() { }
+    }
+}

@@ -1,0 +1,118 @@
+// Stand-in for UnityEngine.Networking.UnityWebRequest: real HTTP through HttpClient against the URL it is given.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+namespace UnityEngine.Networking
+{
+    public class UploadHandler
+    {
+        internal byte[] _data;
+        public string contentType;
+        public byte[] data => _data;
+    }
+
+    public class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { _data = data; }
+    }
+
+    public class DownloadHandler
+    {
+        internal byte[] _data = new byte[0];
+        public byte[] data => _data;
+        public string text => Encoding.UTF8.GetString(_data);
+    }
+
+    public class DownloadHandlerBuffer : DownloadHandler { }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+
+        static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
+        Task _task;
+
+        public string url;
+        public string method;
+        public UploadHandler uploadHandler;
+        public DownloadHandler downloadHandler;
+        public Result result { get; private set; } = Result.InProgress;
+        public string error { get; private set; }
+        public long responseCode { get; private set; }
+        public bool isDone => _task != null && _task.IsCompleted;
+
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler = null, UploadHandler uploadHandler = null)
+        {
+            this.url = url;
+            this.method = method;
+            this.downloadHandler = downloadHandler;
+            this.uploadHandler = uploadHandler;
+        }
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer());
+
+        public static UnityWebRequest Post(string uri, string postData, string contentType) =>
+            new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(),
+                new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = contentType });
+
+        public static UnityWebRequest Post(string uri, string postData) =>
+            Post(uri, EscapeURL(postData), "application/x-www-form-urlencoded");
+
+        public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
+
+        public void SetRequestHeader(string name, string value) => _headers.Add(new KeyValuePair<string, string>(name, value));
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            _task = Send();
+            operation.Track(_task);
+            return operation;
+        }
+
+        async Task Send()
+        {
+            try
+            {
+                using var message = new HttpRequestMessage(new HttpMethod(method), url);
+                if (uploadHandler != null)
+                {
+                    message.Content = new ByteArrayContent(uploadHandler.data ?? new byte[0]);
+                    if (!string.IsNullOrEmpty(uploadHandler.contentType))
+                        message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
+                }
+                foreach (var header in _headers)
+                    if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content != null)
+                        message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                using var response = await _client.SendAsync(message).ConfigureAwait(false);
+                responseCode = (long)response.StatusCode;
+                var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                if (downloadHandler != null)
+                    downloadHandler._data = body;
+                if (response.IsSuccessStatusCode)
+                    result = Result.Success;
+                else
+                {
+                    result = Result.ProtocolError;
+                    error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}";
+                }
+            }
+            catch (Exception e)
+            {
+                result = Result.ConnectionError;
+                error = e is TaskCanceledException ? "Request timeout" : e.InnerException?.Message ?? e.Message;
+            }
+        }
+
+        public void Dispose() { }
+    }
+}

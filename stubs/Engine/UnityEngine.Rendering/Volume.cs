@@ -1,0 +1,58 @@
+// Stand-in for the Unity render pipeline: post-process volumes, inert (state only), and the URP overrides the game reads.
+using System.Collections.Generic;
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+
+    public class VolumeParameter<T>
+    {
+        public T value;
+        public bool overrideState;
+        public VolumeParameter(T value, bool overrideState = false) { this.value = value; this.overrideState = overrideState; }
+        public void Override(T x) { overrideState = true; value = x; }
+    }
+    public class FloatParameter : VolumeParameter<float> { public FloatParameter(float value, bool overrideState = false) : base(value, overrideState) { } }
+    public class ClampedFloatParameter : FloatParameter
+    {
+        public float min, max;
+        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState) { this.min = min; this.max = max; }
+    }
+    public class ColorParameter : VolumeParameter<Color> { public ColorParameter(Color value, bool overrideState = false) : base(value, overrideState) { } }
+
+    public class VolumeComponent : ScriptableObject
+    {
+        public bool active = true;
+    }
+
+    public class VolumeProfile : ScriptableObject
+    {
+        public List<VolumeComponent> components = new List<VolumeComponent>();
+        public bool TryGet<T>(out T component) where T : VolumeComponent
+        {
+            foreach (VolumeComponent c in components) if (c is T t) { component = t; return true; }
+            component = null;
+            return false;
+        }
+        public T Add<T>(bool overrides = false) where T : VolumeComponent, new() { T c = new T(); components.Add(c); return c; }
+        public bool Has<T>() where T : VolumeComponent => TryGet<T>(out _);
+    }
+
+    public class Volume : Behaviour
+    {
+        public bool isGlobal = true;
+        public float weight = 1f, priority, blendDistance;
+        public VolumeProfile sharedProfile;
+        public VolumeProfile profile { get => sharedProfile ??= new VolumeProfile(); set => sharedProfile = value; }
+    }
+}
+namespace UnityEngine.Rendering.Universal
+{
+    public class ColorAdjustments : VolumeComponent
+    {
+        public FloatParameter postExposure = new FloatParameter(0f);
+        public ClampedFloatParameter contrast = new ClampedFloatParameter(0f, -100f, 100f);
+        public ColorParameter colorFilter = new ColorParameter(Color.white);
+        public ClampedFloatParameter hueShift = new ClampedFloatParameter(0f, -180f, 180f);
+        public ClampedFloatParameter saturation = new ClampedFloatParameter(0f, -100f, 100f);
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Canvas (UI module, namespace UnityEngine): inert.
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+        public static void ForceUpdateCanvases() { }
+    }
+}

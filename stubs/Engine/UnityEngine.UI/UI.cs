@@ -1,0 +1,243 @@
+// Stand-in for UnityEngine.UI: UI components as state holders with real events; layout and drawing inert.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+        float _fillAmount = 1f;
+        public float fillAmount { get => _fillAmount; set => _fillAmount = Math.Clamp(value, 0f, 1f); }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+    }
+
+    public class Mask : UIBehaviour { }
+
+    public struct Navigation
+    {
+        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public Mode mode { get; set; }
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public Navigation navigation { get; set; } = new Navigation { mode = Navigation.Mode.Automatic };
+
+        public virtual void Select()
+        {
+            if (EventSystem.current == null)
+                return;
+            EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+
+        public bool IsInteractable() => interactable && enabled;
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        void Press()
+        {
+            if (!isActiveAndEnabled || !IsInteractable())
+                return;
+            onClick.Invoke();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+                Press();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData) => Press();
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool _isOn;
+
+        public bool isOn { get => _isOn; set => Set(value, true); }
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        void Set(bool value, bool notify)
+        {
+            if (_isOn == value)
+                return;
+            _isOn = value;
+            if (notify)
+                onValueChanged.Invoke(value);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && IsInteractable())
+                isOn = !isOn;
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData) => OnPointerClick(null);
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+        public SliderEvent onValueChanged = new SliderEvent();
+        public float minValue = 0f;
+        public float maxValue = 1f;
+        float _value;
+
+        public float value { get => _value; set => Set(value, true); }
+        public void SetValueWithoutNotify(float input) => Set(input, false);
+
+        void Set(float input, bool notify)
+        {
+            float v = Math.Clamp(input, Math.Min(minValue, maxValue), Math.Max(minValue, maxValue));
+            if (_value == v)
+                return;
+            _value = v;
+            if (notify)
+                onValueChanged.Invoke(v);
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string> { }
+        public SubmitEvent onSubmit = new SubmitEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        string _text = "";
+
+        public string text
+        {
+            get => _text;
+            set
+            {
+                value ??= "";
+                if (_text == value)
+                    return;
+                _text = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public void SetTextWithoutNotify(string input) => _text = input ?? "";
+        public bool isFocused { get; private set; }
+        public void ActivateInputField() { isFocused = true; Select(); }
+        public void DeactivateInputField() { isFocused = false; }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            public string text;
+            public Sprite image;
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+        }
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int> { }
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public DropdownEvent onValueChanged = new DropdownEvent();
+        int _value;
+
+        public int value { get => _value; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+
+        void Set(int input, bool notify)
+        {
+            int v = options.Count == 0 ? 0 : Math.Clamp(input, 0, options.Count - 1);
+            if (_value == v)
+                return;
+            _value = v;
+            if (notify)
+                onValueChanged.Invoke(v);
+        }
+
+        public void AddOptions(List<OptionData> list) => options.AddRange(list);
+        public void AddOptions(List<string> list) { foreach (var s in list) options.Add(new OptionData(s)); }
+        public void ClearOptions() { options.Clear(); _value = 0; }
+        public void RefreshShownValue() { }
+    }
+
+    public class ScrollRect : UIBehaviour, IScrollHandler
+    {
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public RectTransform content;
+        public RectTransform viewport;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        Vector2 _position;
+
+        public Vector2 normalizedPosition
+        {
+            get => _position;
+            set
+            {
+                var v = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
+                if (_position == v)
+                    return;
+                _position = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+        public float horizontalNormalizedPosition { get => _position.x; set => normalizedPosition = new Vector2(value, _position.y); }
+        public float verticalNormalizedPosition { get => _position.y; set => normalizedPosition = new Vector2(_position.x, value); }
+        public virtual void OnScroll(PointerEventData data) => verticalNormalizedPosition += data.scrollDelta.y * 0.1f;
+    }
+
+    public class CanvasScaler : UIBehaviour { }
+
+    public abstract class LayoutGroup : UIBehaviour { }
+
+    public class GridLayoutGroup : LayoutGroup { }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+    public class ContentSizeFitter : UIBehaviour { }
+
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+        public static void MarkLayoutForRebuild(RectTransform rect) { }
+    }
+}

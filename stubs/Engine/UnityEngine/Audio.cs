@@ -1,0 +1,39 @@
+// Stand-in for the Unity engine: audio, inert (state only): AudioSource, AudioClip, AudioListener.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f, pitch = 1f, spatialBlend, time;
+        public bool loop, mute, playOnAwake = true;
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
+        public void Play(ulong delay) => isPlaying = true;
+        public void PlayDelayed(float delay) => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void Pause() => isPlaying = false;
+        public void UnPause() => isPlaying = true;
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume = 1f;
+        public static bool pause;
+    }
+}
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        readonly System.Collections.Generic.Dictionary<string, float> _values = new System.Collections.Generic.Dictionary<string, float>();
+        public bool SetFloat(string name, float value) { _values[name] = value; return true; }
+        public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
+    }
+}

@@ -1,0 +1,250 @@
+// Stand-in for the Unity engine: rendering, inert (state only): renderers, meshes, materials, shaders, textures, cameras, lights.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Rendering;
+namespace UnityEngine
+{
+    public class Mesh : Object
+    {
+        public Vector3[] vertices = new Vector3[0];
+        public int[] triangles = new int[0];
+        public Bounds bounds;
+        public bool isReadable = true;
+        public int vertexCount => vertices.Length;
+    }
+
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+        public Mesh mesh { get => sharedMesh ??= new Mesh(); set => sharedMesh = value; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
+        public bool receiveShadows = true;
+        Material[] _materials = new Material[0];
+        bool _instanced;
+        Bounds? _bounds;
+        public Material sharedMaterial { get => _materials.Length > 0 ? _materials[0] : null; set { sharedMaterials = new[] { value }; } }
+        public Material[] sharedMaterials { get => (Material[])_materials.Clone(); set { _materials = value == null ? new Material[0] : (Material[])value.Clone(); _instanced = false; } }
+        public Material material { get => materials.Length > 0 ? _materials[0] : null; set { sharedMaterial = value; _instanced = true; } }
+        public Material[] materials
+        {
+            get
+            {
+                if (!_instanced)
+                {
+                    for (int i = 0; i < _materials.Length; i++) if (_materials[i] != null) _materials[i] = new Material(_materials[i]) { name = _materials[i].name + " (Instance)" };
+                    _instanced = true;
+                }
+                return (Material[])_materials.Clone();
+            }
+            set { sharedMaterials = value; _instanced = true; }
+        }
+        protected virtual Bounds LocalBounds
+        {
+            get
+            {
+                MeshFilter f = GetComponent<MeshFilter>();
+                return f != null && f.sharedMesh != null ? f.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
+            }
+        }
+        public Bounds bounds
+        {
+            get
+            {
+                if (_bounds.HasValue) return _bounds.Value;
+                Bounds l = LocalBounds;
+                Vector3 c = l.center, e = l.extents;
+                Bounds b = new Bounds(transform.TransformPoint(c), Vector3.zero);
+                for (int i = 0; i < 8; i++)
+                    b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+                return b;
+            }
+            set => _bounds = value;
+        }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh;
+        public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
+        protected override Bounds LocalBounds => localBounds;
+    }
+
+    public class Shader : Object
+    {
+        static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
+        internal static readonly Dictionary<int, string> Names = new Dictionary<int, string>();
+        public static Shader Find(string name) => new Shader { name = name };
+        public static int PropertyToID(string name)
+        {
+            if (!_ids.TryGetValue(name, out int id)) { id = _ids.Count + 1; _ids[name] = id; Names[id] = name; }
+            return id;
+        }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> _props = new Dictionary<string, object>();
+        readonly HashSet<string> _keywords = new HashSet<string>();
+        public Shader shader;
+        public int renderQueue = -1;
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source)
+        {
+            shader = source.shader; name = source.name; renderQueue = source.renderQueue;
+            foreach (var p in source._props) _props[p.Key] = p.Value;
+            _keywords.UnionWith(source._keywords);
+        }
+        static string N(int id) => Shader.Names.TryGetValue(id, out string n) ? n : id.ToString();
+        T Get<T>(string n) => _props.TryGetValue(n, out object v) && v is T t ? t : default;
+        public bool HasProperty(string n) => _props.ContainsKey(n);
+        public bool HasProperty(int id) => HasProperty(N(id));
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public Color GetColor(string n) => Get<Color>(n);
+        public Color GetColor(int id) => GetColor(N(id));
+        public void SetColor(string n, Color v) => _props[n] = v;
+        public void SetColor(int id, Color v) => SetColor(N(id), v);
+        public float GetFloat(string n) => _props.TryGetValue(n, out object v) ? Convert.ToSingle(v) : 0f;
+        public float GetFloat(int id) => GetFloat(N(id));
+        public void SetFloat(string n, float v) => _props[n] = v;
+        public void SetFloat(int id, float v) => SetFloat(N(id), v);
+        public int GetInt(string n) => (int)GetFloat(n);
+        public int GetInt(int id) => GetInt(N(id));
+        public void SetInt(string n, int v) => _props[n] = (float)v;
+        public void SetInt(int id, int v) => SetInt(N(id), v);
+        public Texture GetTexture(string n) => Get<Texture>(n);
+        public Texture GetTexture(int id) => GetTexture(N(id));
+        public void SetTexture(string n, Texture v) => _props[n] = v;
+        public void SetTexture(int id, Texture v) => SetTexture(N(id), v);
+        public Vector4 GetVector(string n) => Get<Vector4>(n);
+        public Vector4 GetVector(int id) => GetVector(N(id));
+        public void SetVector(string n, Vector4 v) => _props[n] = v;
+        public void SetVector(int id, Vector4 v) => SetVector(N(id), v);
+        public void Lerp(Material start, Material end, float t)
+        {
+            foreach (var p in start._props)
+                if (end._props.TryGetValue(p.Key, out object e))
+                {
+                    if (p.Value is Color c && e is Color ce) _props[p.Key] = Color.Lerp(c, ce, t);
+                    else if (p.Value is float f && e is float fe) _props[p.Key] = Mathf.Lerp(f, fe, t);
+                }
+        }
+        public void EnableKeyword(string k) => _keywords.Add(k);
+    }
+
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+
+    public class Texture : Object
+    {
+        public int width, height;
+        public FilterMode filterMode = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode;
+    }
+
+    public class Texture2D : Texture
+    {
+        Color[] _pixels;
+        public TextureFormat format;
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; this.format = format; _pixels = new Color[width * height]; }
+        public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
+        public void Apply(bool updateMipmaps = true) { }
+        public byte[] EncodeToPNG() => new byte[0];
+    }
+
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active;
+        public int depth;
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public bool Create() => true;
+        public void Release() { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture;
+        public Rect rect;
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+    }
+
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
+        public bool orthographic;
+        public int cullingMask = -1;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
+        public RenderTexture targetTexture;
+        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+        public float aspect => (float)pixelWidth / pixelHeight;
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in FindObjectsByType<Camera>(FindObjectsSortMode.None))
+                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+                return null;
+            }
+        }
+        public void Render() { }
+        public Ray ViewportPointToRay(Vector3 p)
+        {
+            float tv = MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), th = tv * aspect;
+            Quaternion q = transform.rotation;
+            Vector3 d = q * new Vector3((2f * p.x - 1f) * th, (2f * p.y - 1f) * tv, 1f);
+            return new Ray(transform.position + d * nearClipPlane, d);
+        }
+        public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z));
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            float tv = MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), th = tv * aspect;
+            return new Vector3((l.x / (l.z * th) + 1f) * 0.5f, (l.y / (l.z * tv) + 1f) * 0.5f, l.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
+    }
+
+    public enum LightType { Spot, Directional, Point, Area }
+    public enum LightShadows { None, Hard, Soft }
+
+    public class Light : Behaviour
+    {
+        public LightType type = LightType.Point;
+        public Color color = Color.white;
+        public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f, bounceIntensity = 1f;
+        public LightShadows shadows;
+    }
+
+    public enum AmbientMode { Skybox, Trilight, Flat = 3, Custom }
+
+    public static class RenderSettings
+    {
+        public static Material skybox;
+        public static bool fog;
+        public static Color fogColor = Color.gray, ambientSkyColor, ambientEquatorColor, ambientGroundColor, ambientLight;
+        public static float fogStartDistance, fogEndDistance = 300f, fogDensity = 0.01f, reflectionIntensity = 1f, ambientIntensity = 1f;
+        public static AmbientMode ambientMode;
+        public static Light sun;
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+    }
+}

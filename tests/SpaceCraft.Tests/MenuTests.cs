@@ -1,0 +1,316 @@
+using System.Collections.Generic;
+using System.IO;
+using SpaceCraft;
+using SpaceCraft.Example;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>
+    /// The main menu (jobs A1–A4, A6–A8, A11) through the Intro scene as the example builds it.
+    /// </summary>
+    public class MenuTests : System.IDisposable
+    {
+        readonly List<string> _exceptions = new List<string>();
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            Assert.True(_exceptions.Count == 0, string.Join("\n", _exceptions));
+        }
+
+        void OnLog(string message, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception || type == LogType.Error)
+            {
+                _exceptions.Add(message);
+            }
+        }
+
+        /// <summary>Loads the menu as the host does; from here on, an exception or error logged fails the test.</summary>
+        Intro StartIntro()
+        {
+            Application.logMessageReceived += OnLog;
+            SceneManager.LoadScene("Intro");
+            Game.Frames(2);
+            return Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
+        }
+
+        static void WriteSave(string fileName, string mode, string displayName, float oxygen, float heat)
+        {
+            File.WriteAllText(SavePath(fileName),
+                "{\n\"gameState\":{\"saveDisplayName\":\"" + displayName + "\",\"planetId\":\"Prime\",\"gameMode\":\"" + mode + "\",\"dyingConsequencesLabel\":\"" + (mode == "Hardcore" ? "DeleteSaveFile" : "DropSomeItems") + "\"},\n"
+                + "\"worldState\":{\"unitOxygenLevel\":" + oxygen + ",\"unitHeatLevel\":" + heat + "}\n}\n");
+        }
+
+        static string SavePath(string name) => Path.Combine(Application.persistentDataPath, name + ".json");
+
+        static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+
+        static List<SaveFileDisplayer> OpenSaveList(Intro intro)
+        {
+            Click(intro.baseContainer, "ButtonPlay");
+            Game.Frames(3);
+            return Displayers(intro);
+        }
+
+        static List<SaveFileDisplayer> Displayers(Intro intro)
+        {
+            var list = new List<SaveFileDisplayer>();
+            Transform container = intro.saveFileSelector.displayersContainer.transform;
+            for (int i = 0; i < container.childCount; i++)
+            {
+                list.Add(container.GetChild(i).GetComponent<SaveFileDisplayer>());
+            }
+            return list;
+        }
+
+        static SaveFileDisplayer Named(Intro intro, string name) => Displayers(intro).Find(d => d.nameText.text == name);
+
+        static string Url(System.Action action)
+        {
+            var output = new StringWriter();
+            var previous = System.Console.Out;
+            System.Console.SetOut(output);
+            action();
+            System.Console.SetOut(previous);
+            return output.ToString();
+        }
+
+        [Fact]
+        public void A1_StartShowsTheTranslatedMainMenu()
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+
+            Assert.True(intro.baseContainer.activeSelf);
+            Assert.False(intro.saveFilesContainer.activeSelf);
+            Assert.False(intro.optionsMenu.activeSelf);
+            Assert.False(intro.prologueSubtitle.activeSelf);
+            Assert.False(intro.steamButton.activeSelf);
+            Assert.Equal("Play", intro.baseContainer.transform.Find("ButtonPlay/Text").GetComponent<TextMeshProUGUI>().text);
+        }
+
+        [Fact]
+        public void A1_AServer1SaveIsOpenedStraightAway()
+        {
+            Game.Reset();
+            WriteSave("Server-1", "Standard", "", 0, 0);
+            StartIntro();
+
+            Assert.Equal("Server-1", Managers.GetManager<SavedDataHandler>().GetCurrentSaveFileName());
+            Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void A2_MenuNavigationLinksHoverAndSaveFolder()
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+
+            Click(intro.baseContainer, "ButtonOptions");
+            Assert.True(intro.optionsMenu.activeSelf);
+            Assert.False(intro.baseContainer.activeSelf);
+            Click(intro.optionsMenu, "ButtonBack");
+            Assert.True(intro.baseContainer.activeSelf);
+            Click(intro.baseContainer, "ButtonMultiplayer");
+            Assert.True(intro.multiplayerMenu.activeSelf);
+            Click(intro.multiplayerMenu, "ButtonBack");
+            Click(intro.baseContainer, "ButtonPlay");
+            Assert.True(intro.saveFilesContainer.activeSelf);
+
+            Assert.Contains("twitter.com/ExampleStudio", Url(() => Click(intro.socialCorner, "ButtonTwitter")));
+            Assert.Contains(Application.persistentDataPath, Url(() => IntroScene.PressF1.Perform()));
+
+            GameObject quit = intro.baseContainer.transform.Find("ButtonQuit").gameObject;
+            quit.GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData(EventSystem.current));
+            Assert.Equal(1.05f, quit.transform.localScale.x, 3);
+
+            Click(intro.baseContainer, "ButtonQuit");
+            Assert.True(EngineLoop.QuitRequested);
+        }
+
+        [Fact]
+        public void A3_SavesAreListedWithTheirValues()
+        {
+            Game.Reset();
+            WriteSave("Standard-1", "Standard", "", 150000, 50000);
+            WriteSave("Hardcore-1", "Hardcore", "My colony", 10, 5);
+            Intro intro = StartIntro();
+
+            List<SaveFileDisplayer> displayers = OpenSaveList(intro);
+
+            Assert.Equal(2, displayers.Count);
+            SaveFileDisplayer standard = Named(intro, "Standard-1");
+            Assert.Equal("Standard", standard.gameModeText.text);
+            SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
+            savedDataHandler.GetSavedDataInfos("Standard-1");
+            Assert.Equal(200000f, savedDataHandler.GetSavedDataTerraformUnit().GetValue());
+            Assert.Equal(savedDataHandler.GetSavedDataTerraformUnit().GetValueString(), standard.informationsText.text);
+            Assert.Equal("Hardcore", Named(intro, "My colony").gameModeText.text);
+
+            standard.gameObject.GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData(EventSystem.current));
+            Assert.Equal(1f, Object.FindFirstObjectByType<IntroChangePlanet>().planet.sharedMaterials[0].GetFloat("_EnableWater"));
+        }
+
+        [Fact]
+        public void A4_CreateANewGame()
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+            OpenSaveList(intro);
+            SaveFilesSelector selector = intro.saveFileSelector;
+
+            selector.newGame.onClick.Invoke();
+            SaveFilesCreateNew createNew = selector.newGameContainer.GetComponent<SaveFilesCreateNew>();
+            Assert.True(selector.newGameContainer.activeSelf);
+            Assert.Equal("Standard-1", createNew.newNameInput.text);
+
+            createNew.dropDownGameMode.dropdown.value = (int)DataConfig.GameSettingMode.Hardcore;
+            Assert.Equal("Hardcore-1", createNew.newNameInput.text);
+            Click(selector.newGameContainer, "ButtonCreate");
+            Game.Frames(2);
+
+            JsonableGameState saved = ScriptableObject.CreateInstance<JsonableGameState>();
+            Assert.True(JSONExport.ReadSectionOverwrite("Hardcore-1", "gameState", saved));
+            Assert.Equal(DataConfig.GameSettingMode.Hardcore, saved.gameMode);
+            Assert.Equal("Prime", saved.planetId);
+            Assert.Equal("Hardcore-1", saved.saveDisplayName);
+            Assert.Equal("Hardcore-1", Assert.Single(Displayers(intro)).nameText.text);
+            Assert.True(selector.filesListContainer.activeSelf);
+        }
+
+        [Fact]
+        public void A6_DeleteASaveAfterConfirmationWithMouseAndGamepad()
+        {
+            Game.Reset();
+            WriteSave("Standard-1", "Standard", "", 0, 0);
+            WriteSave("Standard-2", "Standard", "", 0, 0);
+            Intro intro = StartIntro();
+            OpenSaveList(intro);
+
+            SaveFileDisplayer first = Named(intro, "Standard-1");
+            Click(first.gameObject, "DeleteIcon");
+            Assert.True(first.confirmDeleteContainer.activeSelf);
+            Assert.True(File.Exists(SavePath("Standard-1")));
+            Click(first.gameObject, "ConfirmDelete/ButtonConfirm");
+            Assert.False(File.Exists(SavePath("Standard-1")));
+            Game.Frames(1);
+            Assert.Single(Displayers(intro));
+
+            SaveFileDisplayer second = Named(intro, "Standard-2");
+            EventSystem.current.SetSelectedGameObject(second.loadButton);
+            IntroScene.SaveDelete.Perform();
+            Assert.True(second.confirmDeleteContainer.activeSelf);
+            IntroScene.Cancel.Perform();
+            Assert.False(second.confirmDeleteContainer.activeSelf);
+            Assert.True(File.Exists(SavePath("Standard-2")));
+        }
+
+        [Fact]
+        public void A7_ViewASavesSettings()
+        {
+            Game.Reset();
+            WriteSave("Hardcore-1", "Hardcore", "My colony", 0, 0);
+            Intro intro = StartIntro();
+            OpenSaveList(intro);
+            GameSettingsUi settingsUi = Object.FindAnyObjectByType<GameSettingsUi>(FindObjectsInactive.Include);
+
+            Click(Named(intro, "My colony").gameObject, "ContentContainer/ButtonSettings");
+            Assert.True(settingsUi.gameObject.activeSelf);
+            Assert.False(intro.saveFileSelector.filesListContainer.activeSelf);
+            Assert.Equal("My colony", settingsUi.titleText.text);
+            Assert.Equal("On death : DeleteSaveFile", settingsUi.rowsContainer.transform.Find("dyingConsequencesLabel").GetComponent<TextMeshProUGUI>().text);
+            Assert.False(settingsUi.validateButton.gameObject.activeSelf);
+            Click(settingsUi.gameObject, "ButtonBack");
+            Assert.False(settingsUi.gameObject.activeSelf);
+
+            EventSystem.current.SetSelectedGameObject(Named(intro, "My colony").loadButton);
+            IntroScene.SaveDetails.Perform();
+            Assert.True(settingsUi.gameObject.activeSelf);
+            IntroScene.Cancel.Perform();
+            Assert.False(settingsUi.gameObject.activeSelf);
+            Assert.True(intro.saveFileSelector.filesListContainer.activeSelf);
+        }
+
+        [Fact]
+        public void A8_OptionsTabs()
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+            Click(intro.baseContainer, "ButtonOptions");
+            Game.Frames(1);
+            OptionsPanel options = intro.optionsMenu.GetComponent<OptionsPanel>();
+
+            Assert.True(options.tabsContent[0].activeSelf);
+            Click(intro.optionsMenu, "TabControls");
+            Assert.True(options.tabsContent[2].activeSelf);
+            Assert.False(options.tabsContent[0].activeSelf);
+            Assert.False(options.tabsButtons[2].GetComponent<Selectable>().interactable);
+            Click(intro.optionsMenu, "TabLeft");
+            Assert.True(options.tabsContent[1].activeSelf);
+            Assert.False(options.tabsContent[2].activeSelf);
+            Click(intro.optionsMenu, "TabRight");
+            Assert.True(options.tabsContent[2].activeSelf);
+            Assert.False(options.tabsContent[1].activeSelf);
+        }
+
+        [Fact]
+        public void A11_TheChosenLanguageIsShownAndSwitched()
+        {
+            Game.Reset();
+            PlayerPrefs.SetString("GeneralOption", "{\"language\":1}");
+            Intro intro = StartIntro();
+            LocalizedText play = intro.baseContainer.transform.Find("ButtonPlay/Text").GetComponent<LocalizedText>();
+
+            Assert.Equal(new List<string> { "english", "french" }, Localization.GetLangagesIdentifiers());
+            Assert.Equal("Jouer", play.GetComponent<TextMeshProUGUI>().text);
+            play.ChangeTextId("Menu_Quit");
+            play.UpdateTranslation();
+            Assert.Equal("Quitter", play.GetComponent<TextMeshProUGUI>().text);
+            Localization.SetLangage("english");
+            play.UpdateTranslation();
+            Assert.Equal("Quit", play.GetComponent<TextMeshProUGUI>().text);
+        }
+
+        [Fact]
+        public void A11_AStoredLanguagePastTheListFallsBackToTheFirst()
+        {
+            Game.Reset();
+            PlayerPrefs.SetString("GeneralOption", "{\"language\":7}");
+            Intro intro = StartIntro();
+
+            Assert.Equal("Play", intro.baseContainer.transform.Find("ButtonPlay/Text").GetComponent<TextMeshProUGUI>().text);
+        }
+
+        [Fact]
+        public void A3_ACorruptedSaveIsFlaggedAndOpensTheHelpPage()
+        {
+            Game.Reset();
+            File.WriteAllText(SavePath("Broken"), "{\"gameState\":{\"saveDisplayName\":");
+            Intro intro = StartIntro();
+            OpenSaveList(intro);
+
+            SaveFileDisplayer broken = Named(intro, "Broken");
+            Assert.Equal("This save file is corrupted", broken.informationsText.text);
+            Assert.Contains(GameConfig.CorruptedFileUrl, Url(() => Click(broken.gameObject, "ContentContainer/ButtonLoad")));
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void A3_TheHiddenAutosaveIsNotListed()
+        {
+            Game.Reset();
+            WriteSave("Standard-1", "Standard", "", 0, 0);
+            WriteSave(GameConfig.saveHiddenIdentifier, "Standard", "", 0, 0);
+            Intro intro = StartIntro();
+
+            Assert.Equal("Standard-1", Assert.Single(OpenSaveList(intro)).nameText.text);
+        }
+    }
+}

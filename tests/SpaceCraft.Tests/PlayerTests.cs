@@ -1,0 +1,465 @@
+using System.Collections.Generic;
+using System.Linq;
+using SpaceCraft.Example;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>
+    /// The player and its actions in the world (jobs C1–C5, D1–D12): a session started from the menu, the player aiming
+    /// with its camera and acting with its input actions at the world things of the main scene.
+    /// </summary>
+    public class PlayerTests
+    {
+        static PlayerMainController Player() => Managers.GetManager<PlayersManager>().GetActivePlayerController();
+        static GameObject World(string name) => GameObject.Find("PlayerWorld").transform.Find(name)?.gameObject;
+        static string CursorText() => Managers.GetManager<BaseHudHandler>().textCursor.text;
+        static float Gauge(string name) => GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase/Gauges/" + name).GetComponent<Image>().fillAmount;
+        static Inventory Backpack() => Player().GetPlayerBackpack().GetInventory();
+        static List<string> Ids(Inventory inventory) => inventory.GetInsideWorldObjects().Select(worldObject => worldObject.GetGroup().GetId()).ToList();
+        static void Add(string groupId, Inventory inventory) => InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(groupId), inventory);
+        static WorldObject Canister() => WorldObjectsHandler.Instance.GetAllWorldObjects().Values.FirstOrDefault(worldObject => worldObject.GetGroup().GetId() == "Container1" && !WorldObjectsIdHandler.IsWorldObjectFromScene(worldObject.GetId()));
+
+        /// <summary>Runs frames until the camera has moved from where it was.</summary>
+        static bool CameraShakes(Transform camera)
+        {
+            Vector3 position = camera.localPosition;
+            bool moved = false;
+            for (int i = 0; i < 20; i++)
+            {
+                Game.Frames(1);
+                moved |= camera.localPosition != position;
+            }
+            return moved;
+        }
+
+        static void StartSession(DataConfig.GameSettingMode mode = DataConfig.GameSettingMode.Standard, string dyingConsequences = null)
+        {
+            Game.Reset();
+            SceneManager.LoadScene("Intro");
+            Game.Frames(2);
+            Intro intro = Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
+            intro.baseContainer.transform.Find("ButtonPlay").GetComponent<Button>().onClick.Invoke();
+            Game.Frames(3);
+            SaveFilesSelector selector = intro.saveFileSelector;
+            selector.newGame.onClick.Invoke();
+            selector.newGameContainer.GetComponent<SaveFilesCreateNew>().dropDownGameMode.dropdown.value = (int)mode;
+            selector.newGameContainer.transform.Find("ButtonCreate").GetComponent<Button>().onClick.Invoke();
+            Game.Frames(2);
+            string saveName = mode + "-1";
+            if (dyingConsequences != null)
+            {
+                JsonableGameState gameState = ScriptableObject.CreateInstance<JsonableGameState>();
+                JSONExport.ReadSectionOverwrite(saveName, JSONExport.SectionGameState, gameState);
+                gameState.dyingConsequencesLabel = dyingConsequences;
+                JSONExport.WriteSections(saveName, new Dictionary<string, object> { { JSONExport.SectionGameState, gameState } });
+            }
+            Transform displayers = selector.displayersContainer.transform;
+            for (int i = 0; i < displayers.childCount; i++)
+            {
+                if (displayers.GetChild(i).GetComponent<SaveFileDisplayer>().nameText.text == saveName)
+                {
+                    displayers.GetChild(i).Find("ContentContainer/ButtonLoad").GetComponent<Button>().onClick.Invoke();
+                }
+            }
+            for (int i = 0; i < 600 && (Player() == null || !Player().GetPlayerCanAct().GetCanMove()); i++)
+            {
+                Game.Frames(1);
+            }
+            Game.Frames(10);
+        }
+
+        /// <summary>Turns the player's camera to the point, as the mouse would, and lets the aim follow.</summary>
+        static void Aim(Vector3 target, int frames = 10)
+        {
+            Transform camera = Player().GetComponentInChildren<Camera>().transform;
+            camera.rotation = Quaternion.LookRotation(target - camera.position);
+            Game.Frames(frames);
+        }
+
+        static void Aim(string worldThing, int frames = 10) => Aim(World(worldThing).transform.position, frames);
+
+        /// <summary>Looks down at empty ground.</summary>
+        static void AimAway() => Aim(Player().GetComponentInChildren<Camera>().transform.position + new Vector3(0, -2.8f, 3));
+
+        static void Press(InputAction action)
+        {
+            action.Perform();
+            Game.Frames(1);
+            action.Release();
+        }
+
+        [Fact]
+        public void C1_TheAimHoversAndTheActionGoesToWhatIsAimedAt()
+        {
+            StartSession();
+            GameObject lever = World("Lever");
+
+            Aim("Lever");
+            Assert.True(lever.transform.Find("Highlight").gameObject.activeSelf);
+            Press(MainScene.ActionInput);
+            Assert.True(lever.transform.Find("LeverLight").gameObject.activeSelf);
+
+            AimAway();
+            Assert.False(lever.transform.Find("Highlight").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void C2_ThePlayerActsOnlyWhenFreeAndTheCursorFollows()
+        {
+            StartSession();
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+            Aim("Terminal");
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            AimAway();
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+            Player().GetPlayerStatus().DieAndRespawn(true, DyingConsequencesHandler.Status.None);
+            Game.Frames(2);
+            Assert.False(Player().GetPlayerCanAct().GetCanMove());
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Aim("Lever");
+            Press(MainScene.ActionInput);
+            Assert.False(World("Lever").transform.Find("LeverLight").gameObject.activeSelf);
+
+            Game.Frames(200);
+            Assert.True(Player().GetPlayerCanAct().GetCanMove());
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        }
+
+        [Fact]
+        public void C3_TheEnvironmentAndTheGaugesActOnThePlayer()
+        {
+            StartSession();
+            PlayerMainController player = Player();
+            Animator animator = player.GetComponentInChildren<PlayerUpdateAnimator>().animator;
+
+            player.SetPlayerPlacement(World("Lake").transform.position, Quaternion.identity);
+            Game.Frames(60);
+            Assert.True(animator.GetBool("Swimming"));
+            float oxygenUnderWater = Gauge("Oxygen");
+            player.SetPlayerPlacement(World("Livable").transform.position, Quaternion.identity);
+            Game.Frames(60);
+            Assert.False(animator.GetBool("Swimming"));
+            Assert.True(Gauge("Oxygen") > oxygenUnderWater);
+
+            EffectOnPlayer effect = ScriptableObject.CreateInstance<EffectOnPlayer>();
+            effect.effectDuration = 3;
+            effect.effectIcon = new Sprite();
+            player.GetComponent<PlayerEffects>().ActivateEffect(effect);
+            Transform effects = GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase/Effects");
+            Assert.Equal(2, effects.childCount);
+            Assert.Same(effect.effectIcon, effects.GetChild(1).GetComponent<UiActiveEffectIcon>().image.sprite);
+            Game.Frames(5, 1f);
+            Assert.Equal(1, effects.childCount);
+
+            Add("Iron", Backpack());
+            player.SetPlayerPlacement(new Vector3(0, 2, 30), Quaternion.identity);
+            Game.Frames(60, 1f);
+            Assert.Equal(World("BreathingPoint").transform.position, player.transform.position);
+            Assert.Empty(Backpack().GetInsideWorldObjects());
+            Assert.Equal(new[] { "Iron" }, Ids(InventoriesHandler.Instance.GetInventoryById(Canister().GetLinkedInventoryId())));
+            Assert.True(Gauge("Oxygen") > 0.9f);
+        }
+
+        [Theory]
+        [InlineData(DataConfig.GameSettingMode.Chill, null)]
+        [InlineData(DataConfig.GameSettingMode.Standard, "DropAllItems")]
+        [InlineData(DataConfig.GameSettingMode.Hardcore, null)]
+        public void C3_EachDyingConsequenceDoesWhatItSays(DataConfig.GameSettingMode mode, string dyingConsequences)
+        {
+            StartSession(mode, dyingConsequences);
+            Add("Iron", Backpack());
+
+            Player().GetPlayerStatus().DieAndRespawn(true, DyingConsequencesHandler.Status.None);
+            Game.Frames(5);
+
+            if (mode == DataConfig.GameSettingMode.Hardcore)
+            {
+                Game.Frames(5);
+                Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+                Assert.False(JSONExport.SaveFileExists("Hardcore-1"));
+                return;
+            }
+            Assert.Equal(mode == DataConfig.GameSettingMode.Chill ? new[] { "Iron" } : new string[0], Ids(Backpack()));
+            Assert.Null(Canister());
+        }
+
+        [Fact]
+        public void C4_TheMultitoolScreenTheCameraTheSoundsAndTheTogglesFollowThePlayer()
+        {
+            StartSession();
+            PlayerMainController player = Player();
+            MultiToolScreen screen = player.GetComponentInChildren<MultiToolScreen>();
+
+            Press(MainScene.DeconstructModeInput);
+            Assert.Equal("Deconstruct", screen.imageContainer.sprite.name);
+            Press(MainScene.DeconstructModeInput);
+            Assert.Equal("Build", screen.imageContainer.sprite.name);
+
+            Transform camera = player.GetComponentInChildren<Camera>().transform;
+            Vector3 cameraPosition = camera.localPosition;
+            player.GetPlayerCameraShake().SetShaking(true, 0.1f, 0);
+            Assert.True(CameraShakes(camera));
+            player.GetPlayerCameraShake().SetShaking(true, 0.1f, 1000);
+            Game.Frames(3);
+            Assert.Equal(cameraPosition, camera.localPosition);
+
+            Aim("Silicon");
+            Press(MainScene.ActionInput);
+            Assert.True(player.GetPlayerAudio().soundContainerRecolt.isPlaying);
+            Assert.True(player.GetAnimations().animator.GetBool("Recolt"));
+            AimAway();
+            Assert.False(player.GetPlayerAudio().soundContainerRecolt.isPlaying);
+            Assert.False(player.GetAnimations().animator.GetBool("Recolt"));
+
+            VisualsToggler toggler = Managers.GetManager<VisualsToggler>();
+            toggler.ToggleUi();
+            Assert.False(GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase").gameObject.activeSelf);
+            Assert.True(toggler.IsHidden());
+            toggler.ToggleHand();
+            Assert.False(camera.Find("Body").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void C5_TheEquipmentsChipLetsThePlayerDeconstructWhatNeedsIt()
+        {
+            StartSession();
+            GameObject pod = World("Pod");
+            pod.GetComponentInChildren<ActionDeconstructible>().levelRequiredToDeconstruct = 2;
+            Press(MainScene.DeconstructModeInput);
+
+            Aim("Pod");
+            Press(MainScene.ActionInput);
+            Assert.Equal("A tier 2 deconstruction chip is required", CursorText());
+            Assert.NotNull(World("Pod"));
+
+            Add("MultiDeconstruct2", Player().GetPlayerEquipment().GetInventory());
+            Press(MainScene.ActionInput);
+            Game.Frames(90);
+            Assert.Null(World("Pod"));
+            Assert.Equal(new[] { "Iron", "Iron" }, Ids(Backpack()));
+        }
+
+        [Fact]
+        public void D1_AnItemPickedUpLandsInTheBackpackAndAFullBackpackRefusesIt()
+        {
+            StartSession();
+            for (int i = 0; i < Backpack().GetSize(); i++)
+            {
+                Add("Silicon", Backpack());
+            }
+
+            Aim("Iron");
+            Assert.Equal("Iron", Managers.GetManager<DisplayersHandler>().GetItemWorldDisplayer().textContainer.text);
+            Press(MainScene.ActionInput);
+            Assert.Equal("Inventory full", CursorText());
+            Assert.DoesNotContain("Iron", Ids(Backpack()));
+
+            InventoriesHandler.Instance.RemoveItemFromInventory(Backpack().GetInsideWorldObjects()[0], Backpack(), true);
+            Press(MainScene.ActionInput);
+            Game.Frames(2);
+            Assert.Contains("Iron", Ids(Backpack()));
+            Assert.Null(World("Iron"));
+        }
+
+        [Fact]
+        public void D2_ARockMinedGivesItsItemAndHoveringOutStopsIt()
+        {
+            StartSession();
+
+            Aim("Silicon");
+            Press(MainScene.ActionInput);
+            Game.Frames(10);
+            AimAway();
+            Game.Frames(60);
+            Assert.Empty(Backpack().GetInsideWorldObjects());
+            Assert.NotNull(World("Silicon"));
+
+            Aim("Silicon");
+            Press(MainScene.ActionInput);
+            Game.Frames(60);
+            Assert.Equal(new[] { "Silicon" }, Ids(Backpack()));
+            Assert.Null(World("Silicon"));
+        }
+
+        [Fact]
+        public void D3_ABuildingDeconstructedRefundsItsRecipeAndOneWithSomethingInsideIsRefused()
+        {
+            StartSession();
+            Press(MainScene.DeconstructModeInput);
+
+            Aim("Pod");
+            Assert.Equal("Deconstruct Pod", CursorText());
+            AimAway();
+            Assert.Equal("", CursorText());
+            Aim("Pod");
+            Press(MainScene.ActionInput);
+            Game.Frames(90);
+            Assert.Null(World("Pod"));
+            Assert.Equal(new[] { "Iron", "Iron" }, Ids(Backpack()));
+
+            Aim("Container1");
+            Press(MainScene.ActionInput);
+            Assert.Equal("Something is inside", CursorText());
+            Assert.NotNull(World("Container1"));
+
+            GameObject builtObject = null;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), new Vector3(0, 2.8f, 4), Quaternion.identity, result: gameObject => builtObject = gameObject);
+            WorldObject built = builtObject.GetComponent<WorldObjectAssociated>().GetWorldObject();
+            Inventory inside = InventoriesHandler.Instance.GetInventoryById(built.GetLinkedInventoryId());
+            Add("Silicon", inside);
+            Aim(new Vector3(0, 2.8f, 4));
+            Press(MainScene.ActionInput);
+            Assert.Equal("Empty the inventory first", CursorText());
+            InventoriesHandler.Instance.RemoveItemFromInventory(inside.GetInsideWorldObjects()[0], inside, true);
+            Press(MainScene.ActionInput);
+            Game.Frames(90);
+            Assert.Equal(new[] { "Iron", "Iron", "Iron" }, Ids(Backpack()));
+            Assert.Null(WorldObjectsHandler.Instance.GetWorldObjectViaId(built.GetId()));
+            Assert.True(built.GetGameObject() == null);
+        }
+
+        [Fact]
+        public void D4_DrinkingFillsTheWaterGaugeOnlyWithTheWaterFilter()
+        {
+            StartSession();
+            Game.Frames(10, 1f);
+
+            Aim("WaterSource", 60);
+            float water = Gauge("Water");
+            Press(MainScene.ActionInput);
+            Assert.True(Gauge("Water") <= water);
+
+            Add("WaterFilter", Player().GetPlayerEquipment().GetInventory());
+            AimAway();
+            Aim("WaterSource", 60);
+            Assert.Equal("Drink", Managers.GetManager<DisplayersHandler>().GetTextWorldDisplayer().textContainer.text);
+            Press(MainScene.ActionInput);
+            Assert.True(Gauge("Water") > 0.999f);
+        }
+
+        [Fact]
+        public void D5_AnInventoryIsEmptied()
+        {
+            StartSession();
+            Inventory trash = InventoriesHandler.Instance.GetInventoryById(World("TrashBin").GetComponent<InventoryAssociated>().GetInventoryId());
+            Assert.NotEmpty(trash.GetInsideWorldObjects());
+            Transform camera = Player().GetComponentInChildren<Camera>().transform;
+
+            Aim("TrashBin/Button");
+            Assert.Equal("Destroy the content", CursorText());
+            Press(MainScene.ActionInput);
+
+            Assert.Empty(trash.GetInsideWorldObjects());
+            Assert.True(CameraShakes(camera));
+        }
+
+        [Fact]
+        public void D6_AnObjectsColourIsSet()
+        {
+            StartSession();
+            WorldObject sign = World("Sign").GetComponent<WorldObjectAssociated>().GetWorldObject();
+            Assert.Equal(Color.white, sign.GetColor());
+
+            Aim("Sign/Panel");
+            Press(MainScene.ActionInput);
+            UiWindowColorPicker picker = Object.FindFirstObjectByType<UiWindowColorPicker>();
+            Assert.True(picker.gameObject.activeInHierarchy);
+            picker.GetComponentInChildren<HSVPicker.ColorPicker>().CurrentColor = Color.red;
+
+            Assert.Equal(Color.red, sign.GetColor());
+            Assert.Equal(Color.red, World("Sign/Panel").GetComponent<MeshRenderer>().sharedMaterials[0].GetColor("_BaseColor"));
+        }
+
+        [Fact]
+        public void D8_ThePlayerIsMoved()
+        {
+            StartSession();
+
+            Aim("Ladder");
+            Assert.Equal("Climb", CursorText());
+            Press(MainScene.ActionInput);
+
+            Assert.Equal(World("LadderTop").transform.position, Player().transform.position);
+        }
+
+        [Fact]
+        public void D9_AGameEventRunsToItsEnd()
+        {
+            StartSession();
+            GameObject door = World("Door");
+
+            Aim("Lever");
+            Press(MainScene.ActionInput);
+            Game.Frames(60);
+            Assert.NotEqual(new Vector3(-6, 2, 6), door.transform.position);
+            Game.Frames(120);
+
+            Assert.True(Vector3.Distance(new Vector3(-6, 6, 6), door.transform.position) < 0.001f);
+            Assert.False(door.GetComponent<GameEvent>().enabled);
+        }
+
+        [Fact]
+        public void D10_AnExplosionRunsToItsResults()
+        {
+            StartSession();
+            GameObject explosive = World("Explosive");
+            GameObject wall = World("RockWall");
+
+            Aim("Explosive/Model");
+            Assert.Equal("Trigger", CursorText());
+            Press(MainScene.ActionInput);
+            Game.Frames(90);
+
+            Assert.False(explosive.transform.Find("Model").gameObject.activeSelf);
+            Assert.False(wall.transform.Find("Intact").gameObject.activeSelf);
+            Assert.True(wall.transform.Find("Rubble").gameObject.activeSelf);
+            Assert.InRange(Gauge("Health"), 0.01f, 0.6f);
+            Game.Frames(21, 1f);
+            Assert.Null(World("Explosive"));
+            Assert.Null(World("RockWall"));
+        }
+
+        [Fact]
+        public void D11_TheHoverHelpersShowAndClear()
+        {
+            StartSession();
+            TMP_Text worldText = Managers.GetManager<DisplayersHandler>().GetTextWorldDisplayer().textContainer;
+            Renderer rock = World("Silicon").GetComponent<Renderer>();
+
+            Aim("InfoSign");
+            Assert.True(worldText.gameObject.activeSelf);
+            Assert.StartsWith("Terraformation : ", worldText.text);
+            Assert.Equal("Highlight", rock.sharedMaterials[0].name);
+            Assert.NotNull(GameObject.Find("Pointer(Clone)"));
+
+            AimAway();
+            Game.Frames(1);
+            Assert.False(worldText.gameObject.activeSelf);
+            Assert.Equal("Rock", rock.sharedMaterials[0].name);
+            Assert.Null(GameObject.Find("Pointer(Clone)"));
+        }
+
+        [Fact]
+        public void D12_ASignsTextIsReadAndSet()
+        {
+            StartSession();
+            WorldObjectText sign = World("Sign").GetComponent<WorldObjectText>();
+            Assert.Equal("...", sign.textContainer.text);
+            Assert.False(sign.GetTextIsSet());
+
+            sign.SetText("Base camp");
+
+            Assert.Equal("Base camp", sign.textContainer.text);
+            Assert.Equal("Base camp", sign.GetText());
+            Assert.Equal("Base camp", World("Sign").GetComponent<WorldObjectAssociated>().GetWorldObject().GetText());
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System.Text;
+using SpaceCraft;
+using SpaceCraft.Example;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>
+    /// The session (jobs A5, B1–B6): a save made and loaded through the menu starts the main scene as the example builds it.
+    /// </summary>
+    public class SessionTests
+    {
+        static Intro StartIntro()
+        {
+            SceneManager.LoadScene("Intro");
+            Game.Frames(2);
+            return Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
+        }
+
+        static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+
+        /// <summary>Makes a new game of the mode with the menu; it is saved as "Mode-1".</summary>
+        static void CreateSaveWithMenu(Intro intro, DataConfig.GameSettingMode mode)
+        {
+            Click(intro.baseContainer, "ButtonPlay");
+            Game.Frames(3);
+            SaveFilesSelector selector = intro.saveFileSelector;
+            selector.newGame.onClick.Invoke();
+            selector.newGameContainer.GetComponent<SaveFilesCreateNew>().dropDownGameMode.dropdown.value = (int)mode;
+            Click(selector.newGameContainer, "ButtonCreate");
+            Game.Frames(2);
+        }
+
+        /// <summary>Loads the save with its row of the menu's list and runs until the planet is loaded and the player is freed.</summary>
+        static void LoadSaveWithMenu(Intro intro, string saveName)
+        {
+            if (!intro.saveFileSelector.filesListContainer.activeInHierarchy)
+            {
+                Click(intro.baseContainer, "ButtonPlay");
+                Game.Frames(3);
+            }
+            Transform displayers = intro.saveFileSelector.displayersContainer.transform;
+            for (int i = 0; i < displayers.childCount; i++)
+            {
+                if (displayers.GetChild(i).GetComponent<SaveFileDisplayer>().nameText.text == saveName)
+                {
+                    Click(displayers.GetChild(i).gameObject, "ContentContainer/ButtonLoad");
+                }
+            }
+            for (int i = 0; i < 600 && !PlanetLoaded(); i++)
+            {
+                Game.Frames(1);
+            }
+            // A save's first session opens on the intro video, which freezes time until it is skipped.
+            if (PlanetLoaded())
+            {
+                MainScene.SkipIntro.Perform();
+            }
+            Game.Frames(90);
+        }
+
+        static bool PlanetLoaded() => SceneManager.GetActiveScene().name == GameConfig.mainSceneName && Managers.GetManager<PlanetLoader>() != null && Managers.GetManager<PlanetLoader>().GetIsLoaded();
+
+        static void StartSessionWithMenu(DataConfig.GameSettingMode mode)
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+            CreateSaveWithMenu(intro, mode);
+            LoadSaveWithMenu(intro, mode + "-1");
+        }
+
+        [Fact]
+        public void A5_B1_ASaveLoadedFromTheMenuStartsTheSession()
+        {
+            StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
+
+            Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
+            Assert.True(NetworkManager.Singleton.IsHost);
+            Assert.True(PlanetLoaded());
+            Assert.Equal("Prime", Managers.GetManager<PlanetLoader>().GetPlanetData().GetPlanetId());
+            Assert.True(SceneManager.GetSceneByName("Prime").isLoaded);
+            PlayerMainController player = Managers.GetManager<PlayersManager>().GetActivePlayerController();
+            Assert.NotNull(player);
+            Assert.Equal(12, player.GetPlayerBackpack().GetInventory().GetSize());
+            Assert.NotNull(player.GetPlayerEquipment().GetInventory());
+            Assert.True(player.GetPlayerCanAct().GetCanMove());
+            Assert.True(Managers.GetManager<WorldUnitsHandler>().AreUnitsInited());
+        }
+
+        [Fact]
+        public void B2_TheAutosavedWorldIsLoadedAgain()
+        {
+            StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
+            GameObject placed = null;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), new Vector3(5, 0, 7), Quaternion.identity, result: go => placed = go);
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("RocketMoss1"), new Vector3(-5, 0, 3), Quaternion.identity);
+            WorldObject container = placed.GetComponent<WorldObjectAssociated>().GetWorldObject();
+            Inventory inventory = InventoriesHandler.Instance.GetInventoryById(container.GetLinkedInventoryId());
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), inventory);
+            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Seed0"), inventory);
+
+            Game.Frames(601, 1f);
+
+            Assert.True(JSONExport.SaveFileExists(GameConfig.saveHiddenIdentifier));
+            JsonableWorldState saved = JSONExport.ReadSection<JsonableWorldState>("Standard-1", JSONExport.SectionWorldState);
+            Assert.InRange(saved.unitPlantsLevel, 5000f, 6100f);
+            LoadSaveWithMenu(StartIntro(), "Standard-1");
+
+            WorldObject loaded = WorldObjectsHandler.Instance.GetWorldObjectViaId(container.GetId());
+            Assert.Equal(new Vector3(5, 0, 7), loaded.GetPosition());
+            Assert.Equal(new Vector3(5, 0, 7), loaded.GetGameObject().transform.position);
+            Inventory loadedInventory = InventoriesHandler.Instance.GetInventoryById(loaded.GetLinkedInventoryId());
+            var items = new System.Collections.Generic.List<string>();
+            foreach (WorldObject item in loadedInventory.GetInsideWorldObjects())
+            {
+                items.Add(item.GetGroup().GetId());
+            }
+            Assert.Equal(new[] { "Iron", "Seed0" }, items);
+            Assert.Equal(loaded.GetLinkedInventoryId(), loaded.GetGameObject().GetComponent<InventoryAssociated>().GetInventoryId());
+            Assert.InRange(Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Plants).GetValue(), saved.unitPlantsLevel, saved.unitPlantsLevel + 100f);
+        }
+
+        [Fact]
+        public void B3_AVersionMismatchIsRefusedAndAClientWithNoHostReturnsToIntro()
+        {
+            StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
+            var response = new NetworkManager.ConnectionApprovalResponse();
+            NetworkManager.Singleton.ConnectionApprovalCallback(new NetworkManager.ConnectionApprovalRequest { Payload = Encoding.ASCII.GetBytes("0.0.0-other|0") }, response);
+            Assert.False(response.Approved);
+            Assert.Equal("MENU_Network_Error_version_mismatch", response.Reason);
+
+            StartIntro();
+            SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
+            savedDataHandler.saveFileName = "";
+            savedDataHandler.serverJoinAddress = "localhost:7777";
+            SceneManager.LoadScene(GameConfig.mainSceneName);
+            Game.Frames(5);
+
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+            Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
+        }
+
+        [Fact]
+        public void B4_AnUnknownPlanetDisconnects()
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+            CreateSaveWithMenu(intro, DataConfig.GameSettingMode.Standard);
+            JsonableGameState gameState = ScriptableObject.CreateInstance<JsonableGameState>();
+            JSONExport.ReadSectionOverwrite("Standard-1", JSONExport.SectionGameState, gameState);
+            gameState.planetId = "Unknown";
+            JSONExport.WriteSections("Standard-1", new System.Collections.Generic.Dictionary<string, object> { { JSONExport.SectionGameState, gameState } });
+
+            LoadSaveWithMenu(intro, "Standard-1");
+
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void B5_AManagerCreatedLaterIsFound()
+        {
+            StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
+            Assert.Null(Managers.GetManager<WaterVolume>());
+
+            GameObject late = new GameObject("LateManager");
+            late.tag = "Manager";
+            WaterVolume manager = late.AddComponent<WaterVolume>();
+
+            Assert.Same(manager, Managers.GetManager<WaterVolume>());
+            Assert.Same(Managers.GetManager<GameSettingsHandler>(), Object.FindFirstObjectByType<GameSettingsHandler>());
+        }
+
+        [Fact]
+        public void B6_SettingsAndGaugeRatesFollowTheSave()
+        {
+            StartSessionWithMenu(DataConfig.GameSettingMode.Chill);
+
+            JsonableGameState settings = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings();
+            Assert.Equal(DataConfig.GameSettingMode.Chill, settings.GetGameMode());
+            Assert.Equal(-1.9f * 0.5f, GaugesConsumptionHandler.GetOxygenConsumptionRate(), 4);
+            Assert.Equal(-0.13f * 0.5f, GaugesConsumptionHandler.GetThirstConsumptionRate(), 4);
+            GroupConstructible drill = (GroupConstructible)GroupsHandler.GetGroupViaId("Drill1");
+            Assert.Equal(-0.5f * 0.5f, drill.GetGroupUnitGeneration(DataConfig.WorldUnitType.Energy), 4);
+            Assert.Equal(0.2f * 1.5f, drill.GetGroupUnitGeneration(DataConfig.WorldUnitType.Pressure), 4);
+            Assert.Equal(1.2f, ((GroupConstructible)GroupsHandler.GetGroupViaId("WindTurbine1")).GetGroupUnitGeneration(DataConfig.WorldUnitType.Energy), 4);
+            Assert.Equal(1f, Managers.GetManager<GameSettingsHandler>().GetComputedTerraformationMultiplayerFactor(DataConfig.WorldUnitType.Oxygen));
+        }
+    }
+}
