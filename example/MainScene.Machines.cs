@@ -44,7 +44,9 @@ namespace SpaceCraft.Example
 
         /// <summary>
         /// The constructibles' prefabs persist from one scene load to the next: they get their parts once. Each gets the
-        /// rules of its ghost: it sits where the aim meets a surface, and not where its detector overlaps something.
+        /// rules of its ghost: it sits where the aim meets a surface, and not where its detector overlaps something. Its
+        /// triggers (detector, snaps) start 0.1 above its base: a trigger of the ghost touching the ground would block it.
+        /// A foundation is a solid floor, which another ghost's detector overlaps.
         /// </summary>
         static void DecorateConstructibles()
         {
@@ -66,12 +68,15 @@ namespace SpaceCraft.Example
                 Child("Lights", prefab).AddComponent<DestroyIfGhost>();
             }
             GameObject foundation = Resources.Load<GameObject>(PrefabsFolder + "Foundation");
+            BoxCollider floor = Child("Floor", foundation).AddComponent<BoxCollider>();
+            floor.center = new Vector3(0, 0.25f, 0);
+            floor.size = new Vector3(3, 0.5f, 3);
             SnapPoint snapPoint = IgnoredByRays(Child("SnapPoint", foundation)).AddComponent<SnapPoint>();
-            snapPoint.transform.localPosition = new Vector3(-1.5f, 0.5f, 0);
+            snapPoint.transform.localPosition = new Vector3(-1.5f, 0.6f, 0);
             snapPoint.identifiersToSnap = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
             snapPoint.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             SnapReceiver snapReceiver = IgnoredByRays(Child("SnapReceiver", foundation)).AddComponent<SnapReceiver>();
-            snapReceiver.transform.localPosition = new Vector3(1.5f, 0.5f, 0);
+            snapReceiver.transform.localPosition = new Vector3(1.5f, 0.6f, 0);
             snapReceiver.snapsIdentifiers = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
             snapReceiver.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             Child("SnapTarget", snapReceiver.gameObject);

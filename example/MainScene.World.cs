@@ -41,7 +41,9 @@ namespace SpaceCraft.Example
             stagesHandler.allGlobalTerraStage = Resources.LoadAll<TerraformStage>("TerraformStages").OrderBy(stage => stage.GetStageStartValue()).ToList();
             root.AddComponent<WorldUnitPositioningHandler>();
             root.AddComponent<PerformancersManager>();
-            root.AddComponent<MeshOccluderHandler>().minRenderersToBeRegistered = 1;
+            MeshOccluderHandler occluderHandler = root.AddComponent<MeshOccluderHandler>();
+            occluderHandler.minRenderersToBeRegistered = 1;
+            occluderHandler.isWorking = true;
             PrologueHandler prologue = root.AddComponent<PrologueHandler>();
             prologue.prologueTerraformStage = water;
             prologue.alertHud = new GameObject("PrologueAlert");
@@ -125,8 +127,8 @@ namespace SpaceCraft.Example
         static void BuildSectorTriggers()
         {
             GameObject sectors = new GameObject("Sectors");
-            sectors.AddComponent<ShowChildSectors>().sectorsInChildren = new List<Sector>();
             Sector sector = Child(SectorName, sectors).AddComponent<Sector>();
+            sectors.AddComponent<ShowChildSectors>().sectorsInChildren = new List<Sector> { sector };
             sector.transform.position = SectorPosition;
             sector.decoyGameObjects = new List<GameObject> { Child("CraterDecoy", sector.gameObject) };
             SectorEnter enter = Child("Enter", sector.gameObject).AddComponent<SectorEnter>();
@@ -174,7 +176,7 @@ namespace SpaceCraft.Example
             GameObject prefab = GameObject.CreatePrefab(name);
             prefab.AddComponent<NetworkObject>();
             prefab.AddComponent<GenerateOnTrigger>();
-            Trigger(Child("Trigger", prefab), 50);
+            Trigger(prefab, 50);
             RandomizePropData props = Child("Props", prefab).AddComponent<RandomizePropData>();
             props.ignoreIfGenerated = new RandomizePropData[0];
             props.props = new[]
@@ -206,14 +208,14 @@ namespace SpaceCraft.Example
             grazer.animParamWalking = "Walking";
             grazer.setOnFloorEveryXFrame = 5;
             GameObject ground = Child("Ground", flock.gameObject);
-            ground.transform.localPosition = new Vector3(0, -1, 0);
+            ground.transform.localPosition = new Vector3(0, -15.5f, 0);
             ground.AddComponent<BoxCollider>().size = new Vector3(60, 1, 60);
             AnimalCustomizationController look = walker.AddComponent<AnimalCustomizationController>();
             GameObject model = Child("Model", walker);
-            model.AddComponent<SkinnedMeshRenderer>();
+            Child("Body", model).AddComponent<SkinnedMeshRenderer>();
             GameObject variant = Child("Variant", walker);
             variant.SetActive(false);
-            variant.AddComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh();
+            Child("Body", variant).AddComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh();
             SetField(look, "_model", model);
             SetField(look, "_variants", new[] { variant });
             SetField(look, "_patternMasks", new Texture[] { new Texture2D(4, 4) });
@@ -244,11 +246,14 @@ namespace SpaceCraft.Example
             appear.material = new Material((Shader)null);
             appear.startShowingAt = 20;
             appear.fullShowingAt = 5;
+            appear.materialBaseTextureId = "";
             Renderer("Sign", new GameObject("Signs")).gameObject.AddComponent<LookAtCamOnStart>();
             GameObject helperMesh = new GameObject("EditorMarker");
             helperMesh.AddComponent<MeshFilter>();
             helperMesh.AddComponent<MeshRenderer>();
             helperMesh.AddComponent<HideMeshRendererOnStart>();
+            helperMesh.AddComponent<IgnoreForPanelBounds>();
+            new GameObject("RangeView").AddComponent<RangeViewer>();
             new GameObject("LateBillboard").AddComponent<ShowMeAfterDelay>();
             new GameObject("Replacer").AddComponent<ReplaceGameObjects>().growthModifier = 1;
             new GameObject("DevTools").AddComponent<LiveDevTools>();

@@ -26,6 +26,9 @@ namespace SpaceCraft.Example
         public static readonly string[] Items = { "Iron", "Silicon", "WaterBottle1", "WaterFilter", "Backpack1", "OxygenTank1", "MultiBuild", "Vegetable0Growable", "Seed0", "Drone1", "GeneticTrait", "DNASequence" };
         public static readonly string[] Constructibles = { "Foundation", "Pod", "Door", "Container1", "CraftStation1", "Drill1", "AutoCrafter1", "Vegetube1", "Recycler1", "PortalGenerator1", "Teleporter1", "SpaceTrader1", "WindTurbine1", "Heater1", "ScreenTerraformation", "ScreenUnlockables", "ScreenTerraStage", "RocketMoss1", "Incubator1" };
 
+        /// <summary>The network manager outlives the scene and keeps its player prefab, so both are built once an engine run.</summary>
+        static GameObject _networkManagerPrefab;
+
         /// <summary>Input the host performs as a device would.</summary>
         public static InputAction GamepadUsed, MouseUsed, Cancel, Pin;
 
@@ -35,6 +38,7 @@ namespace SpaceCraft.Example
         [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
         public static void RegisterPrefabs()
         {
+            _networkManagerPrefab = null;
             foreach (string id in Items)
             {
                 GameObject prefab = GameObject.CreatePrefab(id);
@@ -121,7 +125,7 @@ namespace SpaceCraft.Example
 
             GameObject session = new GameObject("SessionController");
             session.tag = "Manager";
-            session.AddComponent<SessionController>().NetworkManagerPrefab = BuildNetworkManagerPrefab();
+            session.AddComponent<SessionController>().NetworkManagerPrefab = _networkManagerPrefab ??= BuildNetworkManagerPrefab();
         }
 
         /// <summary>The planet: its terrain (one layer) and a water volume.</summary>

@@ -134,8 +134,8 @@ namespace SpaceCraft.Tests
             Assert.False(craft.IsOpen);
             Assert.Equal(crafted + 1, CraftManager.GetTotalCraftedObjects());
 
+            Game.Frames(1);
             Press(MainScene.ActionInput);
-            System.Console.WriteLine("DEBUG open " + craft.IsOpen);
             PointerDown(Hovered(craft.grid.gameObject, "OxygenTank1"));
             Assert.Equal(new[] { "OxygenTank1" }, Ids(Backpack()));
             Assert.True(craft.IsOpen);

@@ -132,8 +132,7 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var s in _loaded) s.loaded = false;
-                foreach (var g in EngineLoop.Objects.ToArray())
-                    if (g._live && g._scene != _dontDestroy && g.transform.parent == null) Object.DestroyImmediate(g);
+                EngineLoop.DestroyRoots(EngineLoop.Objects.Where(g => g._live && g._scene != _dontDestroy && g.transform.parent == null).ToList());
                 _loaded.Clear();
                 _active = null;
             }
@@ -158,8 +157,7 @@ namespace UnityEngine.SceneManagement
         static void Unload(SceneData s)
         {
             s.loaded = false;
-            foreach (var g in EngineLoop.Objects.ToArray())
-                if (g._live && g._scene == s && g.transform.parent == null) Object.DestroyImmediate(g);
+            EngineLoop.DestroyRoots(EngineLoop.Objects.Where(g => g._live && g._scene == s && g.transform.parent == null).ToList());
             _loaded.Remove(s);
             if (_active == s) _active = _loaded.FirstOrDefault();
         }

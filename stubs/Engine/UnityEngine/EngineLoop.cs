@@ -273,6 +273,7 @@ namespace UnityEngine
 
         // ---- destroy ----
         internal static void QueueDestroy(Object o, float t) => _destroyQueue.Add((o, t > 0f ? Time.time + t : float.NegativeInfinity));
+        internal static bool IsDestroyDue(Object o) => _destroyQueue.Exists(d => d.at <= Time.time && (d.obj == o || (o is Component c && d.obj == c.gameObject)));
 
         static void ProcessDestroys()
         {
@@ -297,12 +298,18 @@ namespace UnityEngine
             }
         }
 
-        static void DestroyGameObject(GameObject g)
+        static void DestroyGameObject(GameObject g) => DestroyRoots(new List<GameObject> { g });
+
+        /// <summary>Destroys objects together, as a scene unload does: every OnDestroy runs before any of them is gone.</summary>
+        internal static void DestroyRoots(List<GameObject> roots)
         {
-            var p = g.transform._parent;
-            if (p != null) { p._children.Remove(g.transform); g.transform._parent = null; }
             var all = new List<GameObject>();
-            Collect(g, all);
+            foreach (var g in roots)
+            {
+                var p = g.transform._parent;
+                if (p != null) { p._children.Remove(g.transform); g.transform._parent = null; }
+                Collect(g, all);
+            }
             var bs = all.SelectMany(x => x._components.OfType<MonoBehaviour>()).ToList();
             foreach (var b in bs) if (b._on) { b._on = false; Call(b, "OnDisable"); }
             foreach (var b in bs) { StopCoroutines(b, null); CancelInvokes(b, null); if (b._awoken && b.gameObject._live) Call(b, "OnDestroy"); }

@@ -165,7 +165,7 @@ namespace UnityEngine
         {
             List<Collider> l = new List<Collider>();
             foreach (Collider c in Object.FindObjectsByType<Collider>(FindObjectsSortMode.None))
-                if (c != null && c.enabled && c.gameObject.activeInHierarchy) l.Add(c);
+                if (c != null && c.enabled && c.gameObject.activeInHierarchy && !EngineLoop.IsDestroyDue(c)) l.Add(c);
             return l;
         }
 

@@ -1,0 +1,124 @@
+using System;
+using SpaceCraft;
+using SpaceCraft.Example;
+using SpaceCraft.Servers;
+using TMPro;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>
+    /// What reaches out of the machine (jobs A9, A10, B9): joining a game from the menu, the newsletter form and the
+    /// session's metrics, against the stand-in transport and the stand-in servers on 127.0.0.1.
+    /// </summary>
+    public class NetworkTests : IDisposable
+    {
+        readonly string _newsletterUrl = GameConfig.newsletterUrl;
+        readonly string _metricsUrl = GameConfig.metricsUrl;
+
+        public void Dispose()
+        {
+            GameConfig.newsletterUrl = _newsletterUrl;
+            GameConfig.metricsUrl = _metricsUrl;
+        }
+
+        static Intro StartIntro()
+        {
+            SceneManager.LoadScene("Intro");
+            Game.Frames(2);
+            return Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
+        }
+
+        static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+
+        static TMP_InputField Input(GameObject parent, string path) => parent.transform.Find(path).GetComponent<TMP_InputField>();
+
+        /// <summary>The request's path and query as the server got them, unescaped.</summary>
+        static string Request(StandInServer server, int index)
+        {
+            Assert.True(server.WaitForRequest(index + 1, TimeSpan.FromSeconds(20), () => Game.Frames(1)));
+            return Uri.UnescapeDataString(server.Received[index]);
+        }
+
+        [Fact]
+        public void A9_JoiningByAddressOrCodeWithNoHostReturnsToTheMenu()
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+            Click(intro.baseContainer, "ButtonMultiplayer");
+            Input(intro.multiplayerMenu, "PlayerNameInput").text = "Ada";
+            Input(intro.multiplayerMenu, "ServerInput").text = " 127.0.0.1:7780 ";
+
+            Click(intro.multiplayerMenu, "ButtonJoin");
+            Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
+            Game.Frames(1);
+            Assert.True(NetworkManager.Singleton.IsClient);
+            Game.Frames(5);
+
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+            Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
+            intro = Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
+            Click(intro.baseContainer, "ButtonMultiplayer");
+            Game.Frames(1);
+            Assert.Equal("Ada", Input(intro.multiplayerMenu, "PlayerNameInput").text);
+            Assert.Equal("127.0.0.1:7780", Input(intro.multiplayerMenu, "ServerInput").text);
+
+            intro.saveFileSelector.codeInput.GetComponent<TMP_InputField>().text = "76561-42";
+            Click(intro.saveFileSelector.joinContainer, "ButtonJoin");
+            Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
+            SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
+            Assert.Equal(76561ul, savedDataHandler.hostId);
+            Assert.Equal(42, savedDataHandler.sessionId);
+            Game.Frames(5);
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void A10_TheNewsletterFormSendsTheMail()
+        {
+            using StandInServer server = new StandInServer("newsletter", StandInServer.FreePort()).Start();
+            GameConfig.newsletterUrl = "http://127.0.0.1:" + server.Port + "/subscribe?mail=";
+            Game.Reset();
+            GameObject newsletter = StartIntro().transform.Find("Newsletter").gameObject;
+
+            Input(newsletter, "Form/EmailInput").text = "ada@example.com";
+            Click(newsletter, "Form/ButtonSubmit");
+
+            Assert.Equal("GET /subscribe?mail=ada@example.com&source=PlanetCrafterInGame", Request(server, 0));
+            Assert.True(newsletter.transform.Find("Thanks").gameObject.activeSelf);
+            Assert.False(newsletter.transform.Find("Form").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void B9_TheSessionSendsItsMetrics()
+        {
+            using StandInServer server = new StandInServer("metrics", StandInServer.FreePort()).Start();
+            GameConfig.metricsUrl = "http://127.0.0.1:" + server.Port + "/metrics/";
+            Game.Reset();
+            Intro intro = StartIntro();
+            Click(intro.baseContainer, "ButtonPlay");
+            Game.Frames(3);
+            intro.saveFileSelector.newGame.onClick.Invoke();
+            Click(intro.saveFileSelector.newGameContainer, "ButtonCreate");
+            Game.Frames(2);
+            Click(intro.saveFileSelector.displayersContainer.transform.GetChild(0).gameObject, "ContentContainer/ButtonLoad");
+
+            string first = Request(server, 0);
+            Assert.StartsWith("GET /metrics/&uId=" + SystemInfo.deviceUniqueIdentifier + "&", first);
+            Assert.Contains("&v=" + Application.version + "&", first);
+            Assert.Contains("&project=PlanetCrafterAlpha2&", first);
+            Assert.Contains("&crafts=" + CraftManager.GetTotalCraftedObjects(), first);
+            int constructions = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Count;
+            Assert.Contains("&constructions=" + constructions + "&", first);
+
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), new Vector3(5, 0, 7), Quaternion.identity);
+            Metrics.CallPlayerMetrics();
+            Assert.Contains("&constructions=" + (constructions + 1) + "&", Request(server, 1));
+        }
+    }
+}

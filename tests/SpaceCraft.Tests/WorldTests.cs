@@ -1,0 +1,79 @@
+using System.Linq;
+using SpaceCraft.Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>
+    /// The world about the session (jobs B7, B8): a session started from the menu, the player walked into the crater sector
+    /// and into the wreck site of the main scene.
+    /// </summary>
+    public class WorldTests
+    {
+        static void MoveTo(Vector3 position)
+        {
+            Builder.Player().SetPlayerPlacement(position, Quaternion.identity);
+            Game.Frames(5);
+        }
+
+        [Fact]
+        public void B7_EnteringASectorLoadsItsSceneAndLeavingUnloadsIt()
+        {
+            Builder.StartSession();
+            ShowChildSectors sectors = Object.FindFirstObjectByType<ShowChildSectors>();
+            sectors.SetSectorsForThisScene();
+            Sector sector = Assert.Single(sectors.GetSectorsForThisScene());
+            GameObject decoy = sector.decoyGameObjects[0];
+            Assert.False(SceneManager.GetSceneByName(MainScene.SectorName).isLoaded);
+            Assert.True(decoy.activeSelf);
+
+            MoveTo(MainScene.SectorPosition);
+            Assert.True(SceneManager.GetSceneByName(MainScene.SectorName).isLoaded);
+            Assert.NotNull(GameObject.Find("CraterRocks"));
+            Assert.False(decoy.activeSelf);
+
+            MoveTo(MainScene.SectorPosition + new Vector3(25, 0, 0));
+            Assert.True(SceneManager.GetSceneByName(MainScene.SectorName).isLoaded);
+            MoveTo(Vector3.zero);
+            Assert.False(SceneManager.GetSceneByName(MainScene.SectorName).isLoaded);
+            Assert.Null(GameObject.Find("CraterRocks"));
+            Assert.True(decoy.activeSelf);
+        }
+
+        [Fact]
+        public void B8_AWreckSiteGeneratesOnEntryIsKeptInTheSaveAndUnloads()
+        {
+            Builder.StartSession();
+            JsonableProceduralInstance instance = Assert.Single(ProceduralInstancesHandler.Instance.SerializeInstances());
+            Assert.Equal("", instance.woIdsGenerated);
+
+            MoveTo(MainScene.WreckSitePosition);
+            instance = Assert.Single(ProceduralInstancesHandler.Instance.SerializeInstances());
+            int generatedId = int.Parse(instance.woIdsGenerated);
+            WorldObject generated = WorldObjectsHandler.Instance.GetWorldObjectViaId(generatedId);
+            Assert.Contains(generated.GetGroup().GetId(), new[] { "Iron", "Silicon" });
+            Assert.True(ProceduralInstancesHandler.Instance.IsGeneratedByAnInstance(generatedId));
+            Builder.WalkAndAim(MainScene.WreckSitePosition + new Vector3(3, 0, 0), generated.GetGameObject().transform.position);
+            Builder.Press(MainScene.ActionInput);
+            Assert.Single(Builder.Backpack().GetInsideWorldObjects(), item => item.GetId() == generatedId);
+
+            Builder.SaveAndReload();
+            ProceduralInstancesHandler handler = ProceduralInstancesHandler.Instance;
+            JsonableProceduralInstance loaded = Assert.Single(handler.SerializeInstances());
+            Assert.Equal((instance.seed, instance.woIdsGenerated, instance.pos), (loaded.seed, loaded.woIdsGenerated, loaded.pos));
+            Assert.True(handler.IsGeneratedByAnInstance(generatedId));
+
+            MoveTo(MainScene.WreckSitePosition);
+            Assert.Empty(WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Where(worldObject => worldObject.GetIsPlaced() && worldObject.GetId() != MainScene.WreckSiteId && worldObject.GetPosition() == MainScene.WreckSitePosition));
+            handler.UnloadInstances(0, MainScene.BuildGroundCenter);
+            Game.Frames(5);
+            Assert.Empty(handler.SerializeInstances());
+            Assert.Empty(Builder.Backpack().GetInsideWorldObjects());
+            Assert.Null(Object.FindFirstObjectByType<GenerateOnTrigger>());
+            Assert.Equal(MainScene.BuildGroundCenter.x, Builder.Player().transform.position.x, 1);
+            Assert.Equal(MainScene.BuildGroundCenter.z, Builder.Player().transform.position.z, 1);
+        }
+    }
+}
