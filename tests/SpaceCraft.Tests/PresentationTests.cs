@@ -1,0 +1,167 @@
+using System.IO;
+using SpaceCraft.Example;
+using SpaceCraft.Network.Utilities.ClientAuthority;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>
+    /// Presentation and performance helpers (jobs I1–I6): a session opened from the menu, its intro video skipped, the
+    /// player moved about the things the main scene places.
+    /// </summary>
+    public class PresentationTests
+    {
+        static GameObject Named(string name) => System.Array.Find(Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None), t => t.name == name).gameObject;
+
+        static void StartSession()
+        {
+            Session.Start("");
+            MainScene.SkipIntro.Perform();
+            Session.Seconds(3);
+        }
+
+        /// <summary>Puts the player at the point and lets the checks that run every few seconds see it.</summary>
+        static void MovePlayer(Vector3 position)
+        {
+            Session.Player.transform.position = position;
+            Session.Seconds(3);
+        }
+
+        [Fact]
+        public void I1_FarThingsSleepAndMeshesBehindAWallAreHidden()
+        {
+            StartSession();
+            GameObject farRock = Named("FarRock"), bigRock = Named("BigRock");
+            MeshRenderer pillar = Named("Pillar50").GetComponentInChildren<MeshRenderer>();
+
+            Assert.False(farRock.activeSelf);
+            Assert.False(bigRock.GetComponentInChildren<MeshCollider>().enabled);
+            Assert.True(bigRock.GetComponent<BoxCollider>().enabled);
+            Assert.False(pillar.enabled);
+            Assert.Equal(0f, Named("Tree").transform.position.y);
+
+            MovePlayer(new Vector3(0, 2, 42));
+            Assert.True(farRock.activeSelf);
+            Assert.True(bigRock.GetComponentInChildren<MeshCollider>().enabled);
+            Assert.False(bigRock.GetComponent<BoxCollider>().enabled);
+
+            MovePlayer(new Vector3(0, 2, -80));
+            Assert.True(pillar.enabled);
+        }
+
+        [Fact]
+        public void I2_TheFlockMovesInItsAreaAndTheAnimalTakesItsLook()
+        {
+            StartSession();
+            Transform insect = Named("Butterfly").transform, grazer = Named("Grazer").transform;
+            Vector3 insectPosition = insect.position;
+            Session.Seconds(1);
+
+            Assert.NotEqual(insectPosition, insect.position);
+            Assert.Equal(-15f, grazer.position.y, 3);
+            AnimalCustomizationController look = grazer.GetComponent<AnimalCustomizationController>();
+            look.SetCustomizationData(new AnimalCustomizationController.CustomizationData { variantIndex = 0, scale = 3, colorTop = Color.red });
+            Transform model = grazer.Find("Model");
+            Assert.Equal(1.4f, model.localScale.x, 4);
+            Assert.Same(grazer.Find("Variant").GetComponentInChildren<SkinnedMeshRenderer>(true).sharedMesh, model.GetComponentInChildren<SkinnedMeshRenderer>().sharedMesh);
+            Assert.Equal(Color.red, model.GetComponentInChildren<SkinnedMeshRenderer>().material.GetColor("_TopColor"));
+        }
+
+        [Fact]
+        public void I3_HelpersShowHideAndAppearNearThePlayer()
+        {
+            StartSession();
+            Material beacon = Named("Beacon").GetComponent<MeshRenderer>().sharedMaterials[0];
+            GameObject billboard = Named("LateBillboard");
+
+            Assert.Equal(1f, beacon.GetFloat("_threshold"));
+            Assert.Null(Named("EditorMarker").GetComponent<MeshRenderer>());
+            Assert.False(billboard.activeSelf);
+
+            billboard.GetComponent<ShowMeAfterDelay>().SetDelay(1);
+            MovePlayer(new Vector3(0, 0, 20));
+            Assert.Equal(0f, beacon.GetFloat("_threshold"));
+            Assert.True(billboard.activeSelf);
+            Named("RangeView").GetComponent<RangeViewer>().SetRange(10);
+            Assert.Equal(17.3205f, Named("RangeView").transform.localScale.x, 0.001f);
+
+            string file = Path.Combine(Application.persistentDataPath, "Miniature.png");
+            MiniaturesScreenshot.captureScreenshot(file, 8, 8);
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void I4_TheIntroVideoIsSkippedAndTheCrashCutsceneLeadsToTheMainScene()
+        {
+            Game.Reset();
+            SceneManager.LoadScene("Intro");
+            Game.Frames(2);
+            SaveFilesSelector selector = Session.Find<Intro>().saveFileSelector;
+            selector.newGame.onClick.Invoke();
+            selector.newGameContainer.transform.Find("ButtonCreate").GetComponent<Button>().onClick.Invoke();
+            selector.SelectedSaveFile("Standard-1");
+            for (int i = 0; i < 600 && Time.timeScale > 0; i++)
+            {
+                Game.Frames(1);
+            }
+            GameObject video = Named("IntroVideo");
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(1f, Camera.main.farClipPlane);
+
+            MainScene.SkipIntro.Perform();
+            Session.Seconds(11);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.NotEqual(1f, Camera.main.farClipPlane);
+            Assert.False(video);
+
+            SceneManager.LoadScene(IntroScene.CutsceneName);
+            Game.Frames(2);
+            Image overlay = Object.FindFirstObjectByType<SceneIntro>().dyingOveraly;
+            Session.Seconds(4.5f);
+            Assert.Equal(1f, overlay.color.a);
+            Session.Seconds(2);
+            Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void I5_TrailerToolsReplayTheWorldAndFlickerTheHud()
+        {
+            StartSession();
+            GameObject tools = Named("TrailerTools"), hud = Named("TrailerHud");
+            tools.SetActive(true);
+            Game.Frames(2);
+            Assert.Equal("Trailer", Managers.GetManager<SavedDataHandler>().saveFileName);
+
+            tools.GetComponentInChildren<TrailerAsteroid>().LaunchTrailerEvents();
+            Assert.Equal("Rain", Managers.GetManager<MeteoHandler>().GetCurrentMeteoEvent().name);
+            tools.GetComponentInChildren<TrailerEvolution>().ToggleBuild();
+            Session.Seconds(2);
+            Assert.True(Session.Unit(DataConfig.WorldUnitType.Terraformation).GetValue() > 1);
+            Assert.True(hud.activeSelf);
+            TrailerPlanetChanging planet = tools.GetComponentInChildren<TrailerPlanetChanging>();
+            Assert.Equal(planet.waterFinalColor, planet.planet.sharedMaterials[0].GetColor("_WaterColor"));
+
+            TrailerPodDoor podDoor = tools.GetComponentInChildren<TrailerPodDoor>();
+            Assert.False(podDoor.audioDoor.isPlaying);
+            MovePlayer(new Vector3(0, 2, -200));
+            Assert.True(podDoor.audioDoor.isPlaying);
+            Assert.Equal(4f, Session.Player.GetPlayerMovable().moveSpeed);
+        }
+
+        [Fact]
+        public void I6_NetworkHelpersTargetTheRightClients()
+        {
+            StartSession();
+            ulong me = Session.Player.OwnerClientId;
+
+            Assert.Equal(me, NetworkUtils.GetNearestClientId(new Vector3(100, 0, 100)));
+            Assert.Equal(new[] { 7ul }, NetworkUtils.GetSenderClientParams(7).Send.TargetClientIdsNativeArray.Value.ToArray());
+            Assert.Empty(NetworkUtils.GetAllButSenderClientParams(me).Send.TargetClientIdsNativeArray.Value.ToArray());
+            Assert.False(Session.Player.GetComponent<ClientNetworkTransform>().IsServerAuthoritative());
+            Assert.False(Session.Player.GetComponent<ClientNetworkAnimator>().IsServerAuthoritative());
+        }
+    }
+}
