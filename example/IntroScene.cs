@@ -19,6 +19,8 @@ namespace SpaceCraft.Example
 
         public static void Build()
         {
+            // The network manager stands in the first scene and lives on through the others.
+            if (Unity.Netcode.NetworkManager.Singleton == null) Object.Instantiate(MainScene.NetworkManagerPrefab);
             SaveDelete = new InputAction("SaveDelete");
             SaveDetails = new InputAction("SaveDetails");
             Cancel = new InputAction("Cancel");

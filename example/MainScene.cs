@@ -28,6 +28,7 @@ namespace SpaceCraft.Example
 
         /// <summary>The network manager outlives the scene and keeps its player prefab, so both are built once an engine run.</summary>
         static GameObject _networkManagerPrefab;
+        public static GameObject NetworkManagerPrefab => _networkManagerPrefab ??= BuildNetworkManagerPrefab();
 
         /// <summary>Input the host performs as a device would.</summary>
         public static InputAction GamepadUsed, MouseUsed, Cancel, Pin;
@@ -125,7 +126,7 @@ namespace SpaceCraft.Example
 
             GameObject session = new GameObject("SessionController");
             session.tag = "Manager";
-            session.AddComponent<SessionController>().NetworkManagerPrefab = _networkManagerPrefab ??= BuildNetworkManagerPrefab();
+            session.AddComponent<SessionController>().NetworkManagerPrefab = NetworkManagerPrefab;
         }
 
         /// <summary>The planet: its terrain (one layer) and a water volume.</summary>

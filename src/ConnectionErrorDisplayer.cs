@@ -11,9 +11,9 @@ namespace SpaceCraft
 
 		private void Start()
 		{
-			// No network manager (before any session) or an empty reason means the menu was reached
-			// without a disconnect, so nothing is shown.
-			if (_text != null && NetworkManager.Singleton != null && !string.IsNullOrEmpty(NetworkManager.Singleton.DisconnectReason))
+			// An empty reason means the menu was reached without a disconnect, so nothing is
+			// shown.
+			if (_text != null && !string.IsNullOrEmpty(NetworkManager.Singleton.DisconnectReason))
 			{
 				// The disconnect reason is itself used as a localization key.
 				_text.text = $"{Localization.GetLocalizedString("MENU_Network_Error")}: {Localization.GetLocalizedString(NetworkManager.Singleton.DisconnectReason)}";
