@@ -235,6 +235,7 @@ namespace SpaceCraft.Example
             doorEvent.startPosition = door.transform.position = new Vector3(-6, 2, 6);
             doorEvent.endPosition = new Vector3(-6, 6, 6);
             doorEvent.eventSpeed = 0.5f;
+            doorEvent.shakeForce = 0.2f;
             doorEvent.particlesOnEvent = new List<ParticleSystem>();
             doorEvent.soundsOnEvent = new List<AudioSource> { door.AddComponent<AudioSource>() };
             doorEvent.enableOnEvent = new List<GameObject>();

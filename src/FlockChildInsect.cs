@@ -139,7 +139,7 @@ namespace SpaceCraft
                 var ray = new Ray(rayOrigin, rayDirection);
                 if (Physics.Raycast(ray, out RaycastHit hit, 0.25f, _ignoredLayerMasks))
                 {
-                    if (base.gameObject.GetComponent<PlayerMainController>() != null)
+                    if (hit.collider.GetComponentInParent<PlayerMainController>() != null)
                         return;
 
                     base.gameObject.transform.position = hit.point;

@@ -162,7 +162,7 @@ namespace SpaceCraft
             var ray = new Ray(rayOrigin, rayDirection);
             if (Physics.Raycast(ray, out RaycastHit hit, 100f, ignoredLayerMasks))
             {
-                if (base.gameObject.GetComponent<PlayerMainController>() != null)
+                if (hit.collider.GetComponentInParent<PlayerMainController>() != null)
                     return;
 
                 base.gameObject.transform.position = hit.point;

@@ -82,7 +82,7 @@ namespace SpaceCraft
                 return;
             }
 
-            eventState += eventSpeed * Time.deltaTime;
+            eventState = Mathf.Min(eventState + eventSpeed * Time.deltaTime, 1);
             // Shaking is requested only during the first tenth of progress.
             if (screenShake > 0 && eventState < 0.1f)
             {

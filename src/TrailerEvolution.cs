@@ -106,7 +106,7 @@ namespace SpaceCraft
             planets = new List<EnvironmentOtherPlanet>(FindObjectsByType<EnvironmentOtherPlanet>(FindObjectsSortMode.None));
 
             SetWorldObjects();
-            _indexOfContruction = 0;
+            _indexOfContruction = -1;
 
             HideAllConstructions();
             // Stops any coroutines left from an earlier run before the new build and evolution
@@ -395,7 +395,7 @@ namespace SpaceCraft
 
         
         /// <summary>
-        /// Moves on from the current index, so index 0 is never returned. It skips destroyed
+        /// Moves on from the current index (a build starts before index 0). It skips destroyed
         /// objects and, when set to, objects off screen, giving up after 1000 checks in one call.
         /// </summary>
         private GameObject GetNextObject()
