@@ -107,7 +107,7 @@ namespace UnityEngine
         public static void Reset()
         {
             if (_started) FireQuitting();
-            foreach (var g in Objects.ToArray()) if (g._live && g.transform._parent == null) DestroyNow(g);
+            DestroyRoots(Objects.Where(g => g._live && g.transform._parent == null).ToList());
             foreach (var g in Objects.ToArray()) if (g._live) DestroyNow(g);
             Objects.Clear(); Behaviours.Clear(); _coroutines.Clear(); _invokes.Clear(); _destroyQueue.Clear(); _pendingAwake.Clear();
             _sorted = null; _defer = 0; _fixedAcc = 0f; _started = _afterSceneLoadDone = _quitFired = false;
