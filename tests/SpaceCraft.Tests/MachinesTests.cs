@@ -17,33 +17,33 @@ namespace SpaceCraft.Tests
         static void LinkWithLever(WorldObject machine, string groupId)
         {
             Vector3 position = machine.GetPosition();
-            Builder.WalkAndAim(position + new Vector3(2.5f, 0, 0), machine.GetGameObject().transform.Find("Selector").position);
-            Builder.Press(MainScene.ActionInput);
+            WalkAndAim(position + new Vector3(2.5f, 0, 0), machine.GetGameObject().transform.Find("Selector").position);
+            Press(MainScene.ActionInput);
             UiWindowGroupSelector selector = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
-            Builder.PointerDown(selector.groupList.grid.transform.Find(groupId).gameObject);
+            PointerDown(selector.groupList.grid.transform.Find(groupId).gameObject);
             selector.CloseAll();
         }
 
         [Fact]
         public void G1_APoweredDrillOverAVeinFillsItsInventoryWithTheVeinsOreUntilFullOrUnpowered()
         {
-            Builder.StartSession();
-            WorldObject drill = Builder.Create("Drill1", MainScene.VeinPosition);
-            Inventory inventory = Builder.InventoryOf(drill);
+            StartSession();
+            WorldObject drill = Create("Drill1", MainScene.VeinPosition);
+            Inventory inventory = InventoryOf(drill);
             Game.Frames(100, 0.1f);
             Assert.Empty(inventory.GetInsideWorldObjects());
 
-            WorldObject turbine = Builder.Create("WindTurbine1", MainScene.VeinPosition + new Vector3(5, 0, 0));
+            WorldObject turbine = Create("WindTurbine1", MainScene.VeinPosition + new Vector3(5, 0, 0));
             Game.Frames(50, 0.1f);
             int generated = inventory.GetInsideWorldObjects().Count;
             Assert.InRange(generated, 2, 3);
-            Assert.All(Builder.Ids(inventory), id => Assert.Equal("Iron", id));
+            Assert.All(Ids(inventory), id => Assert.Equal("Iron", id));
 
             WorldObjectsHandler.Instance.DestroyWorldObject(turbine, true);
             Game.Frames(100, 0.1f);
             Assert.Equal(generated, inventory.GetInsideWorldObjects().Count);
 
-            Builder.Create("WindTurbine1", MainScene.VeinPosition + new Vector3(5, 0, 0));
+            Create("WindTurbine1", MainScene.VeinPosition + new Vector3(5, 0, 0));
             Game.Frames(400, 0.1f);
             Assert.True(inventory.IsFull());
             Assert.Equal(inventory.GetSize(), inventory.GetInsideWorldObjects().Count);
@@ -52,56 +52,56 @@ namespace SpaceCraft.Tests
         [Fact]
         public void G2_AnAutoCrafterCraftsItsLinkedRecipeFromItemsInRange()
         {
-            Builder.StartSession();
-            WorldObject autoCrafter = Builder.Create("AutoCrafter1", Site);
-            Builder.Create("WindTurbine1", Site + new Vector3(5, 0, 0));
-            Builder.Create("WindTurbine1", Site + new Vector3(-5, 0, 0));
+            StartSession();
+            WorldObject autoCrafter = Create("AutoCrafter1", Site);
+            Create("WindTurbine1", Site + new Vector3(5, 0, 0));
+            Create("WindTurbine1", Site + new Vector3(-5, 0, 0));
             WorldObject[] irons = { WorldObjectsHandler.Instance.CreateNewWorldObject(GroupsHandler.GetGroupViaId("Iron")), WorldObjectsHandler.Instance.CreateNewWorldObject(GroupsHandler.GetGroupViaId("Iron")) };
             WorldObjectsHandler.Instance.DropOnFloor(irons[0], Site + new Vector3(3, 0.5f, 3));
             WorldObjectsHandler.Instance.DropOnFloor(irons[1], Site + new Vector3(-3, 0.5f, 3));
             LinkWithLever(autoCrafter, "OxygenTank1");
 
             Game.Frames(50, 0.1f);
-            Assert.Equal(new[] { "OxygenTank1" }, Builder.Ids(Builder.InventoryOf(autoCrafter)));
+            Assert.Equal(new[] { "OxygenTank1" }, Ids(InventoryOf(autoCrafter)));
             Assert.All(irons, iron => Assert.Null(WorldObjectsHandler.Instance.GetWorldObjectViaId(iron.GetId())));
         }
 
         [Fact]
         public void G3_ASeedInAGrowerGrowsIntoAHarvestThatIsPicked()
         {
-            Builder.StartSession();
-            WorldObject grower = Builder.Create("Vegetube1", Site);
-            Builder.Create("WindTurbine1", Site + new Vector3(5, 0, 0));
-            Builder.Add("Seed0", Builder.Backpack());
-            Builder.WalkAndAim(Site + new Vector3(0, 0, 2.5f), grower.GetGameObject().transform.Find("Screen").position);
-            Builder.Press(MainScene.ActionInput);
+            StartSession();
+            WorldObject grower = Create("Vegetube1", Site);
+            Create("WindTurbine1", Site + new Vector3(5, 0, 0));
+            Add("Seed0", Backpack());
+            WalkAndAim(Site + new Vector3(0, 0, 2.5f), grower.GetGameObject().transform.Find("Screen").position);
+            Press(MainScene.ActionInput);
             UiWindowContainer container = (UiWindowContainer)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Container);
-            Builder.Click(container.playerInventoryContainer, "Seed0");
+            PointerClick(container.playerInventoryContainer, "Seed0");
             container.CloseAll();
-            Assert.Equal(new[] { "Seed0" }, Builder.Ids(Builder.InventoryOf(grower)));
+            Assert.Equal(new[] { "Seed0" }, Ids(InventoryOf(grower)));
 
             Game.Frames(120, 0.1f);
             WorldObject harvest = WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Single(worldObject => worldObject.GetGroup().GetId() == "Vegetable0Growable");
             Vector3 spawnPoint = grower.GetGameObject().transform.Find("SpawnPoint").position;
             Assert.Equal(spawnPoint, harvest.GetGameObject().transform.position);
 
-            Builder.WalkAndAim(Site + new Vector3(2.5f, 0, 0), spawnPoint);
-            Builder.Press(MainScene.ActionInput);
-            Assert.Equal(new[] { "Vegetable0Growable" }, Builder.Ids(Builder.Backpack()));
+            WalkAndAim(Site + new Vector3(2.5f, 0, 0), spawnPoint);
+            Press(MainScene.ActionInput);
+            Assert.Equal(new[] { "Vegetable0Growable" }, Ids(Backpack()));
         }
 
         [Fact]
         public void G4_AConverterTurnsItsInventoryIntoItsLinkedGroup()
         {
-            Builder.StartSession();
-            WorldObject incubator = Builder.Create("Incubator1", Site);
-            Builder.Create("WindTurbine1", Site + new Vector3(5, 0, 0));
-            Builder.Add("Iron", Builder.InventoryOf(incubator));
-            Builder.Add("Silicon", Builder.InventoryOf(incubator));
+            StartSession();
+            WorldObject incubator = Create("Incubator1", Site);
+            Create("WindTurbine1", Site + new Vector3(5, 0, 0));
+            Add("Iron", InventoryOf(incubator));
+            Add("Silicon", InventoryOf(incubator));
             LinkWithLever(incubator, "WaterBottle1");
 
             Game.Frames(150, 0.1f);
-            Assert.Equal(new[] { "WaterBottle1" }, Builder.Ids(Builder.InventoryOf(incubator)));
+            Assert.Equal(new[] { "WaterBottle1" }, Ids(InventoryOf(incubator)));
             Assert.Empty(incubator.GetGameObject().GetComponent<LinkedGroupsProxy>().GetLinkedGroups());
             Assert.Equal(0, incubator.GetGameObject().GetComponent<GrowthProxy>().GetGrowth());
         }
@@ -109,8 +109,8 @@ namespace SpaceCraft.Tests
         [Fact]
         public void G5_APortalOpensTakesThePlayerThroughAndCloses()
         {
-            Builder.StartSession();
-            MachinePortalGenerator generator = Builder.Create("PortalGenerator1", Site).GetGameObject().GetComponent<MachinePortalGenerator>();
+            StartSession();
+            MachinePortalGenerator generator = Create("PortalGenerator1", Site).GetGameObject().GetComponent<MachinePortalGenerator>();
             Assert.False(generator.machinePortal.gameObject.activeSelf);
             GameObject worldInstance = GameObject.Find("WorldInstance");
             GameObject playerSpawn = worldInstance.transform.Find("PlayerSpawn").gameObject;
@@ -118,11 +118,11 @@ namespace SpaceCraft.Tests
             generator.OpenPortal(worldInstance.GetComponent<WorldInstanceScene>(), playerSpawn, true);
             Assert.True(generator.machinePortal.gameObject.activeSelf);
             Assert.Equal(2, Object.FindObjectsByType<MachinePortal>(FindObjectsSortMode.None).Length);
-            Builder.Player().SetPlayerPlacement(generator.machinePortal.transform.position, Quaternion.identity);
+            Player.SetPlayerPlacement(generator.machinePortal.transform.position, Quaternion.identity);
             Game.Frames(2);
             Vector3 arrival = playerSpawn.transform.position + new Vector3(0, 1.5f, 3);
-            Assert.Equal(arrival.x, Builder.Player().transform.position.x, 2);
-            Assert.Equal(arrival.z, Builder.Player().transform.position.z, 2);
+            Assert.Equal(arrival.x, Player.transform.position.x, 2);
+            Assert.Equal(arrival.z, Player.transform.position.z, 2);
 
             generator.ClosePortal();
             Game.Frames(1);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using SpaceCraft;
 using SpaceCraft.Example;
 using TMPro;
 using UnityEngine;
@@ -17,6 +16,8 @@ namespace SpaceCraft.Tests
     public class MenuTests : System.IDisposable
     {
         readonly List<string> _exceptions = new List<string>();
+
+        public MenuTests() => Game.Reset();
 
         public void Dispose()
         {
@@ -36,9 +37,7 @@ namespace SpaceCraft.Tests
         Intro StartIntro()
         {
             Application.logMessageReceived += OnLog;
-            SceneManager.LoadScene("Intro");
-            Game.Frames(2);
-            return Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
+            return Session.StartIntro();
         }
 
         static void WriteSave(string fileName, string mode, string displayName, float oxygen, float heat)
@@ -47,10 +46,6 @@ namespace SpaceCraft.Tests
                 "{\n\"gameState\":{\"saveDisplayName\":\"" + displayName + "\",\"planetId\":\"Prime\",\"gameMode\":\"" + mode + "\",\"dyingConsequencesLabel\":\"" + (mode == "Hardcore" ? "DeleteSaveFile" : "DropSomeItems") + "\"},\n"
                 + "\"worldState\":{\"unitOxygenLevel\":" + oxygen + ",\"unitHeatLevel\":" + heat + "}\n}\n");
         }
-
-        static string SavePath(string name) => Path.Combine(Application.persistentDataPath, name + ".json");
-
-        static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
 
         static List<SaveFileDisplayer> OpenSaveList(Intro intro)
         {
@@ -85,7 +80,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A1_StartShowsTheTranslatedMainMenu()
         {
-            Game.Reset();
             Intro intro = StartIntro();
 
             Assert.True(intro.baseContainer.activeSelf);
@@ -99,7 +93,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A1_AServer1SaveIsOpenedStraightAway()
         {
-            Game.Reset();
             WriteSave("Server-1", "Standard", "", 0, 0);
             StartIntro();
 
@@ -110,7 +103,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A2_MenuNavigationLinksHoverAndSaveFolder()
         {
-            Game.Reset();
             Intro intro = StartIntro();
 
             Click(intro.baseContainer, "ButtonOptions");
@@ -128,7 +120,7 @@ namespace SpaceCraft.Tests
             Assert.Contains(Application.persistentDataPath, Url(() => IntroScene.PressF1.Perform()));
 
             GameObject quit = intro.baseContainer.transform.Find("ButtonQuit").gameObject;
-            quit.GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData(EventSystem.current));
+            quit.GetComponent<EventTrigger>().OnPointerEnter(Pointer());
             Assert.Equal(1.05f, quit.transform.localScale.x, 3);
 
             Click(intro.baseContainer, "ButtonQuit");
@@ -138,7 +130,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A3_SavesAreListedWithTheirValues()
         {
-            Game.Reset();
             WriteSave("Standard-1", "Standard", "", 150000, 50000);
             WriteSave("Hardcore-1", "Hardcore", "My colony", 10, 5);
             Intro intro = StartIntro();
@@ -154,14 +145,13 @@ namespace SpaceCraft.Tests
             Assert.Equal(savedDataHandler.GetSavedDataTerraformUnit().GetValueString(), standard.informationsText.text);
             Assert.Equal("Hardcore", Named(intro, "My colony").gameModeText.text);
 
-            standard.gameObject.GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData(EventSystem.current));
+            standard.gameObject.GetComponent<EventTrigger>().OnPointerEnter(Pointer());
             Assert.Equal(1f, Object.FindFirstObjectByType<IntroChangePlanet>().planet.sharedMaterials[0].GetFloat("_EnableWater"));
         }
 
         [Fact]
         public void A4_CreateANewGame()
         {
-            Game.Reset();
             Intro intro = StartIntro();
             OpenSaveList(intro);
             SaveFilesSelector selector = intro.saveFileSelector;
@@ -188,7 +178,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A6_DeleteASaveAfterConfirmationWithMouseAndGamepad()
         {
-            Game.Reset();
             WriteSave("Standard-1", "Standard", "", 0, 0);
             WriteSave("Standard-2", "Standard", "", 0, 0);
             Intro intro = StartIntro();
@@ -215,7 +204,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A7_ViewASavesSettings()
         {
-            Game.Reset();
             WriteSave("Hardcore-1", "Hardcore", "My colony", 0, 0);
             Intro intro = StartIntro();
             OpenSaveList(intro);
@@ -241,7 +229,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A8_OptionsTabs()
         {
-            Game.Reset();
             Intro intro = StartIntro();
             Click(intro.baseContainer, "ButtonOptions");
             Game.Frames(1);
@@ -263,7 +250,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A11_TheChosenLanguageIsShownAndSwitched()
         {
-            Game.Reset();
             PlayerPrefs.SetString("GeneralOption", "{\"language\":1}");
             Intro intro = StartIntro();
             LocalizedText play = intro.baseContainer.transform.Find("ButtonPlay/Text").GetComponent<LocalizedText>();
@@ -281,7 +267,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A11_AStoredLanguagePastTheListFallsBackToTheFirst()
         {
-            Game.Reset();
             PlayerPrefs.SetString("GeneralOption", "{\"language\":7}");
             Intro intro = StartIntro();
 
@@ -291,7 +276,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A3_ACorruptedSaveIsFlaggedAndOpensTheHelpPage()
         {
-            Game.Reset();
             File.WriteAllText(SavePath("Broken"), "{\"gameState\":{\"saveDisplayName\":");
             Intro intro = StartIntro();
             OpenSaveList(intro);
@@ -305,7 +289,6 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A3_TheHiddenAutosaveIsNotListed()
         {
-            Game.Reset();
             WriteSave("Standard-1", "Standard", "", 0, 0);
             WriteSave(GameConfig.saveHiddenIdentifier, "Standard", "", 0, 0);
             Intro intro = StartIntro();

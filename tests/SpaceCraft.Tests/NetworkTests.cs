@@ -1,14 +1,11 @@
 using System;
-using SpaceCraft;
 using SpaceCraft.Example;
 using SpaceCraft.Servers;
 using TMPro;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace SpaceCraft.Tests
 {
@@ -26,15 +23,6 @@ namespace SpaceCraft.Tests
             GameConfig.newsletterUrl = _newsletterUrl;
             GameConfig.metricsUrl = _metricsUrl;
         }
-
-        static Intro StartIntro()
-        {
-            SceneManager.LoadScene("Intro");
-            Game.Frames(2);
-            return Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
-        }
-
-        static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
 
         static TMP_InputField Input(GameObject parent, string path) => parent.transform.Find(path).GetComponent<TMP_InputField>();
 
@@ -62,7 +50,7 @@ namespace SpaceCraft.Tests
 
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
             Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
-            intro = Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
+            intro = Find<Intro>();
             Click(intro.baseContainer, "ButtonMultiplayer");
             Game.Frames(1);
             Assert.Equal("Ada", Input(intro.multiplayerMenu, "PlayerNameInput").text);
@@ -101,12 +89,8 @@ namespace SpaceCraft.Tests
             GameConfig.metricsUrl = "http://127.0.0.1:" + server.Port + "/metrics/";
             Game.Reset();
             Intro intro = StartIntro();
-            Click(intro.baseContainer, "ButtonPlay");
-            Game.Frames(3);
-            intro.saveFileSelector.newGame.onClick.Invoke();
-            Click(intro.saveFileSelector.newGameContainer, "ButtonCreate");
-            Game.Frames(2);
-            Click(intro.saveFileSelector.displayersContainer.transform.GetChild(0).gameObject, "ContentContainer/ButtonLoad");
+            CreateSave(intro);
+            ClickLoad(intro, "Standard-1");
 
             string first = Request(server, 0);
             Assert.StartsWith("GET /metrics/&uId=" + SystemInfo.deviceUniqueIdentifier + "&", first);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using SpaceCraft.Example;
 using TMPro;
@@ -16,13 +15,9 @@ namespace SpaceCraft.Tests
     /// </summary>
     public class PlayerTests
     {
-        static PlayerMainController Player() => Managers.GetManager<PlayersManager>().GetActivePlayerController();
         static GameObject World(string name) => GameObject.Find("PlayerWorld").transform.Find(name)?.gameObject;
         static string CursorText() => Managers.GetManager<BaseHudHandler>().textCursor.text;
         static float Gauge(string name) => GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase/Gauges/" + name).GetComponent<Image>().fillAmount;
-        static Inventory Backpack() => Player().GetPlayerBackpack().GetInventory();
-        static List<string> Ids(Inventory inventory) => inventory.GetInsideWorldObjects().Select(worldObject => worldObject.GetGroup().GetId()).ToList();
-        static void Add(string groupId, Inventory inventory) => InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(groupId), inventory);
         static WorldObject Canister() => WorldObjectsHandler.Instance.GetAllWorldObjects().Values.FirstOrDefault(worldObject => worldObject.GetGroup().GetId() == "Container1" && !WorldObjectsIdHandler.IsWorldObjectFromScene(worldObject.GetId()));
 
         /// <summary>Runs frames until the camera has moved from where it was.</summary>
@@ -38,61 +33,12 @@ namespace SpaceCraft.Tests
             return moved;
         }
 
-        static void StartSession(DataConfig.GameSettingMode mode = DataConfig.GameSettingMode.Standard, string dyingConsequences = null)
-        {
-            Game.Reset();
-            SceneManager.LoadScene("Intro");
-            Game.Frames(2);
-            Intro intro = Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
-            intro.baseContainer.transform.Find("ButtonPlay").GetComponent<Button>().onClick.Invoke();
-            Game.Frames(3);
-            SaveFilesSelector selector = intro.saveFileSelector;
-            selector.newGame.onClick.Invoke();
-            selector.newGameContainer.GetComponent<SaveFilesCreateNew>().dropDownGameMode.dropdown.value = (int)mode;
-            selector.newGameContainer.transform.Find("ButtonCreate").GetComponent<Button>().onClick.Invoke();
-            Game.Frames(2);
-            string saveName = mode + "-1";
-            if (dyingConsequences != null)
-            {
-                JsonableGameState gameState = ScriptableObject.CreateInstance<JsonableGameState>();
-                JSONExport.ReadSectionOverwrite(saveName, JSONExport.SectionGameState, gameState);
-                gameState.dyingConsequencesLabel = dyingConsequences;
-                JSONExport.WriteSections(saveName, new Dictionary<string, object> { { JSONExport.SectionGameState, gameState } });
-            }
-            Transform displayers = selector.displayersContainer.transform;
-            for (int i = 0; i < displayers.childCount; i++)
-            {
-                if (displayers.GetChild(i).GetComponent<SaveFileDisplayer>().nameText.text == saveName)
-                {
-                    displayers.GetChild(i).Find("ContentContainer/ButtonLoad").GetComponent<Button>().onClick.Invoke();
-                }
-            }
-            for (int i = 0; i < 600 && (Player() == null || !Player().GetPlayerCanAct().GetCanMove()); i++)
-            {
-                Game.Frames(1);
-            }
-            Game.Frames(10);
-        }
-
-        /// <summary>Turns the player's camera to the point, as the mouse would, and lets the aim follow.</summary>
-        static void Aim(Vector3 target, int frames = 10)
-        {
-            Transform camera = Player().GetComponentInChildren<Camera>().transform;
-            camera.rotation = Quaternion.LookRotation(target - camera.position);
-            Game.Frames(frames);
-        }
-
-        static void Aim(string worldThing, int frames = 10) => Aim(World(worldThing).transform.position, frames);
+        static void Aim(string worldThing, int frames = 10) => Session.Aim(World(worldThing).transform.position, frames);
 
         /// <summary>Looks down at empty ground.</summary>
-        static void AimAway() => Aim(Player().GetComponentInChildren<Camera>().transform.position + new Vector3(0, -2.8f, 3));
+        static void AimAway() => Session.Aim(Player.GetComponentInChildren<Camera>().transform.position + new Vector3(0, -2.8f, 3));
 
-        static void Press(InputAction action)
-        {
-            action.Perform();
-            Game.Frames(1);
-            action.Release();
-        }
+        static void Press(InputAction action) => Session.Press(action, framesAfter: 0);
 
         [Fact]
         public void C1_TheAimHoversAndTheActionGoesToWhatIsAimedAt()
@@ -120,16 +66,16 @@ namespace SpaceCraft.Tests
             AimAway();
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 
-            Player().GetPlayerStatus().DieAndRespawn(true, DyingConsequencesHandler.Status.None);
+            Player.GetPlayerStatus().DieAndRespawn(true, DyingConsequencesHandler.Status.None);
             Game.Frames(2);
-            Assert.False(Player().GetPlayerCanAct().GetCanMove());
+            Assert.False(Player.GetPlayerCanAct().GetCanMove());
             Assert.Equal(CursorLockMode.None, Cursor.lockState);
             Aim("Lever");
             Press(MainScene.ActionInput);
             Assert.False(World("Lever").transform.Find("LeverLight").gameObject.activeSelf);
 
             Game.Frames(200);
-            Assert.True(Player().GetPlayerCanAct().GetCanMove());
+            Assert.True(Player.GetPlayerCanAct().GetCanMove());
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         }
 
@@ -137,7 +83,7 @@ namespace SpaceCraft.Tests
         public void C3_TheEnvironmentAndTheGaugesActOnThePlayer()
         {
             StartSession();
-            PlayerMainController player = Player();
+            PlayerMainController player = Player;
             Animator animator = player.GetComponentInChildren<PlayerUpdateAnimator>().animator;
 
             player.SetPlayerPlacement(World("Lake").transform.position, Quaternion.identity);
@@ -164,7 +110,7 @@ namespace SpaceCraft.Tests
             Game.Frames(60, 1f);
             Assert.Equal(World("BreathingPoint").transform.position, player.transform.position);
             Assert.Empty(Backpack().GetInsideWorldObjects());
-            Assert.Equal(new[] { "Iron" }, Ids(InventoriesHandler.Instance.GetInventoryById(Canister().GetLinkedInventoryId())));
+            Assert.Equal(new[] { "Iron" }, Ids(InventoryOf(Canister())));
             Assert.True(Gauge("Oxygen") > 0.9f);
         }
 
@@ -177,7 +123,7 @@ namespace SpaceCraft.Tests
             StartSession(mode, dyingConsequences);
             Add("Iron", Backpack());
 
-            Player().GetPlayerStatus().DieAndRespawn(true, DyingConsequencesHandler.Status.None);
+            Player.GetPlayerStatus().DieAndRespawn(true, DyingConsequencesHandler.Status.None);
             Game.Frames(5);
 
             if (mode == DataConfig.GameSettingMode.Hardcore)
@@ -195,7 +141,7 @@ namespace SpaceCraft.Tests
         public void C4_TheMultitoolScreenTheCameraTheSoundsAndTheTogglesFollowThePlayer()
         {
             StartSession();
-            PlayerMainController player = Player();
+            PlayerMainController player = Player;
             MultiToolScreen screen = player.GetComponentInChildren<MultiToolScreen>();
 
             Press(MainScene.DeconstructModeInput);
@@ -240,7 +186,7 @@ namespace SpaceCraft.Tests
             Assert.Equal("A tier 2 deconstruction chip is required", CursorText());
             Assert.NotNull(World("Pod"));
 
-            Add("MultiDeconstruct2", Player().GetPlayerEquipment().GetInventory());
+            Add("MultiDeconstruct2", Player.GetPlayerEquipment().GetInventory());
             Press(MainScene.ActionInput);
             Game.Frames(90);
             Assert.Null(World("Pod"));
@@ -313,9 +259,9 @@ namespace SpaceCraft.Tests
             GameObject builtObject = null;
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), new Vector3(0, 2.8f, 4), Quaternion.identity, result: gameObject => builtObject = gameObject);
             WorldObject built = builtObject.GetComponent<WorldObjectAssociated>().GetWorldObject();
-            Inventory inside = InventoriesHandler.Instance.GetInventoryById(built.GetLinkedInventoryId());
+            Inventory inside = InventoryOf(built);
             Add("Silicon", inside);
-            Aim(new Vector3(0, 2.8f, 4));
+            Session.Aim(new Vector3(0, 2.8f, 4));
             Press(MainScene.ActionInput);
             Assert.Equal("Empty the inventory first", CursorText());
             InventoriesHandler.Instance.RemoveItemFromInventory(inside.GetInsideWorldObjects()[0], inside, true);
@@ -337,7 +283,7 @@ namespace SpaceCraft.Tests
             Press(MainScene.ActionInput);
             Assert.True(Gauge("Water") <= water);
 
-            Add("WaterFilter", Player().GetPlayerEquipment().GetInventory());
+            Add("WaterFilter", Player.GetPlayerEquipment().GetInventory());
             AimAway();
             Aim("WaterSource", 60);
             Assert.Equal("Drink", Managers.GetManager<DisplayersHandler>().GetTextWorldDisplayer().textContainer.text);
@@ -351,7 +297,7 @@ namespace SpaceCraft.Tests
             StartSession();
             Inventory trash = InventoriesHandler.Instance.GetInventoryById(World("TrashBin").GetComponent<InventoryAssociated>().GetInventoryId());
             Assert.NotEmpty(trash.GetInsideWorldObjects());
-            Transform camera = Player().GetComponentInChildren<Camera>().transform;
+            Transform camera = Player.GetComponentInChildren<Camera>().transform;
 
             Aim("TrashBin/Button");
             Assert.Equal("Destroy the content", CursorText());
@@ -387,7 +333,7 @@ namespace SpaceCraft.Tests
             Assert.Equal("Climb", CursorText());
             Press(MainScene.ActionInput);
 
-            Assert.Equal(World("LadderTop").transform.position, Player().transform.position);
+            Assert.Equal(World("LadderTop").transform.position, Player.transform.position);
         }
 
         [Fact]

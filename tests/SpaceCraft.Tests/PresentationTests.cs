@@ -18,16 +18,16 @@ namespace SpaceCraft.Tests
 
         static void StartSession()
         {
-            Session.Start("");
+            Start("");
             MainScene.SkipIntro.Perform();
-            Session.Seconds(3);
+            Seconds(3);
         }
 
         /// <summary>Puts the player at the point and lets the checks that run every few seconds see it.</summary>
         static void MovePlayer(Vector3 position)
         {
-            Session.Player.transform.position = position;
-            Session.Seconds(3);
+            Player.transform.position = position;
+            Seconds(3);
         }
 
         [Fact]
@@ -58,7 +58,7 @@ namespace SpaceCraft.Tests
             StartSession();
             Transform insect = Named("Butterfly").transform, grazer = Named("Grazer").transform;
             Vector3 insectPosition = insect.position;
-            Session.Seconds(1);
+            Seconds(1);
 
             Assert.NotEqual(insectPosition, insect.position);
             Assert.Equal(-15f, grazer.position.y, 3);
@@ -97,11 +97,9 @@ namespace SpaceCraft.Tests
         public void I4_TheIntroVideoIsSkippedAndTheCrashCutsceneLeadsToTheMainScene()
         {
             Game.Reset();
-            SceneManager.LoadScene("Intro");
-            Game.Frames(2);
-            SaveFilesSelector selector = Session.Find<Intro>().saveFileSelector;
+            SaveFilesSelector selector = StartIntro().saveFileSelector;
             selector.newGame.onClick.Invoke();
-            selector.newGameContainer.transform.Find("ButtonCreate").GetComponent<Button>().onClick.Invoke();
+            Click(selector.newGameContainer, "ButtonCreate");
             selector.SelectedSaveFile("Standard-1");
             for (int i = 0; i < 600 && Time.timeScale > 0; i++)
             {
@@ -112,7 +110,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(1f, Camera.main.farClipPlane);
 
             MainScene.SkipIntro.Perform();
-            Session.Seconds(11);
+            Seconds(11);
             Assert.Equal(1f, Time.timeScale);
             Assert.NotEqual(1f, Camera.main.farClipPlane);
             Assert.False(video);
@@ -120,9 +118,9 @@ namespace SpaceCraft.Tests
             SceneManager.LoadScene(IntroScene.CutsceneName);
             Game.Frames(2);
             Image overlay = Object.FindFirstObjectByType<SceneIntro>().dyingOveraly;
-            Session.Seconds(4.5f);
+            Seconds(4.5f);
             Assert.Equal(1f, overlay.color.a);
-            Session.Seconds(2);
+            Seconds(2);
             Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
         }
 
@@ -138,8 +136,8 @@ namespace SpaceCraft.Tests
             tools.GetComponentInChildren<TrailerAsteroid>().LaunchTrailerEvents();
             Assert.Equal("Rain", Managers.GetManager<MeteoHandler>().GetCurrentMeteoEvent().name);
             tools.GetComponentInChildren<TrailerEvolution>().ToggleBuild();
-            Session.Seconds(2);
-            Assert.True(Session.Unit(DataConfig.WorldUnitType.Terraformation).GetValue() > 1);
+            Seconds(2);
+            Assert.True(Unit(DataConfig.WorldUnitType.Terraformation).GetValue() > 1);
             Assert.True(hud.activeSelf);
             TrailerPlanetChanging planet = tools.GetComponentInChildren<TrailerPlanetChanging>();
             Assert.Equal(planet.waterFinalColor, planet.planet.sharedMaterials[0].GetColor("_WaterColor"));
@@ -148,20 +146,20 @@ namespace SpaceCraft.Tests
             Assert.False(podDoor.audioDoor.isPlaying);
             MovePlayer(new Vector3(0, 2, -200));
             Assert.True(podDoor.audioDoor.isPlaying);
-            Assert.Equal(4f, Session.Player.GetPlayerMovable().moveSpeed);
+            Assert.Equal(4f, Player.GetPlayerMovable().moveSpeed);
         }
 
         [Fact]
         public void I6_NetworkHelpersTargetTheRightClients()
         {
             StartSession();
-            ulong me = Session.Player.OwnerClientId;
+            ulong me = Player.OwnerClientId;
 
             Assert.Equal(me, NetworkUtils.GetNearestClientId(new Vector3(100, 0, 100)));
             Assert.Equal(new[] { 7ul }, NetworkUtils.GetSenderClientParams(7).Send.TargetClientIdsNativeArray.Value.ToArray());
             Assert.Empty(NetworkUtils.GetAllButSenderClientParams(me).Send.TargetClientIdsNativeArray.Value.ToArray());
-            Assert.False(Session.Player.GetComponent<ClientNetworkTransform>().IsServerAuthoritative());
-            Assert.False(Session.Player.GetComponent<ClientNetworkAnimator>().IsServerAuthoritative());
+            Assert.False(Player.GetComponent<ClientNetworkTransform>().IsServerAuthoritative());
+            Assert.False(Player.GetComponent<ClientNetworkAnimator>().IsServerAuthoritative());
         }
     }
 }

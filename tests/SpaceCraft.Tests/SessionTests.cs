@@ -1,10 +1,8 @@
 using System.Text;
-using SpaceCraft;
 using SpaceCraft.Example;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace SpaceCraft.Tests
@@ -14,43 +12,10 @@ namespace SpaceCraft.Tests
     /// </summary>
     public class SessionTests
     {
-        static Intro StartIntro()
-        {
-            SceneManager.LoadScene("Intro");
-            Game.Frames(2);
-            return Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include);
-        }
-
-        static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
-
-        /// <summary>Makes a new game of the mode with the menu; it is saved as "Mode-1".</summary>
-        static void CreateSaveWithMenu(Intro intro, DataConfig.GameSettingMode mode)
-        {
-            Click(intro.baseContainer, "ButtonPlay");
-            Game.Frames(3);
-            SaveFilesSelector selector = intro.saveFileSelector;
-            selector.newGame.onClick.Invoke();
-            selector.newGameContainer.GetComponent<SaveFilesCreateNew>().dropDownGameMode.dropdown.value = (int)mode;
-            Click(selector.newGameContainer, "ButtonCreate");
-            Game.Frames(2);
-        }
-
         /// <summary>Loads the save with its row of the menu's list and runs until the planet is loaded and the player is freed.</summary>
         static void LoadSaveWithMenu(Intro intro, string saveName)
         {
-            if (!intro.saveFileSelector.filesListContainer.activeInHierarchy)
-            {
-                Click(intro.baseContainer, "ButtonPlay");
-                Game.Frames(3);
-            }
-            Transform displayers = intro.saveFileSelector.displayersContainer.transform;
-            for (int i = 0; i < displayers.childCount; i++)
-            {
-                if (displayers.GetChild(i).GetComponent<SaveFileDisplayer>().nameText.text == saveName)
-                {
-                    Click(displayers.GetChild(i).gameObject, "ContentContainer/ButtonLoad");
-                }
-            }
+            ClickLoad(intro, saveName);
             for (int i = 0; i < 600 && !PlanetLoaded(); i++)
             {
                 Game.Frames(1);
@@ -69,7 +34,7 @@ namespace SpaceCraft.Tests
         {
             Game.Reset();
             Intro intro = StartIntro();
-            CreateSaveWithMenu(intro, mode);
+            CreateSave(intro, mode);
             LoadSaveWithMenu(intro, mode + "-1");
         }
 
@@ -83,7 +48,7 @@ namespace SpaceCraft.Tests
             Assert.True(PlanetLoaded());
             Assert.Equal("Prime", Managers.GetManager<PlanetLoader>().GetPlanetData().GetPlanetId());
             Assert.True(SceneManager.GetSceneByName("Prime").isLoaded);
-            PlayerMainController player = Managers.GetManager<PlayersManager>().GetActivePlayerController();
+            PlayerMainController player = Player;
             Assert.NotNull(player);
             Assert.Equal(12, player.GetPlayerBackpack().GetInventory().GetSize());
             Assert.NotNull(player.GetPlayerEquipment().GetInventory());
@@ -99,9 +64,8 @@ namespace SpaceCraft.Tests
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("Container1"), new Vector3(5, 0, 7), Quaternion.identity, result: go => placed = go);
             WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId("RocketMoss1"), new Vector3(-5, 0, 3), Quaternion.identity);
             WorldObject container = placed.GetComponent<WorldObjectAssociated>().GetWorldObject();
-            Inventory inventory = InventoriesHandler.Instance.GetInventoryById(container.GetLinkedInventoryId());
-            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Iron"), inventory);
-            InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId("Seed0"), inventory);
+            Add("Iron", InventoryOf(container));
+            Add("Seed0", InventoryOf(container));
 
             Game.Frames(601, 1f);
 
@@ -113,13 +77,7 @@ namespace SpaceCraft.Tests
             WorldObject loaded = WorldObjectsHandler.Instance.GetWorldObjectViaId(container.GetId());
             Assert.Equal(new Vector3(5, 0, 7), loaded.GetPosition());
             Assert.Equal(new Vector3(5, 0, 7), loaded.GetGameObject().transform.position);
-            Inventory loadedInventory = InventoriesHandler.Instance.GetInventoryById(loaded.GetLinkedInventoryId());
-            var items = new System.Collections.Generic.List<string>();
-            foreach (WorldObject item in loadedInventory.GetInsideWorldObjects())
-            {
-                items.Add(item.GetGroup().GetId());
-            }
-            Assert.Equal(new[] { "Iron", "Seed0" }, items);
+            Assert.Equal(new[] { "Iron", "Seed0" }, Ids(InventoryOf(loaded)));
             Assert.Equal(loaded.GetLinkedInventoryId(), loaded.GetGameObject().GetComponent<InventoryAssociated>().GetInventoryId());
             Assert.InRange(Managers.GetManager<WorldUnitsHandler>().GetUnit(DataConfig.WorldUnitType.Plants).GetValue(), saved.unitPlantsLevel, saved.unitPlantsLevel + 100f);
         }
@@ -149,11 +107,8 @@ namespace SpaceCraft.Tests
         {
             Game.Reset();
             Intro intro = StartIntro();
-            CreateSaveWithMenu(intro, DataConfig.GameSettingMode.Standard);
-            JsonableGameState gameState = ScriptableObject.CreateInstance<JsonableGameState>();
-            JSONExport.ReadSectionOverwrite("Standard-1", JSONExport.SectionGameState, gameState);
-            gameState.planetId = "Unknown";
-            JSONExport.WriteSections("Standard-1", new System.Collections.Generic.Dictionary<string, object> { { JSONExport.SectionGameState, gameState } });
+            CreateSave(intro);
+            ChangeGameState("Standard-1", gameState => gameState.planetId = "Unknown");
 
             LoadSaveWithMenu(intro, "Standard-1");
 

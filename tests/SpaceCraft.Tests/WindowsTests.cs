@@ -1,11 +1,7 @@
-using System.Collections.Generic;
 using System.Linq;
 using SpaceCraft.Example;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.InputSystem;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,15 +13,7 @@ namespace SpaceCraft.Tests
     /// </summary>
     public class WindowsTests
     {
-        static PlayerMainController Player() => Managers.GetManager<PlayersManager>().GetActivePlayerController();
         static WindowsHandler Windows() => Managers.GetManager<WindowsHandler>();
-        static Inventory Backpack() => Player().GetPlayerBackpack().GetInventory();
-        static List<string> Ids(Inventory inventory) => inventory.GetInsideWorldObjects().Select(worldObject => worldObject.GetGroup().GetId()).ToList();
-        static void Add(string groupId, Inventory inventory) => InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(groupId), inventory);
-        static PointerEventData Pointer(PointerEventData.InputButton button = PointerEventData.InputButton.Left) => new PointerEventData(EventSystem.current) { button = button };
-        static void Click(Button button) => button.OnPointerClick(Pointer());
-        static void Click(GameObject parent, string path) => Click(parent.transform.Find(path).GetComponent<Button>());
-        static void PointerDown(GameObject image) => image.GetComponent<EventTrigger>().OnPointerDown(Pointer());
         static T Open<T>(DataConfig.UiType uiType) where T : UiWindow => (T)Windows().OpenAndReturnUi(uiType);
 
         static Inventory NewInventory(int size)
@@ -50,57 +38,6 @@ namespace SpaceCraft.Tests
             return null;
         }
 
-        static void Press(InputAction action)
-        {
-            action.Perform();
-            Game.Frames(1);
-            action.Release();
-            Game.Frames(1);
-        }
-
-        static void StartSession()
-        {
-            Game.Reset();
-            SceneManager.LoadScene("Intro");
-            Game.Frames(2);
-            LoadSave(Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include), true);
-        }
-
-        /// <summary>Creates a standard game with the menu (or loads the one made before) and runs until the player is free to act.</summary>
-        static void LoadSave(Intro intro, bool create)
-        {
-            intro.baseContainer.transform.Find("ButtonPlay").GetComponent<Button>().onClick.Invoke();
-            Game.Frames(3);
-            SaveFilesSelector selector = intro.saveFileSelector;
-            if (create)
-            {
-                selector.newGame.onClick.Invoke();
-                selector.newGameContainer.transform.Find("ButtonCreate").GetComponent<Button>().onClick.Invoke();
-                Game.Frames(2);
-            }
-            Transform displayers = selector.displayersContainer.transform;
-            for (int i = 0; i < displayers.childCount; i++)
-            {
-                if (displayers.GetChild(i).GetComponent<SaveFileDisplayer>().nameText.text == "Standard-1")
-                {
-                    displayers.GetChild(i).Find("ContentContainer/ButtonLoad").GetComponent<Button>().onClick.Invoke();
-                }
-            }
-            for (int i = 0; i < 600 && (Player() == null || !Player().GetPlayerCanAct().GetCanMove()); i++)
-            {
-                Game.Frames(1);
-            }
-            Game.Frames(10);
-        }
-
-        static void SaveAndReload()
-        {
-            Managers.GetManager<SavedDataHandler>().SaveWorldData(null);
-            SceneManager.LoadScene("Intro");
-            Game.Frames(2);
-            LoadSave(Object.FindFirstObjectByType<Intro>(FindObjectsInactive.Include), false);
-        }
-
         [Fact]
         public void E1_AWindowOpensAndClosesAndCloseAllClosesAll()
         {
@@ -123,8 +60,7 @@ namespace SpaceCraft.Tests
             Add("Iron", Backpack());
             Add("Iron", Backpack());
             int crafted = CraftManager.GetTotalCraftedObjects();
-            Player().GetComponentInChildren<Camera>().transform.rotation = Quaternion.LookRotation(GameObject.Find("Crafter").transform.position - Player().GetComponentInChildren<Camera>().transform.position);
-            Game.Frames(10);
+            Aim(GameObject.Find("Crafter").transform.position);
             Press(MainScene.ActionInput);
             UiWindowCraft craft = (UiWindowCraft)Windows().GetWindowViaUiId(DataConfig.UiType.Craft);
             Assert.True(craft.IsOpen);
@@ -151,7 +87,7 @@ namespace SpaceCraft.Tests
 
             PointerDown(grid.transform.Find("Container1").gameObject);
 
-            Assert.True(Player().GetPlayerBuilder().GetIsGhostExisting());
+            Assert.True(Player.GetPlayerBuilder().GetIsGhostExisting());
             Assert.False(construction.IsOpen);
         }
 
@@ -164,18 +100,18 @@ namespace SpaceCraft.Tests
             UiWindowContainer window = Open<UiWindowContainer>(DataConfig.UiType.Container);
             window.SetInventories(Backpack(), container, false);
 
-            Click(window.playerInventoryContainer, "Iron");
+            PointerClick(window.playerInventoryContainer, "Iron");
             Assert.Empty(Backpack().GetInsideWorldObjects());
             Assert.Equal(new[] { "Iron" }, Ids(container));
-            Click(window.containerInventoryContainer, "Iron");
+            PointerClick(window.containerInventoryContainer, "Iron");
             Assert.Equal(new[] { "Iron" }, Ids(Backpack()));
             Assert.Empty(container.GetInsideWorldObjects());
 
             int setting = -1;
             window.SetSettingsData(value => setting = value, 0, DataConfig.UiSettingType.OnOff);
-            Click(window.gameObject, "SettingOnOff/ButtonOn");
+            PointerClick(window.gameObject, "SettingOnOff/ButtonOn");
             Assert.Equal(1, setting);
-            Click(window.gameObject, "SettingOnOff/ButtonOff");
+            PointerClick(window.gameObject, "SettingOnOff/ButtonOff");
             Assert.Equal(0, setting);
         }
 
@@ -208,9 +144,9 @@ namespace SpaceCraft.Tests
             Assert.Contains("Hello <\u200Bb>", lines.GetChild(lines.childCount - 1).GetComponentInChildren<TMP_Text>().text);
             Assert.Equal("", chat.GetComponentInChildren<TMP_InputField>().text);
 
-            Click(chat.gameObject, "Content/Emotes/ButtonEmote2");
+            PointerClick(chat.gameObject, "Content/Emotes/ButtonEmote2");
             Assert.False(Windows().GetHasUiOpen());
-            Assert.True(Player().GetComponent<PlayerThirdPersonView>().thirdPersonView.activeSelf);
+            Assert.True(Player.GetComponent<PlayerThirdPersonView>().thirdPersonView.activeSelf);
         }
 
         [Fact]
@@ -224,14 +160,14 @@ namespace SpaceCraft.Tests
             }
             UiWindowDNAExtractor extractor = Open<UiWindowDNAExtractor>(DataConfig.UiType.DNAExtractor);
             extractor.SetInventories(Backpack(), machine, false);
-            Click(extractor.gameObject, "Extract/ButtonExtract");
+            PointerClick(extractor.gameObject, "Extract/ButtonExtract");
             Assert.Equal(new[] { "GeneticTrait", "GeneticTrait", "GeneticTrait" }, Ids(machine));
             Game.Frames(200);
 
             UiWindowDNASynthetizer synthetizer = Open<UiWindowDNASynthetizer>(DataConfig.UiType.DNASynthetizer);
             synthetizer.SetInventories(Backpack(), machine, false);
             Assert.True(synthetizer.buttonSynthetize.activeSelf);
-            Click(synthetizer.buttonSynthetize.GetComponent<Button>());
+            PointerClick(synthetizer.buttonSynthetize.GetComponent<Button>());
 
             Assert.Equal(new[] { "DNASequence" }, Ids(machine));
             Inventory sequence = InventoriesHandler.Instance.GetInventoryById(machine.GetInsideWorldObjects()[0].GetLinkedInventoryId());
@@ -250,7 +186,7 @@ namespace SpaceCraft.Tests
             Assert.False(window.buttonSentinel.activeSelf);
             Assert.True(window.buttonWardens.activeSelf);
 
-            Click(window.buttonWardens.GetComponent<Button>());
+            PointerClick(window.buttonWardens.GetComponent<Button>());
             Game.Frames(130);
 
             Assert.False(window.IsOpen);

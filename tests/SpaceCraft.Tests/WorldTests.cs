@@ -12,16 +12,10 @@ namespace SpaceCraft.Tests
     /// </summary>
     public class WorldTests
     {
-        static void MoveTo(Vector3 position)
-        {
-            Builder.Player().SetPlayerPlacement(position, Quaternion.identity);
-            Game.Frames(5);
-        }
-
         [Fact]
         public void B7_EnteringASectorLoadsItsSceneAndLeavingUnloadsIt()
         {
-            Builder.StartSession();
+            StartSession();
             ShowChildSectors sectors = Object.FindFirstObjectByType<ShowChildSectors>();
             sectors.SetSectorsForThisScene();
             Sector sector = Assert.Single(sectors.GetSectorsForThisScene());
@@ -45,7 +39,7 @@ namespace SpaceCraft.Tests
         [Fact]
         public void B8_AWreckSiteGeneratesOnEntryIsKeptInTheSaveAndUnloads()
         {
-            Builder.StartSession();
+            StartSession();
             JsonableProceduralInstance instance = Assert.Single(ProceduralInstancesHandler.Instance.SerializeInstances());
             Assert.Equal("", instance.woIdsGenerated);
 
@@ -55,11 +49,11 @@ namespace SpaceCraft.Tests
             WorldObject generated = WorldObjectsHandler.Instance.GetWorldObjectViaId(generatedId);
             Assert.Contains(generated.GetGroup().GetId(), new[] { "Iron", "Silicon" });
             Assert.True(ProceduralInstancesHandler.Instance.IsGeneratedByAnInstance(generatedId));
-            Builder.WalkAndAim(MainScene.WreckSitePosition + new Vector3(3, 0, 0), generated.GetGameObject().transform.position);
-            Builder.Press(MainScene.ActionInput);
-            Assert.Single(Builder.Backpack().GetInsideWorldObjects(), item => item.GetId() == generatedId);
+            WalkAndAim(MainScene.WreckSitePosition + new Vector3(3, 0, 0), generated.GetGameObject().transform.position);
+            Press(MainScene.ActionInput);
+            Assert.Single(Backpack().GetInsideWorldObjects(), item => item.GetId() == generatedId);
 
-            Builder.SaveAndReload();
+            SaveAndReload();
             ProceduralInstancesHandler handler = ProceduralInstancesHandler.Instance;
             JsonableProceduralInstance loaded = Assert.Single(handler.SerializeInstances());
             Assert.Equal((instance.seed, instance.woIdsGenerated, instance.pos), (loaded.seed, loaded.woIdsGenerated, loaded.pos));
@@ -70,10 +64,10 @@ namespace SpaceCraft.Tests
             handler.UnloadInstances(0, MainScene.BuildGroundCenter);
             Game.Frames(5);
             Assert.Empty(handler.SerializeInstances());
-            Assert.Empty(Builder.Backpack().GetInsideWorldObjects());
+            Assert.Empty(Backpack().GetInsideWorldObjects());
             Assert.Null(Object.FindFirstObjectByType<GenerateOnTrigger>());
-            Assert.Equal(MainScene.BuildGroundCenter.x, Builder.Player().transform.position.x, 1);
-            Assert.Equal(MainScene.BuildGroundCenter.z, Builder.Player().transform.position.z, 1);
+            Assert.Equal(MainScene.BuildGroundCenter.x, Player.transform.position.x, 1);
+            Assert.Equal(MainScene.BuildGroundCenter.z, Player.transform.position.z, 1);
         }
     }
 }

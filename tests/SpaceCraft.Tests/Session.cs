@@ -1,0 +1,190 @@
+global using static SpaceCraft.Tests.Session;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SpaceCraft.Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>What the tests do as the player: start a session from the menu (or on a written save), aim, press, click.</summary>
+    static class Session
+    {
+        public const string Heater = "{\"id\":201000001,\"gId\":\"Heater1\",\"pos\":\"5:0:5\",\"rot\":\"0:0:0:1\"}";
+
+        public static PlayerMainController Player => Managers.GetManager<PlayersManager>().GetActivePlayerController();
+        public static Inventory Backpack() => Player.GetPlayerBackpack().GetInventory();
+        public static Inventory InventoryOf(WorldObject worldObject) => InventoriesHandler.Instance.GetInventoryById(worldObject.GetLinkedInventoryId());
+        public static List<string> Ids(Inventory inventory) => inventory.GetInsideWorldObjects().Select(worldObject => worldObject.GetGroup().GetId()).ToList();
+        public static void Add(string groupId, Inventory inventory) => InventoriesHandler.Instance.AddItemToInventory(GroupsHandler.GetGroupViaId(groupId), inventory);
+        public static List<WorldObject> Placed(string groupId) => WorldObjectsHandler.Instance.GetConstructedWorldObjects().Where(worldObject => worldObject.GetGroup().GetId() == groupId && worldObject.GetIsPlaced()).ToList();
+        public static WorldUnit Unit(DataConfig.WorldUnitType unitType) => Managers.GetManager<WorldUnitsHandler>().GetUnit(unitType);
+        public static T Find<T>() where T : Object => Object.FindFirstObjectByType<T>(FindObjectsInactive.Include);
+        public static string SavePath(string name) => Path.Combine(Application.persistentDataPath, name + ".json");
+        public static void Seconds(float seconds, float deltaSeconds = 0.1f) => Game.Frames((int)System.Math.Ceiling(seconds / deltaSeconds), deltaSeconds);
+
+        public static PointerEventData Pointer() => new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+        public static void PointerDown(GameObject image) => image.GetComponent<EventTrigger>().OnPointerDown(Pointer());
+        public static void PointerClick(Button button) => button.OnPointerClick(Pointer());
+        public static void PointerClick(GameObject parent, string path) => PointerClick(parent.transform.Find(path).GetComponent<Button>());
+        /// <summary>Runs the button's action straight, where PointerClick goes through the button (ignored when hidden or disabled).</summary>
+        public static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+
+        public static Intro StartIntro()
+        {
+            SceneManager.LoadScene("Intro");
+            Game.Frames(2);
+            return Find<Intro>();
+        }
+
+        /// <summary>Makes a new game of the mode with the menu; it is saved as "Mode-1".</summary>
+        public static void CreateSave(Intro intro, DataConfig.GameSettingMode mode = DataConfig.GameSettingMode.Standard)
+        {
+            Click(intro.baseContainer, "ButtonPlay");
+            Game.Frames(3);
+            SaveFilesSelector selector = intro.saveFileSelector;
+            selector.newGame.onClick.Invoke();
+            selector.newGameContainer.GetComponent<SaveFilesCreateNew>().dropDownGameMode.dropdown.value = (int)mode;
+            Click(selector.newGameContainer, "ButtonCreate");
+            Game.Frames(2);
+        }
+
+        /// <summary>Rewrites the game state of the save, as if it had been saved so.</summary>
+        public static void ChangeGameState(string saveName, System.Action<JsonableGameState> change)
+        {
+            JsonableGameState gameState = ScriptableObject.CreateInstance<JsonableGameState>();
+            JSONExport.ReadSectionOverwrite(saveName, JSONExport.SectionGameState, gameState);
+            change(gameState);
+            JSONExport.WriteSections(saveName, new Dictionary<string, object> { { JSONExport.SectionGameState, gameState } });
+        }
+
+        /// <summary>Clicks the load button of the save's row in the menu's list, opening the list first.</summary>
+        public static void ClickLoad(Intro intro, string saveName)
+        {
+            if (!intro.saveFileSelector.filesListContainer.activeInHierarchy)
+            {
+                Click(intro.baseContainer, "ButtonPlay");
+                Game.Frames(3);
+            }
+            Transform displayers = intro.saveFileSelector.displayersContainer.transform;
+            for (int i = 0; i < displayers.childCount; i++)
+            {
+                if (displayers.GetChild(i).GetComponent<SaveFileDisplayer>().nameText.text == saveName)
+                {
+                    Click(displayers.GetChild(i).gameObject, "ContentContainer/ButtonLoad");
+                }
+            }
+        }
+
+        /// <summary>Loads the save with the menu and runs until the player is free to act.</summary>
+        static void LoadSave(Intro intro, string saveName)
+        {
+            ClickLoad(intro, saveName);
+            for (int i = 0; i < 600 && (Player == null || !Player.GetPlayerCanAct().GetCanMove()); i++)
+            {
+                Game.Frames(1);
+            }
+            Game.Frames(10);
+        }
+
+        /// <summary>Creates a game of the mode with the menu (its dying consequences changed if given) and loads it.</summary>
+        public static void StartSession(DataConfig.GameSettingMode mode = DataConfig.GameSettingMode.Standard, string dyingConsequences = null)
+        {
+            Game.Reset();
+            Intro intro = StartIntro();
+            CreateSave(intro, mode);
+            if (dyingConsequences != null)
+            {
+                ChangeGameState(mode + "-1", gameState => gameState.dyingConsequencesLabel = dyingConsequences);
+            }
+            LoadSave(intro, mode + "-1");
+        }
+
+        /// <summary>Saves, goes back to the menu and loads the standard game again.</summary>
+        public static void SaveAndReload()
+        {
+            Managers.GetManager<SavedDataHandler>().SaveWorldData(null);
+            LoadSave(StartIntro(), "Standard-1");
+        }
+
+        /// <summary>Writes a save as the game writes it and opens it with the menu.</summary>
+        public static void Start(string worldState, string worldObjects = "", string save = "World")
+        {
+            Game.Reset();
+            File.WriteAllText(SavePath(save), "{\n\"gameState\":{\"saveDisplayName\":\"" + save + "\",\"planetId\":\"Prime\",\"gameMode\":\"Standard\",\"dyingConsequencesLabel\":\"DropSomeItems\"},\n"
+                + "\"worldState\":{" + worldState + "},\n\"worldObjects\":[" + worldObjects + "]\n}\n");
+            Open(save);
+        }
+
+        public static void Open(string save)
+        {
+            StartIntro().saveFileSelector.SelectedSaveFile(save);
+            Seconds(3);
+        }
+
+        /// <summary>Saves, goes back to the menu and opens the save again.</summary>
+        public static void Reload(string save = "World")
+        {
+            Managers.GetManager<SavedDataHandler>().SaveWorldData(null);
+            Open(save);
+        }
+
+        /// <summary>Turns the player's camera to the point, as the mouse would, and lets the aim follow.</summary>
+        public static void Aim(Vector3 target, int frames = 10)
+        {
+            Transform camera = Player.GetComponentInChildren<Camera>().transform;
+            camera.rotation = Quaternion.LookRotation(target - camera.position);
+            Game.Frames(frames);
+        }
+
+        public static void MoveTo(Vector3 position)
+        {
+            Player.SetPlayerPlacement(position, Quaternion.identity);
+            Game.Frames(5);
+        }
+
+        /// <summary>Walks the player to the point, settles, and aims at the target.</summary>
+        public static void WalkAndAim(Vector3 position, Vector3 target)
+        {
+            MoveTo(position);
+            Aim(target);
+        }
+
+        /// <summary>Performs the input for a frame, releases it and lets the frames after pass.</summary>
+        public static void Press(InputAction action, object value = null, int framesAfter = 1)
+        {
+            action.Perform(value);
+            Game.Frames(1);
+            action.Release();
+            Game.Frames(framesAfter);
+        }
+
+        /// <summary>Chooses the building in the construction window, as a click on its image would.</summary>
+        public static void Choose(string groupId)
+        {
+            UiWindowConstruction construction = (UiWindowConstruction)Managers.GetManager<WindowsHandler>().OpenAndReturnUi(DataConfig.UiType.Construction);
+            foreach (GroupListGridDisplayer grid in construction.GetComponentsInChildren<GroupListGridDisplayer>())
+            {
+                Transform image = grid.transform.Find(groupId);
+                if (image != null)
+                {
+                    PointerDown(image.gameObject);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>Makes a constructible at the place, as a placed ghost does.</summary>
+        public static WorldObject Create(string groupId, Vector3 position)
+        {
+            GameObject created = null;
+            WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(GroupsHandler.GetGroupViaId(groupId), position, Quaternion.identity, false, false, true, gameObject => created = gameObject);
+            Game.Frames(2);
+            return created.GetComponent<WorldObjectAssociated>().GetWorldObject();
+        }
+    }
+}
