@@ -82,7 +82,7 @@ namespace SpaceCraft.Example
                 prime.evolutionners.Add(vegetation);
             }
 
-            BuildStages(blueSky, water, moss, trees);
+            BuildStages(water, moss);
             BuildSectorTriggers();
             BuildWreckSite();
             BuildFauna();
@@ -91,16 +91,9 @@ namespace SpaceCraft.Example
             BuildTrailerTools(water, moss, trees);
         }
 
-        /// <summary>Flowers shown at the moss stage, frost hidden past the water stage, the view from space and a moon.</summary>
-        static void BuildStages(TerraformStage blueSky, TerraformStage water, TerraformStage moss, TerraformStage trees)
+        /// <summary>The view from space, in the planet scene: it shows the world's values once they are loaded.</summary>
+        static void BuildSpaceView()
         {
-            ShowDependingOnTerraStage flowers = new GameObject("Flowers").AddComponent<ShowDependingOnTerraStage>();
-            flowers.terraformStage = moss;
-            flowers.toShow = Child("FlowerBeds", flowers.gameObject);
-            HideDependingOnTerraStage frost = new GameObject("Frost").AddComponent<HideDependingOnTerraStage>();
-            frost.hideIfGreater = true;
-            frost.terraformStage = water;
-
             SpaceViewHandler spaceView = new GameObject("SpaceView").AddComponent<SpaceViewHandler>();
             spaceView.mainContainer = Child("Container", spaceView.gameObject);
             spaceView.rocketIconsContainer = Child("Rockets", spaceView.mainContainer);
@@ -112,13 +105,24 @@ namespace SpaceCraft.Example
             planet.atmosphereFinalColor = new Color(0.3f, 0.6f, 1f);
             planet.waterFinalColor = new Color(0.1f, 0.3f, 0.8f);
             planet.baseFinalColor = new Color(0.3f, 0.6f, 0.3f);
-            planet.stageBlueSky = blueSky;
+            planet.stageBlueSky = Stage("BlueSky");
             planet.stageClouds = Stage("Clouds");
-            planet.stageWater = water;
-            planet.stageMoss = moss;
-            planet.stageTrees = trees;
+            planet.stageWater = Stage("Water");
+            planet.stageMoss = Stage("Moss");
+            planet.stageTrees = Stage("Trees");
             spaceView.planetRotation = planet.gameObject.AddComponent<Turn_Move>();
             spaceView.planetRotation.TurnY = 5;
+        }
+
+        /// <summary>Flowers shown at the moss stage, frost hidden past the water stage and a moon.</summary>
+        static void BuildStages(TerraformStage water, TerraformStage moss)
+        {
+            ShowDependingOnTerraStage flowers = new GameObject("Flowers").AddComponent<ShowDependingOnTerraStage>();
+            flowers.terraformStage = moss;
+            flowers.toShow = Child("FlowerBeds", flowers.gameObject);
+            HideDependingOnTerraStage frost = new GameObject("Frost").AddComponent<HideDependingOnTerraStage>();
+            frost.hideIfGreater = true;
+            frost.terraformStage = water;
 
             Renderer("Moon", new GameObject("Sky")).gameObject.AddComponent<EnvironmentOtherPlanet>();
         }
@@ -234,9 +238,6 @@ namespace SpaceCraft.Example
             GameObject bigRockMesh = Child("Mesh", bigRock);
             bigRockMesh.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[600] };
             bigRock.AddComponent<PerformancerCreateComplexMesh>();
-            GameObject tree = new GameObject("Tree");
-            tree.transform.position = new Vector3(40, 10, -40);
-            tree.AddComponent<UpdateUpVectorBasedOnTerrain>();
             GameObject ghost = new GameObject("Beacon");
             ghost.transform.position = new Vector3(0, 0, 25);
             Material beaconMaterial = new Material((Shader)null);

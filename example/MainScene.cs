@@ -129,7 +129,7 @@ namespace SpaceCraft.Example
             session.AddComponent<SessionController>().NetworkManagerPrefab = NetworkManagerPrefab;
         }
 
-        /// <summary>The planet: its terrain (one layer) and a water volume.</summary>
+        /// <summary>The planet: its terrain (one layer), a water volume, the view from space and a tree set on the terrain.</summary>
         static void BuildPlanet()
         {
             new GameObject("PlanetScene").AddComponent<PlanetScene>().planetList = Resources.Load<PlanetList>("PlanetList");
@@ -138,6 +138,10 @@ namespace SpaceCraft.Example
             terrain.transform.position = new Vector3(-500, 0, -500);
             BuildLake();
             BuildPlayerWorld(new GameObject("PlayerWorld"));
+            BuildSpaceView();
+            GameObject tree = new GameObject("Tree");
+            tree.transform.position = new Vector3(40, 10, -40);
+            tree.AddComponent<UpdateUpVectorBasedOnTerrain>();
         }
 
         static GameObject BuildNetworkManagerPrefab()
