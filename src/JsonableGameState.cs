@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace SpaceCraft
 {
-    [CreateAssetMenu(fileName = "GameSettings", menuName = "Planet Crafter/GameSettings", order = 0)]
+    [CreateAssetMenu(fileName = "GameSettings", menuName = "SpaceCraft/GameSettings", order = 0)]
     public class JsonableGameState : ScriptableObject
     {
         public string saveDisplayName;

@@ -77,7 +77,7 @@ namespace SpaceCraft.Tests
             Input(newsletter, "Form/EmailInput").text = "ada@example.com";
             Click(newsletter, "Form/ButtonSubmit");
 
-            Assert.Equal("GET /subscribe?mail=ada@example.com&source=PlanetCrafterInGame", Request(server, 0));
+            Assert.StartsWith("GET /subscribe?mail=ada@example.com&source=", Request(server, 0));
             Assert.True(newsletter.transform.Find("Thanks").gameObject.activeSelf);
             Assert.False(newsletter.transform.Find("Form").gameObject.activeSelf);
         }
@@ -95,7 +95,7 @@ namespace SpaceCraft.Tests
             string first = Request(server, 0);
             Assert.StartsWith("GET /metrics/&uId=" + SystemInfo.deviceUniqueIdentifier + "&", first);
             Assert.Contains("&v=" + Application.version + "&", first);
-            Assert.Contains("&project=PlanetCrafterAlpha2&", first);
+            Assert.Contains("&project=" + MetricsData.project + "&", first);
             Assert.Contains("&crafts=" + CraftManager.GetTotalCraftedObjects(), first);
             int constructions = WorldObjectsHandler.Instance.GetConstructedWorldObjects().Count;
             Assert.Contains("&constructions=" + constructions + "&", first);

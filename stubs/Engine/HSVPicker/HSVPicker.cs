@@ -30,10 +30,6 @@ namespace HSVPicker
             }
         }
 
-        public float H => _h;
-        public float S => _s;
-        public float V => _v;
-
         public void AssignColor(ColorValues type, float value)
         {
             switch (type)

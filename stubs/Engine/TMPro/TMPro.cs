@@ -17,11 +17,7 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-        [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
-        public SubmitEvent onSubmit = new SubmitEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         string _text = "";
 
@@ -38,10 +34,8 @@ namespace TMPro
             }
         }
 
-        public void SetTextWithoutNotify(string input) => _text = input ?? "";
         public bool isFocused { get; private set; }
         public void ActivateInputField() { isFocused = true; Select(); }
-        public void DeactivateInputField() { isFocused = false; }
     }
 
     public class TMP_Dropdown : Selectable
@@ -77,6 +71,5 @@ namespace TMPro
         public void AddOptions(List<OptionData> list) => options.AddRange(list);
         public void AddOptions(List<string> list) { foreach (var s in list) options.Add(new OptionData(s)); }
         public void ClearOptions() { options.Clear(); _value = 0; }
-        public void RefreshShownValue() { }
     }
 }

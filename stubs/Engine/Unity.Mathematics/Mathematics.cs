@@ -74,8 +74,6 @@ namespace Unity.Mathematics
             state ^= state << 13; state ^= state >> 17; state ^= state << 5;
             return t;
         }
-        public uint NextUInt() => NextState() - 1u;
-        public bool NextBool() => (NextState() & 1) == 1;
         public int NextInt(int max) => (int)((NextState() * (ulong)max) >> 32);
         public int NextInt(int min, int max) { uint range = (uint)(max - min); return (int)((NextState() * (ulong)range) >> 32) + min; }
         public float NextFloat() => BitConverter.UInt32BitsToSingle(0x3f800000u | (NextState() >> 9)) - 1f;

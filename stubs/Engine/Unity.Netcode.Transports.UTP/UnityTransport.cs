@@ -14,10 +14,5 @@ namespace Unity.Netcode.Transports.UTP
         }
 
         public ConnectionAddressData ConnectionData = new ConnectionAddressData { Address = "127.0.0.1", Port = 7777 };
-
-        public void SetConnectionData(string ipv4Address, ushort port, string listenAddress = null)
-        {
-            ConnectionData = new ConnectionAddressData { Address = ipv4Address, Port = port, ServerListenAddress = listenAddress };
-        }
     }
 }

@@ -75,11 +75,8 @@ namespace Unity.Netcode
 
         readonly Dictionary<ulong, NetworkClient> _clients = new Dictionary<ulong, NetworkClient>();
         readonly List<ulong> _clientIds = new List<ulong>();
-        readonly List<NetworkClient> _clientList = new List<NetworkClient>();
         public IReadOnlyDictionary<ulong, NetworkClient> ConnectedClients => _clients;
         public IReadOnlyList<ulong> ConnectedClientsIds => _clientIds;
-        public IReadOnlyList<NetworkClient> ConnectedClientsList => _clientList;
-        public NetworkClient LocalClient => _clients.TryGetValue(LocalClientId, out var c) ? c : null;
 
         static NetworkManager()
         {
@@ -130,16 +127,6 @@ namespace Unity.Netcode
             SpawnManager = new NetworkSpawnManager();
             _clients.Clear();
             _clientIds.Clear();
-            _clientList.Clear();
-            return true;
-        }
-
-        public bool StartServer()
-        {
-            if (!Begin(true, false))
-                return false;
-            SpawnSceneObjects();
-            OnServerStarted?.Invoke();
             return true;
         }
 
@@ -183,7 +170,6 @@ namespace Unity.Netcode
             var client = new NetworkClient { ClientId = ServerClientId };
             _clients[ServerClientId] = client;
             _clientIds.Add(ServerClientId);
-            _clientList.Add(client);
             if (response.CreatePlayerObject && NetworkConfig.PlayerPrefab != null)
             {
                 var player = Instantiate(NetworkConfig.PlayerPrefab, response.Position ?? Vector3.zero, response.Rotation ?? Quaternion.identity);
@@ -243,7 +229,6 @@ namespace Unity.Netcode
                 }
             _clients.Remove(clientId);
             _clientIds.Remove(clientId);
-            _clientList.Remove(client);
             OnClientDisconnectCallback?.Invoke(clientId);
         }
 
@@ -258,7 +243,6 @@ namespace Unity.Netcode
             IsServer = IsClient = IsHost = IsListening = false;
             _clients.Clear();
             _clientIds.Clear();
-            _clientList.Clear();
             ShutdownInProgress = false;
             if (wasClient)
                 OnClientStopped?.Invoke(wasHost);

@@ -103,8 +103,6 @@ namespace Unity.Netcode
                     behaviour.OnGainedOwnership();
         }
 
-        public void RemoveOwnership() => ChangeOwnership(NetworkManager.ServerClientId);
-
         public bool IsNetworkVisibleTo(ulong clientId) => IsSpawned && NetworkManager != null && NetworkManager.ConnectedClients.ContainsKey(clientId);
 
         List<NetworkBehaviour> ChildBehaviours()

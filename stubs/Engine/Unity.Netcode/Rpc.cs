@@ -1,6 +1,5 @@
 // Stand-in for Netcode for GameObjects: RPC attributes (inert: a call runs in place, as on a host), RPC params, serialization interfaces.
 using System;
-using System.Collections.Generic;
 using Unity.Collections;
 namespace Unity.Netcode
 {
@@ -20,7 +19,6 @@ namespace Unity.Netcode
 
     public struct ClientRpcSendParams
     {
-        public IReadOnlyList<ulong> TargetClientIds;
         public NativeArray<ulong>? TargetClientIdsNativeArray;
     }
     public struct ClientRpcReceiveParams { }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Networking.UnityWebRequest: real HTTP through HttpClient against the URL it is given.
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -38,7 +37,6 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-        readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
         Task _task;
 
         public string url;
@@ -69,8 +67,6 @@ namespace UnityEngine.Networking
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
 
-        public void SetRequestHeader(string name, string value) => _headers.Add(new KeyValuePair<string, string>(name, value));
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var operation = new UnityWebRequestAsyncOperation { webRequest = this };
@@ -90,9 +86,6 @@ namespace UnityEngine.Networking
                     if (!string.IsNullOrEmpty(uploadHandler.contentType))
                         message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
                 }
-                foreach (var header in _headers)
-                    if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content != null)
-                        message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                 using var response = await _client.SendAsync(message).ConfigureAwait(false);
                 responseCode = (long)response.StatusCode;
                 var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);

@@ -17,7 +17,6 @@ namespace UnityEngine.Rendering
         public float min, max;
         public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState) { this.min = min; this.max = max; }
     }
-    public class ColorParameter : VolumeParameter<Color> { public ColorParameter(Color value, bool overrideState = false) : base(value, overrideState) { } }
 
     public class VolumeComponent : ScriptableObject
     {
@@ -39,7 +38,6 @@ namespace UnityEngine.Rendering
 
     public class Volume : Behaviour
     {
-        public bool isGlobal = true;
         public float weight = 1f, priority, blendDistance;
         public VolumeProfile sharedProfile;
         public VolumeProfile profile { get => sharedProfile ??= new VolumeProfile(); set => sharedProfile = value; }
@@ -51,8 +49,6 @@ namespace UnityEngine.Rendering.Universal
     {
         public FloatParameter postExposure = new FloatParameter(0f);
         public ClampedFloatParameter contrast = new ClampedFloatParameter(0f, -100f, 100f);
-        public ColorParameter colorFilter = new ColorParameter(Color.white);
         public ClampedFloatParameter hueShift = new ClampedFloatParameter(0f, -180f, 180f);
-        public ClampedFloatParameter saturation = new ClampedFloatParameter(0f, -100f, 100f);
     }
 }

@@ -1,8 +1,5 @@
 // Stand-in for UnityEngine.Canvas (UI module, namespace UnityEngine): inert.
 namespace UnityEngine
 {
-    public class Canvas : Behaviour
-    {
-        public static void ForceUpdateCanvases() { }
-    }
+    public class Canvas : Behaviour { }
 }

@@ -38,8 +38,6 @@ namespace UnityEngine.UI
         public Mode mode { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
-        public Selectable selectOnLeft { get; set; }
-        public Selectable selectOnRight { get; set; }
     }
 
     public class Selectable : UIBehaviour
@@ -87,7 +85,6 @@ namespace UnityEngine.UI
         bool _isOn;
 
         public bool isOn { get => _isOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
         void Set(bool value, bool notify)
         {
@@ -135,7 +132,6 @@ namespace UnityEngine.UI
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
-        public RectTransform viewport;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 _position;
 
@@ -151,7 +147,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float horizontalNormalizedPosition { get => _position.x; set => normalizedPosition = new Vector2(value, _position.y); }
         public float verticalNormalizedPosition { get => _position.y; set => normalizedPosition = new Vector2(_position.x, value); }
         public virtual void OnScroll(PointerEventData data) => verticalNormalizedPosition += data.scrollDelta.y * 0.1f;
     }
@@ -172,6 +167,5 @@ namespace UnityEngine.UI
     public static class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 }

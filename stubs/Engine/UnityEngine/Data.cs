@@ -34,7 +34,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Data.i.TryGetValue(key, out var v) ? v : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Data.f.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.s.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.i.ContainsKey(key) || Data.f.ContainsKey(key) || Data.s.ContainsKey(key);
         public static void DeleteKey(string key) { Data.i.Remove(key); Data.f.Remove(key); Data.s.Remove(key); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data));
     }

@@ -22,7 +22,6 @@ namespace UnityEngine
             readonly ParticleSystem _ps;
             internal MainModule(ParticleSystem ps) { _ps = ps; }
             public MinMaxGradient startColor { get => _ps._startColor; set => _ps._startColor = value; }
-            public MinMaxCurve startSize { get => _ps._startSize; set => _ps._startSize = value; }
             public bool loop { get => _ps._loop; set => _ps._loop = value; }
             public float duration => _ps._duration;
             public float simulationSpeed { get => _ps._simulationSpeed; set => _ps._simulationSpeed = value; }
@@ -35,13 +34,12 @@ namespace UnityEngine
             public MinMaxCurve rateOverTime { get => _ps._rateOverTime; set => _ps._rateOverTime = value; }
         }
         MinMaxGradient _startColor = Color.white;
-        MinMaxCurve _startSize = 1f, _rateOverTime = 10f;
+        MinMaxCurve _rateOverTime = 10f;
         bool _loop = true, _emissionEnabled = true;
         float _duration = 5f, _simulationSpeed = 1f;
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
         public void Play(bool withChildren = true) { isPlaying = true; if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = true; }
         public void Stop(bool withChildren = true) { isPlaying = false; if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = false; }
         public void Pause(bool withChildren = true) => isPlaying = false;
@@ -59,20 +57,16 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> _params = new Dictionary<string, object>();
         public float speed = 1f;
-        public bool applyRootMotion;
         public AnimatorCullingMode cullingMode;
         public string CurrentState { get; private set; }
         T Get<T>(string n) => _params.TryGetValue(n, out object v) && v is T t ? t : default;
-        public static int StringToHash(string name) => name.GetHashCode();
         public void SetBool(string n, bool v) => _params[n] = v;
         public bool GetBool(string n) => Get<bool>(n);
         public void SetFloat(string n, float v) => _params[n] = v;
         public void SetFloat(string n, float v, float dampTime, float deltaTime) => _params[n] = v;
         public float GetFloat(string n) => Get<float>(n);
         public void SetInteger(string n, int v) => _params[n] = v;
-        public int GetInteger(string n) => Get<int>(n);
         public void SetTrigger(string n) => _params[n] = true;
-        public void ResetTrigger(string n) => _params.Remove(n);
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => CurrentState = stateName;
     }
 
@@ -86,29 +80,24 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-        public bool playAutomatically = true;
         public bool isPlaying { get; private set; }
         public AnimationState this[string name] => _states.TryGetValue(name, out AnimationState s) ? s : _states[name] = new AnimationState { name = name };
         public bool Play() { isPlaying = true; return true; }
         public bool Play(string name) { this[name].enabled = true; isPlaying = true; return true; }
         public void Stop() => isPlaying = false;
-        public bool IsPlaying(string name) => isPlaying && _states.TryGetValue(name, out AnimationState s) && s.enabled;
     }
 
     public class TerrainLayer : Object
     {
         public Texture2D diffuseTexture, normalMapTexture, maskMapTexture;
         public float smoothness, metallic;
-        public Vector2 tileSize = new Vector2(15f, 15f);
         public Vector4 diffuseRemapMin, diffuseRemapMax = Vector4.one;
-        public Color specular;
     }
 
     public class TerrainData : Object
     {
         public Vector3 size = new Vector3(1000f, 600f, 1000f);
         public TerrainLayer[] terrainLayers = new TerrainLayer[0];
-        public int heightmapResolution = 513;
         public Bounds bounds => new Bounds(size * 0.5f, size);
         public Vector3 GetInterpolatedNormal(float x, float y) => Vector3.up;
     }
@@ -119,11 +108,6 @@ namespace UnityEngine
         public bool drawTreesAndFoliage = true, drawInstanced, drawHeightmap = true;
         public float heightmapPixelError = 5f, basemapDistance = 1000f, treeDistance = 5000f, detailObjectDistance = 80f;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.TwoSided;
-        public Material materialTemplate;
-        public static Terrain activeTerrain
-        {
-            get { foreach (Terrain t in FindObjectsByType<Terrain>(FindObjectsSortMode.None)) if (t.isActiveAndEnabled) return t; return null; }
-        }
         public float SampleHeight(Vector3 worldPosition) => 0f;
         public Vector3 GetPosition() => transform.position;
     }

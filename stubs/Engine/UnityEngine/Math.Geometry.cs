@@ -156,7 +156,6 @@ namespace UnityEngine
                 return new Vector3(r * MathF.Cos(a), r * MathF.Sin(a), z);
             }
         }
-        public static Vector3 insideUnitSphere => onUnitSphere * MathF.Cbrt(value);
         public static Vector2 insideUnitCircle
         {
             get { float a = Range(0f, MathF.PI * 2f), r = MathF.Sqrt(value); return new Vector2(r * MathF.Cos(a), r * MathF.Sin(a)); }

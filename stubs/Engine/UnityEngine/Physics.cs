@@ -16,7 +16,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m._mask;
         public static implicit operator LayerMask(int i) => new LayerMask { _mask = i };
         public static int NameToLayer(string name) => string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(_names, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < _names.Length ? _names[layer] : "";
         public static int GetMask(params string[] names)
         {
             int m = 0;
@@ -95,7 +94,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
         protected override Bounds LocalBox => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
     }
 
@@ -137,29 +135,20 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    [Flags] public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
-
     public class Rigidbody : Component
     {
         public bool isKinematic, useGravity = true, detectCollisions = true;
-        public float mass = 1f, drag, angularDrag = 0.05f;
+        public float drag, angularDrag = 0.05f;
         public Vector3 velocity, angularVelocity;
-        public RigidbodyInterpolation interpolation;
-        public RigidbodyConstraints constraints;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5, AllLayers = -1, IgnoreRaycastLayer = 4;
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true;
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
 
         internal static List<Collider> Active()
         {
@@ -240,8 +229,6 @@ namespace UnityEngine
             Array.Copy(all, results, n);
             return n;
         }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
-            OverlapSphere(position, radius, layerMask, q).Length > 0;
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             Bounds box = new Bounds(center, Vector3.zero);
@@ -285,8 +272,6 @@ namespace UnityEngine
             foreach (var p in entered) Send(p, "OnTriggerEnter");
             foreach (var p in stayed) Send(p, "OnTriggerStay");
         }
-
-        public static void ResetTriggers() => _overlaps.Clear();
 
         static void Send((Collider, Collider) p, string message)
         {

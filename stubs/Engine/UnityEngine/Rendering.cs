@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
-        public int[] triangles = new int[0];
         public Bounds bounds;
         public bool isReadable = true;
         public int vertexCount => vertices.Length;
@@ -23,7 +22,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-        public bool receiveShadows = true;
         Material[] _materials = new Material[0];
         bool _instanced;
         Bounds? _bounds;
@@ -78,20 +76,12 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
-        internal static readonly Dictionary<int, string> Names = new Dictionary<int, string>();
         public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name)
-        {
-            if (!_ids.TryGetValue(name, out int id)) { id = _ids.Count + 1; _ids[name] = id; Names[id] = name; }
-            return id;
-        }
     }
 
     public class Material : Object
     {
         readonly Dictionary<string, object> _props = new Dictionary<string, object>();
-        readonly HashSet<string> _keywords = new HashSet<string>();
         public Shader shader;
         public int renderQueue = -1;
         public Material(Shader shader) { this.shader = shader; }
@@ -99,34 +89,20 @@ namespace UnityEngine
         {
             shader = source.shader; name = source.name; renderQueue = source.renderQueue;
             foreach (var p in source._props) _props[p.Key] = p.Value;
-            _keywords.UnionWith(source._keywords);
         }
-        static string N(int id) => Shader.Names.TryGetValue(id, out string n) ? n : id.ToString();
         T Get<T>(string n) => _props.TryGetValue(n, out object v) && v is T t ? t : default;
         public bool HasProperty(string n) => _props.ContainsKey(n);
-        public bool HasProperty(int id) => HasProperty(N(id));
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Color GetColor(string n) => Get<Color>(n);
-        public Color GetColor(int id) => GetColor(N(id));
         public void SetColor(string n, Color v) => _props[n] = v;
-        public void SetColor(int id, Color v) => SetColor(N(id), v);
         public float GetFloat(string n) => _props.TryGetValue(n, out object v) ? Convert.ToSingle(v) : 0f;
-        public float GetFloat(int id) => GetFloat(N(id));
         public void SetFloat(string n, float v) => _props[n] = v;
-        public void SetFloat(int id, float v) => SetFloat(N(id), v);
         public int GetInt(string n) => (int)GetFloat(n);
-        public int GetInt(int id) => GetInt(N(id));
         public void SetInt(string n, int v) => _props[n] = (float)v;
-        public void SetInt(int id, int v) => SetInt(N(id), v);
         public Texture GetTexture(string n) => Get<Texture>(n);
-        public Texture GetTexture(int id) => GetTexture(N(id));
         public void SetTexture(string n, Texture v) => _props[n] = v;
-        public void SetTexture(int id, Texture v) => SetTexture(N(id), v);
         public Vector4 GetVector(string n) => Get<Vector4>(n);
-        public Vector4 GetVector(int id) => GetVector(N(id));
         public void SetVector(string n, Vector4 v) => _props[n] = v;
-        public void SetVector(int id, Vector4 v) => SetVector(N(id), v);
         public void Lerp(Material start, Material end, float t)
         {
             foreach (var p in start._props)
@@ -136,18 +112,13 @@ namespace UnityEngine
                     else if (p.Value is float f && e is float fe) _props[p.Key] = Mathf.Lerp(f, fe, t);
                 }
         }
-        public void EnableKeyword(string k) => _keywords.Add(k);
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     public class Texture : Object
     {
         public int width, height;
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode;
     }
 
     public class Texture2D : Texture
@@ -184,8 +155,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
-        public bool orthographic;
-        public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
         public RenderTexture targetTexture;
@@ -209,37 +178,28 @@ namespace UnityEngine
             Vector3 d = q * new Vector3((2f * p.x - 1f) * th, (2f * p.y - 1f) * tv, 1f);
             return new Ray(transform.position + d * nearClipPlane, d);
         }
-        public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z));
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
             Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             float tv = MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), th = tv * aspect;
             return new Vector3((l.x / (l.z * th) + 1f) * 0.5f, (l.y / (l.z * tv) + 1f) * 0.5f, l.z);
         }
-        public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
     }
 
     public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
 
     public class Light : Behaviour
     {
         public LightType type = LightType.Point;
         public Color color = Color.white;
         public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f, bounceIntensity = 1f;
-        public LightShadows shadows;
     }
-
-    public enum AmbientMode { Skybox, Trilight, Flat = 3, Custom }
 
     public static class RenderSettings
     {
         public static Material skybox;
-        public static bool fog;
         public static Color fogColor = Color.gray, ambientSkyColor, ambientEquatorColor, ambientGroundColor, ambientLight;
         public static float fogStartDistance, fogEndDistance = 300f, fogDensity = 0.01f, reflectionIntensity = 1f, ambientIntensity = 1f;
-        public static AmbientMode ambientMode;
-        public static Light sun;
     }
 
     public class CanvasGroup : Behaviour
