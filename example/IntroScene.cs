@@ -15,7 +15,7 @@ namespace SpaceCraft.Example
     public static partial class IntroScene
     {
         /// <summary>Input the host performs as a device would: gamepad delete/details on a save, cancel, F1, any gamepad or mouse input.</summary>
-        public static InputAction SaveDelete, SaveDetails, Cancel, Pin, GamepadUsed, MouseUsed, PressF1;
+        public static InputAction SaveDelete, SaveDetails, Cancel, PressF1;
 
         public static void Build()
         {
@@ -23,23 +23,12 @@ namespace SpaceCraft.Example
             if (Unity.Netcode.NetworkManager.Singleton == null) Object.Instantiate(MainScene.NetworkManagerPrefab);
             SaveDelete = new InputAction("SaveDelete");
             SaveDetails = new InputAction("SaveDetails");
-            Cancel = new InputAction("Cancel");
-            Pin = new InputAction("Pin");
-            GamepadUsed = new InputAction("GamepadUsed");
-            MouseUsed = new InputAction("MouseUsed");
             PressF1 = new InputAction("PressF1");
 
             new GameObject("EventSystem").AddComponent<EventSystem>();
 
-            GameObject gamepad = new GameObject("GamepadConfig");
-            gamepad.SetActive(false);
-            GamepadConfig gamepadConfig = gamepad.AddComponent<GamepadConfig>();
-            gamepadConfig.gamepadUsedInput = InputActionReference.Create(GamepadUsed);
-            gamepadConfig.mouseUsedInput = InputActionReference.Create(MouseUsed);
-            gamepadConfig.cancelInput = InputActionReference.Create(Cancel);
-            gamepadConfig.pinInput = InputActionReference.Create(Pin);
-            gamepadConfig.gamepadHintButtons = new List<GameObject>();
-            gamepad.SetActive(true);
+            MainScene.BuildGamepadConfig();
+            Cancel = MainScene.Cancel;
 
             GameObject managers = new GameObject("Managers");
             managers.tag = "Manager";

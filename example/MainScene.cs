@@ -236,7 +236,7 @@ namespace SpaceCraft.Example
             tutorialHandler.informationDisplayerGameObject = displayer;
         }
 
-        static void BuildGamepadConfig()
+        internal static void BuildGamepadConfig()
         {
             GamepadUsed = new InputAction("GamepadUsed");
             MouseUsed = new InputAction("MouseUsed");

@@ -58,7 +58,8 @@ namespace SpaceCraft.Tests
             StartSession();
             Transform insect = Named("Butterfly").transform, grazer = Named("Grazer").transform;
             Vector3 insectPosition = insect.position;
-            Seconds(1);
+            // The walker tries the ground at a 5% chance an update, so a few seconds make it sure.
+            Seconds(5);
 
             Assert.NotEqual(insectPosition, insect.position);
             Assert.Equal(-15f, grazer.position.y, 3);
