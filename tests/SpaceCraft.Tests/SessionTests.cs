@@ -41,10 +41,16 @@ namespace SpaceCraft.Tests
         [Fact]
         public void A5_B1_ASaveLoadedFromTheMenuStartsTheSession()
         {
-            StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
+            Game.Reset();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "Server.conf"), "{\"hostPlayerName\":\"Ada\",\"hostPort\":7790}");
+            Intro intro = StartIntro();
+            CreateSave(intro, DataConfig.GameSettingMode.Standard);
+            LoadSaveWithMenu(intro, "Standard-1");
 
             Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
             Assert.True(NetworkManager.Singleton.IsHost);
+            Assert.Equal(7790, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
+            Assert.Equal("Ada", Managers.GetManager<SavedDataHandler>().localPlayerName);
             Assert.True(PlanetLoaded());
             Assert.Equal("Prime", Managers.GetManager<PlanetLoader>().GetPlanetData().GetPlanetId());
             Assert.True(SceneManager.GetSceneByName("Prime").isLoaded);
