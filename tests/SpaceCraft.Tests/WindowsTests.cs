@@ -75,6 +75,12 @@ namespace SpaceCraft.Tests
             PointerDown(Hovered(craft.grid.gameObject, "OxygenTank1"));
             Assert.Equal(new[] { "OxygenTank1" }, Ids(Backpack()));
             Assert.True(craft.IsOpen);
+
+            // The creative toggle makes crafting free.
+            Managers.GetManager<GameSettingsHandler>().TogglePlayMode();
+            PointerDown(Hovered(craft.grid.gameObject, "OxygenTank1"));
+            Assert.Equal(new[] { "OxygenTank1", "OxygenTank1" }, Ids(Backpack()));
+            Assert.Equal(crafted + 2, CraftManager.GetTotalCraftedObjects());
         }
 
         [Fact]
