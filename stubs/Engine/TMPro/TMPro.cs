@@ -47,7 +47,6 @@ namespace TMPro
             public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
@@ -68,7 +67,6 @@ namespace TMPro
                 onValueChanged.Invoke(v);
         }
 
-        public void AddOptions(List<OptionData> list) => options.AddRange(list);
         public void AddOptions(List<string> list) { foreach (var s in list) options.Add(new OptionData(s)); }
         public void ClearOptions() { options.Clear(); _value = 0; }
     }

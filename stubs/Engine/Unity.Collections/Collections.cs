@@ -11,7 +11,6 @@ namespace Unity.Collections
     {
         string _value;
         public FixedString4096Bytes(string source) { _value = source; }
-        public int Length => (_value ?? "").Length;
         public static implicit operator FixedString4096Bytes(string s) => new FixedString4096Bytes(s);
         public static bool operator ==(FixedString4096Bytes a, FixedString4096Bytes b) => a.Equals(b);
         public static bool operator !=(FixedString4096Bytes a, FixedString4096Bytes b) => !a.Equals(b);
@@ -27,8 +26,6 @@ namespace Unity.Collections
         public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory) { _items = new T[length]; }
         public NativeArray(T[] array, Allocator allocator) { _items = (T[])array.Clone(); }
         public T this[int i] { get => _items[i]; set => _items[i] = value; }
-        public int Length => _items.Length;
-        public bool IsCreated => _items != null;
         public void Dispose() { _items = null; }
         public T[] ToArray() => (T[])_items.Clone();
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)_items).GetEnumerator();
@@ -39,10 +36,6 @@ namespace Unity.Collections
     {
         List<T> _items;
         public NativeList(int initialCapacity, Allocator allocator) { _items = new List<T>(initialCapacity); }
-        public NativeList(Allocator allocator) : this(0, allocator) { }
-        public T this[int i] { get => _items[i]; set => _items[i] = value; }
-        public int Length => _items.Count;
-        public bool IsCreated => _items != null;
         public void Add(T item) => _items.Add(item);
         public void Clear() => _items.Clear();
         public void Dispose() { _items = null; }

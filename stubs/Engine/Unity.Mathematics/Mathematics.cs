@@ -48,18 +48,14 @@ namespace Unity.Mathematics
     {
         public const float EPSILON = 1.1920928955078125e-7f;
         public static float abs(float x) => MathF.Abs(x);
-        public static int abs(int x) => Math.Abs(x);
         public static float min(float a, float b) => a < b ? a : b;
         public static int min(int a, int b) => a < b ? a : b;
-        public static float max(float a, float b) => a > b ? a : b;
-        public static int max(int a, int b) => a > b ? a : b;
         public static float dot(float3 a, float3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static float lengthsq(float3 v) => dot(v, v);
         public static float length(float3 v) => MathF.Sqrt(dot(v, v));
         public static float distancesq(float3 a, float3 b) => lengthsq(b - a);
         public static float distance(float3 a, float3 b) => length(b - a);
         public static float3 normalize(float3 v) => v * (1f / MathF.Sqrt(dot(v, v)));
-        public static float lerp(float a, float b, float t) => a + t * (b - a);
         public static float3 lerp(float3 a, float3 b, float t) => a + t * (b - a);
     }
 
@@ -67,7 +63,6 @@ namespace Unity.Mathematics
     {
         public uint state;
         public Random(uint seed) { state = seed; NextState(); }
-        public void InitState(uint seed = 0x6E624EB7u) { state = seed; NextState(); }
         uint NextState()
         {
             uint t = state;
@@ -77,7 +72,6 @@ namespace Unity.Mathematics
         public int NextInt(int max) => (int)((NextState() * (ulong)max) >> 32);
         public int NextInt(int min, int max) { uint range = (uint)(max - min); return (int)((NextState() * (ulong)range) >> 32) + min; }
         public float NextFloat() => BitConverter.UInt32BitsToSingle(0x3f800000u | (NextState() >> 9)) - 1f;
-        public float NextFloat(float min, float max) => NextFloat() * (max - min) + min;
         public float3 NextFloat3() { float a = NextFloat(), b = NextFloat(), c = NextFloat(); return new float3(a, b, c); }
         public float3 NextFloat3(float3 min, float3 max) => NextFloat3() * (max - min) + min;
     }

@@ -16,8 +16,6 @@ namespace Unity.Netcode
         [field: NonSerialized] public ulong OwnerClientId { get; private set; }
         public NetworkManager NetworkManager => NetworkManager.Singleton;
         public bool IsOwner => NetworkManager != null && OwnerClientId == NetworkManager.LocalClientId;
-        public bool IsLocalPlayer => IsPlayerObject && IsOwner;
-        public bool IsOwnedByServer => OwnerClientId == NetworkManager.ServerClientId;
 
         public void Spawn(bool destroyWithScene = false) => SpawnInternal(NetworkManager.ServerClientId, false, false, destroyWithScene);
         public void SpawnWithOwnership(ulong clientId, bool destroyWithScene = false) => SpawnInternal(clientId, false, false, destroyWithScene);
@@ -130,13 +128,9 @@ namespace Unity.Netcode
         public NetworkManager NetworkManager => NetworkManager.Singleton;
         public bool IsServer => NetworkManager != null && NetworkManager.IsServer;
         public bool IsClient => NetworkManager != null && NetworkManager.IsClient;
-        public bool IsHost => NetworkManager != null && NetworkManager.IsHost;
         public bool IsSpawned => NetworkObject != null && NetworkObject.IsSpawned;
         public bool IsOwner => NetworkObject != null && NetworkObject.IsOwner;
-        public bool IsLocalPlayer => NetworkObject != null && NetworkObject.IsLocalPlayer;
-        public bool IsOwnedByServer => NetworkObject != null && NetworkObject.IsOwnedByServer;
         public ulong OwnerClientId => NetworkObject != null ? NetworkObject.OwnerClientId : 0;
-        public ulong NetworkObjectId => NetworkObject != null ? NetworkObject.NetworkObjectId : 0;
 
         public virtual void OnNetworkSpawn() { }
         public virtual void OnNetworkDespawn() { }

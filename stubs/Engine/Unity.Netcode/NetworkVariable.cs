@@ -48,12 +48,6 @@ namespace Unity.Netcode
         readonly List<T> _list = new List<T>();
 
         public NetworkList() { }
-        public NetworkList(IEnumerable<T> values = default, NetworkVariableReadPermission readPerm = NetworkVariableReadPermission.Everyone,
-            NetworkVariableWritePermission writePerm = NetworkVariableWritePermission.Server)
-        {
-            if (values != null)
-                _list.AddRange(values);
-        }
 
         void Raise(NetworkListEvent<T>.EventType type, T value, int index, T previous = default) =>
             OnListChanged?.Invoke(new NetworkListEvent<T> { Type = type, Value = value, Index = index, PreviousValue = previous });
@@ -78,33 +72,11 @@ namespace Unity.Netcode
             Raise(NetworkListEvent<T>.EventType.Add, item, _list.Count - 1);
         }
 
-        public void Insert(int index, T item)
-        {
-            _list.Insert(index, item);
-            Raise(NetworkListEvent<T>.EventType.Insert, item, index);
-        }
-
-        public bool Remove(T item)
-        {
-            int index = _list.IndexOf(item);
-            if (index < 0)
-                return false;
-            _list.RemoveAt(index);
-            Raise(NetworkListEvent<T>.EventType.Remove, item, index);
-            return true;
-        }
-
         public void RemoveAt(int index)
         {
             var value = _list[index];
             _list.RemoveAt(index);
             Raise(NetworkListEvent<T>.EventType.RemoveAt, value, index);
-        }
-
-        public void Clear()
-        {
-            _list.Clear();
-            Raise(NetworkListEvent<T>.EventType.Clear, default, 0);
         }
 
         public int IndexOf(T item) => _list.IndexOf(item);

@@ -1,4 +1,4 @@
-// Stand-in for Netcode for GameObjects: RPC attributes (inert: a call runs in place, as on a host), RPC params, serialization interfaces.
+// Stand-in for Netcode for GameObjects: RPC attributes (inert: a call runs in place, as on a host), RPC params, the memcpy serialization marker.
 using System;
 using Unity.Collections;
 namespace Unity.Netcode
@@ -29,24 +29,4 @@ namespace Unity.Netcode
     }
 
     public interface INetworkSerializeByMemcpy { }
-    public interface IReaderWriter
-    {
-        bool IsReader { get; }
-        bool IsWriter { get; }
-    }
-
-    public interface INetworkSerializable
-    {
-        void NetworkSerialize<T>(BufferSerializer<T> serializer) where T : IReaderWriter;
-    }
-
-    public struct BufferSerializer<TReaderWriter> where TReaderWriter : IReaderWriter
-    {
-        public bool IsReader => false;
-        public bool IsWriter => true;
-        public void SerializeValue(ref string s, bool oneByteChars = false) { }
-        public void SerializeValue<T>(ref T value) { }
-        public void SerializeValue<T>(ref T[] value) { }
-        public void SerializeNetworkSerializable<T>(ref T value) where T : INetworkSerializable, new() { }
-    }
 }

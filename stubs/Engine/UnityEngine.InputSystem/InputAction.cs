@@ -12,9 +12,6 @@ namespace UnityEngine.InputSystem
             InputActionPhase _phase;
             internal CallbackContext(InputAction action, InputActionPhase phase) { _action = action; _phase = phase; }
             public InputAction action => _action;
-            public bool started => _phase == InputActionPhase.Started;
-            public bool performed => _phase == InputActionPhase.Performed;
-            public bool canceled => _phase == InputActionPhase.Canceled;
             public T ReadValue<T>() where T : struct => _action == null ? default : _action.ReadValue<T>();
         }
 
@@ -31,15 +28,6 @@ namespace UnityEngine.InputSystem
         public InputAction(string name = null) { this.name = name; }
 
         public void Enable() => enabled = true;
-
-        public void Disable()
-        {
-            if (!enabled)
-                return;
-            if (_pressed)
-                Release();
-            enabled = false;
-        }
 
         public void Perform(object value = null)
         {

@@ -2,7 +2,6 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 namespace UnityEngine.Networking
 {
@@ -13,16 +12,9 @@ namespace UnityEngine.Networking
         public byte[] data => _data;
     }
 
-    public class UploadHandlerRaw : UploadHandler
-    {
-        public UploadHandlerRaw(byte[] data) { _data = data; }
-    }
-
     public class DownloadHandler
     {
         internal byte[] _data = new byte[0];
-        public byte[] data => _data;
-        public string text => Encoding.UTF8.GetString(_data);
     }
 
     public class DownloadHandlerBuffer : DownloadHandler { }
@@ -46,7 +38,6 @@ namespace UnityEngine.Networking
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
         public long responseCode { get; private set; }
-        public bool isDone => _task != null && _task.IsCompleted;
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler = null, UploadHandler uploadHandler = null)
         {
@@ -57,13 +48,6 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer());
-
-        public static UnityWebRequest Post(string uri, string postData, string contentType) =>
-            new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = contentType });
-
-        public static UnityWebRequest Post(string uri, string postData) =>
-            Post(uri, EscapeURL(postData), "application/x-www-form-urlencoded");
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
 

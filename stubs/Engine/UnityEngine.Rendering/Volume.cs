@@ -32,8 +32,6 @@ namespace UnityEngine.Rendering
             component = null;
             return false;
         }
-        public T Add<T>(bool overrides = false) where T : VolumeComponent, new() { T c = new T(); components.Add(c); return c; }
-        public bool Has<T>() where T : VolumeComponent => TryGet<T>(out _);
     }
 
     public class Volume : Behaviour

@@ -13,7 +13,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed
         {
             add { if (isDone) value(this); else _completed += value; }
@@ -93,7 +92,6 @@ namespace UnityEngine.SceneManagement
             else Load(sceneName, mode);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!_builders.ContainsKey(sceneName)) { NotFound(sceneName); return null; }

@@ -20,17 +20,10 @@ namespace UnityEngine.UI
         public float fillAmount { get => _fillAmount; set => _fillAmount = Math.Clamp(value, 0f, 1f); }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-    }
-
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
     }
-
-    public class Mask : UIBehaviour { }
 
     public struct Navigation
     {
@@ -151,16 +144,9 @@ namespace UnityEngine.UI
         public virtual void OnScroll(PointerEventData data) => verticalNormalizedPosition += data.scrollDelta.y * 0.1f;
     }
 
-    public class CanvasScaler : UIBehaviour { }
-
     public abstract class LayoutGroup : UIBehaviour { }
 
     public class GridLayoutGroup : LayoutGroup { }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
     public class ContentSizeFitter : UIBehaviour { }
 

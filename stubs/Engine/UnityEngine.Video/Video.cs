@@ -25,7 +25,6 @@ namespace UnityEngine.Video
             isPrepared = true; isPlaying = true; isPaused = false;
             if (!_playing.Contains(this)) _playing.Add(this);
         }
-        public void Pause() { isPlaying = false; isPaused = true; }
         public void Stop() { isPlaying = false; isPaused = false; time = 0; _playing.Remove(this); }
 
         internal static void StepAll(float unscaledDeltaTime)

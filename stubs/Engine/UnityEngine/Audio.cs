@@ -13,12 +13,8 @@ namespace UnityEngine
         public bool loop, mute, playOnAwake = true;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Play(ulong delay) => isPlaying = true;
-        public void PlayDelayed(float delay) => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public class AudioListener : Behaviour
@@ -32,6 +28,5 @@ namespace UnityEngine.Audio
     {
         readonly System.Collections.Generic.Dictionary<string, float> _values = new System.Collections.Generic.Dictionary<string, float>();
         public bool SetFloat(string name, float value) { _values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
     }
 }

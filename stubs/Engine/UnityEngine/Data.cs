@@ -28,11 +28,7 @@ namespace UnityEngine
         static Store Data => _store ??= File.Exists(FilePath) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(FilePath)) : new Store();
         internal static void ResetCache() => _store = null;
 
-        public static void SetInt(string key, int value) { DeleteKey(key); Data.i[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { DeleteKey(key); Data.f[key] = value; Save(); }
         public static void SetString(string key, string value) { DeleteKey(key); Data.s[key] = value; Save(); }
-        public static int GetInt(string key, int defaultValue = 0) => Data.i.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.f.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.s.TryGetValue(key, out var v) ? v : defaultValue;
         public static void DeleteKey(string key) { Data.i.Remove(key); Data.f.Remove(key); Data.s.Remove(key); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data));

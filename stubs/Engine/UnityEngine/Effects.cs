@@ -22,15 +22,12 @@ namespace UnityEngine
             readonly ParticleSystem _ps;
             internal MainModule(ParticleSystem ps) { _ps = ps; }
             public MinMaxGradient startColor { get => _ps._startColor; set => _ps._startColor = value; }
-            public bool loop { get => _ps._loop; set => _ps._loop = value; }
-            public float duration => _ps._duration;
             public float simulationSpeed { get => _ps._simulationSpeed; set => _ps._simulationSpeed = value; }
         }
         public struct EmissionModule
         {
             readonly ParticleSystem _ps;
             internal EmissionModule(ParticleSystem ps) { _ps = ps; }
-            public bool enabled { get => _ps._emissionEnabled; set => _ps._emissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => _ps._rateOverTime; set => _ps._rateOverTime = value; }
         }
         MinMaxGradient _startColor = Color.white;
@@ -42,8 +39,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play(bool withChildren = true) { isPlaying = true; if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = true; }
         public void Stop(bool withChildren = true) { isPlaying = false; if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = false; }
-        public void Pause(bool withChildren = true) => isPlaying = false;
-        public void Clear(bool withChildren = true) { }
     }
 
     public class ParticleSystemRenderer : Renderer
@@ -62,9 +57,6 @@ namespace UnityEngine
         T Get<T>(string n) => _params.TryGetValue(n, out object v) && v is T t ? t : default;
         public void SetBool(string n, bool v) => _params[n] = v;
         public bool GetBool(string n) => Get<bool>(n);
-        public void SetFloat(string n, float v) => _params[n] = v;
-        public void SetFloat(string n, float v, float dampTime, float deltaTime) => _params[n] = v;
-        public float GetFloat(string n) => Get<float>(n);
         public void SetInteger(string n, int v) => _params[n] = v;
         public void SetTrigger(string n) => _params[n] = true;
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => CurrentState = stateName;
@@ -82,9 +74,7 @@ namespace UnityEngine
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
         public bool isPlaying { get; private set; }
         public AnimationState this[string name] => _states.TryGetValue(name, out AnimationState s) ? s : _states[name] = new AnimationState { name = name };
-        public bool Play() { isPlaying = true; return true; }
         public bool Play(string name) { this[name].enabled = true; isPlaying = true; return true; }
-        public void Stop() => isPlaying = false;
     }
 
     public class TerrainLayer : Object

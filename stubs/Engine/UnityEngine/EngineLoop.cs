@@ -444,8 +444,6 @@ namespace UnityEngine
             foreach (var i in _invokes) if (i.b == (object)b && (name == null || i.name == name)) { i.done = true; _dirty = true; }
         }
 
-        internal static bool IsInvoking(MonoBehaviour b, string name) => _invokes.Any(i => !i.done && i.b == (object)b && (name == null || i.name == name));
-
         static void RunInvokes()
         {
             foreach (var i in _invokes.ToArray())

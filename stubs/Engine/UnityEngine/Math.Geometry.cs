@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Bounds, Ray, Plane, Rect, GeometryUtility and a seedable UnityEngine.Random.
+// Stand-in for the Unity engine: Bounds, Ray, Plane, Rect, GeometryUtility and UnityEngine.Random.
 using System;
 using System.Globalization;
 namespace UnityEngine
@@ -26,7 +26,6 @@ namespace UnityEngine
         public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
         public void Encapsulate(Bounds b) { Encapsulate(b.center - b.extents); Encapsulate(b.center + b.extents); }
         public void Expand(float amount) => _extents += new Vector3(amount, amount, amount) * 0.5f;
-        public void Expand(Vector3 amount) => _extents += amount * 0.5f;
         public Vector3 ClosestPoint(Vector3 p)
         {
             Vector3 a = min, b = max;
@@ -54,37 +53,14 @@ namespace UnityEngine
     {
         Vector3 _normal; float _distance;
         public Plane(Vector3 inNormal, Vector3 inPoint) { _normal = inNormal.normalized; _distance = -Vector3.Dot(_normal, inPoint); }
-        public Plane(Vector3 inNormal, float d) { _normal = inNormal.normalized; _distance = d; }
-        public Plane(Vector3 a, Vector3 b, Vector3 c) { _normal = Vector3.Cross(b - a, c - a).normalized; _distance = -Vector3.Dot(_normal, a); }
         public Vector3 normal { get => _normal; set => _normal = value; }
-        public float distance { get => _distance; set => _distance = value; }
         public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(_normal, p) + _distance;
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vd = Vector3.Dot(ray.direction, _normal), nd = -Vector3.Dot(ray.origin, _normal) - _distance;
-            if (MathF.Abs(vd) < Mathf.Epsilon) { enter = 0f; return false; }
-            enter = nd / vd;
-            return enter > 0f;
-        }
     }
 
     public struct Rect : IEquatable<Rect>
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-        public static Rect zero => new Rect(0, 0, 0, 0);
-        public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
-        public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public Vector2 min => new Vector2(xMin, yMin);
-        public Vector2 max => new Vector2(xMax, yMax);
-        public float xMin { get => MathF.Min(x, x + width); set { float m = xMax; x = value; width = m - x; } }
-        public float yMin { get => MathF.Min(y, y + height); set { float m = yMax; y = value; height = m - y; } }
-        public float xMax { get => MathF.Max(x, x + width); set => width = value - x; }
-        public float yMax { get => MathF.Max(y, y + height); set => height = value - y; }
-        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-        public bool Contains(Vector3 p) => Contains((Vector2)p);
         public static bool operator ==(Rect a, Rect b) => a.Equals(b);
         public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
         public bool Equals(Rect o) => x == o.x && y == o.y && width == o.width && height == o.height;
@@ -95,7 +71,6 @@ namespace UnityEngine
 
     public static class GeometryUtility
     {
-        public static Plane[] CalculateFrustumPlanes(Camera camera) { Plane[] p = new Plane[6]; CalculateFrustumPlanes(camera, p); return p; }
         public static void CalculateFrustumPlanes(Camera camera, Plane[] planes)
         {
             Transform t = camera.transform;
@@ -131,8 +106,6 @@ namespace UnityEngine
             State s; s.s0 = (uint)seed; s.s1 = s.s0 * 1812433253u + 1u; s.s2 = s.s1 * 1812433253u + 1u; s.s3 = s.s2 * 1812433253u + 1u;
             return s;
         }
-        public static State state { get => _s; set => _s = value; }
-        public static void InitState(int seed) => _s = Seed(seed);
         static uint Next()
         {
             uint t = _s.s0 ^ (_s.s0 << 11);
@@ -147,14 +120,6 @@ namespace UnityEngine
             if (min == max) return min;
             if (max < min) return min - (int)(Next() % (uint)(min - max));
             return min + (int)(Next() % (uint)(max - min));
-        }
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), a = Range(0f, MathF.PI * 2f), r = MathF.Sqrt(1f - z * z);
-                return new Vector3(r * MathF.Cos(a), r * MathF.Sin(a), z);
-            }
         }
         public static Vector2 insideUnitCircle
         {

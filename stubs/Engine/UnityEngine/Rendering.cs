@@ -92,17 +92,12 @@ namespace UnityEngine
         }
         T Get<T>(string n) => _props.TryGetValue(n, out object v) && v is T t ? t : default;
         public bool HasProperty(string n) => _props.ContainsKey(n);
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Color GetColor(string n) => Get<Color>(n);
         public void SetColor(string n, Color v) => _props[n] = v;
         public float GetFloat(string n) => _props.TryGetValue(n, out object v) ? Convert.ToSingle(v) : 0f;
         public void SetFloat(string n, float v) => _props[n] = v;
-        public int GetInt(string n) => (int)GetFloat(n);
-        public void SetInt(string n, int v) => _props[n] = (float)v;
         public Texture GetTexture(string n) => Get<Texture>(n);
         public void SetTexture(string n, Texture v) => _props[n] = v;
-        public Vector4 GetVector(string n) => Get<Vector4>(n);
-        public void SetVector(string n, Vector4 v) => _props[n] = v;
         public void Lerp(Material start, Material end, float t)
         {
             foreach (var p in start._props)
@@ -138,16 +133,12 @@ namespace UnityEngine
     {
         public static RenderTexture active;
         public int depth;
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public bool Create() => true;
-        public void Release() { }
     }
 
     public class Sprite : Object
     {
         public Texture2D texture;
         public Rect rect;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
