@@ -14,5 +14,6 @@ namespace SpaceCraft
         public int terraTokens;
         public int allTimeTerraTokens;
         public bool tradingActivated;
+        public string unlockedGroups;
     }
 }

@@ -115,10 +115,14 @@ namespace SpaceCraft
             Managers.GetManager<TerrainVisualsHandler>().StoreTerrainDataFromDb(JSONExport.ReadSectionList<JsonableTerrainLayer>(saveFileName, JSONExport.SectionTerrainLayers));
             ProceduralInstancesHandler.Instance.DeserializeInstances(JSONExport.ReadSectionList<JsonableProceduralInstance>(saveFileName, JSONExport.SectionProceduralInstances));
             MessagesHandler.Instance.SetReceivedMessages(JSONExport.ReadSectionList<Message>(saveFileName, JSONExport.SectionMessages));
-            JsonableWorldState tokensState = _savedWorldState ?? new JsonableWorldState();
-            TokensHandler.Instance.SetTotalTokens(tokensState.terraTokens);
-            TokensHandler.Instance.SetAllTimeTokensNumber(tokensState.allTimeTerraTokens);
-            TokensHandler.Instance.SetIsTradingActivated(tokensState.tradingActivated);
+            JsonableWorldState worldState = _savedWorldState ?? new JsonableWorldState();
+            TokensHandler.Instance.SetTotalTokens(worldState.terraTokens);
+            TokensHandler.Instance.SetAllTimeTokensNumber(worldState.allTimeTerraTokens);
+            TokensHandler.Instance.SetIsTradingActivated(worldState.tradingActivated);
+            foreach (string groupId in (worldState.unlockedGroups ?? "").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                UnlockedGroupsHandler.Instance.UnlockGroupGlobally(GroupsHandler.GetGroupViaId(groupId), false);
+            }
         }
 
         /// <summary>
@@ -131,6 +135,7 @@ namespace SpaceCraft
             worldState.terraTokens = TokensHandler.Instance.GetTokensNumber();
             worldState.allTimeTerraTokens = TokensHandler.Instance.GetAllTimeTokensNumber();
             worldState.tradingActivated = TokensHandler.Instance.GetIsTradingActivated();
+            worldState.unlockedGroups = string.Join(",", UnlockedGroupsHandler.Instance.GetGloballyUnlockedGroups().ConvertAll(group => group.id));
             List<Message> messages = new List<Message>();
             for (int i = 0; i < MessagesHandler.Instance.GetReceivedMessageCount(); i++)
             {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Unity.Netcode;
 
 namespace SpaceCraft
@@ -46,5 +47,15 @@ namespace SpaceCraft
         }
 
         public bool IsGloballyUnlocked(Group group) => _globallyUnlockedGroups.Contains(group.stableHashCode);
+
+        public List<Group> GetGloballyUnlockedGroups()
+        {
+            List<Group> groups = new List<Group>();
+            foreach (int hash in _globallyUnlockedGroups)
+            {
+                groups.Add(GroupsHandler.GetGroupFromHash(hash));
+            }
+            return groups;
+        }
     }
 }

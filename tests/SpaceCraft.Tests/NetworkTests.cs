@@ -50,6 +50,7 @@ namespace SpaceCraft.Tests
 
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
             Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
+            Assert.StartsWith("Network error: ", GameObject.Find("ErrorText").GetComponent<TMP_Text>().text);
             intro = Find<Intro>();
             Click(intro.baseContainer, "ButtonMultiplayer");
             Game.Frames(1);

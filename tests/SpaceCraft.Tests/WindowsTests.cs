@@ -136,6 +136,8 @@ namespace SpaceCraft.Tests
             Assert.True(teleporter.GetIsGloballyUnlocked());
             Assert.Empty(Backpack().GetInsideWorldObjects());
             Assert.False(blueprints.IsOpen);
+            SaveAndReload();
+            Assert.True(teleporter.GetIsGloballyUnlocked());
         }
 
         [Fact]
