@@ -148,7 +148,7 @@ namespace SpaceCraft.Example
 
         /// <summary>
         /// Around the spawn (0, 2, 0), each in its own direction within reach: an item to pick up, a rock to mine, water to drink, buildings to deconstruct, a trash bin,
-        /// an explosive and what it blows up, a sign, a lever and its door, a ladder, info signs, and the volumes of
+        /// an explosive and what it blows up, a sign, a lever and its door with its lights and signs, a ladder, info signs, and the volumes of
         /// a livable place, a lake and the underground.
         /// </summary>
         static void BuildPlayerWorld(GameObject root)
@@ -241,6 +241,20 @@ namespace SpaceCraft.Example
             doorEvent.enableOnEvent = new List<GameObject>();
             doorEvent.linkedStoryEvent = ScriptableObject.CreateInstance<StoryEventData>();
             doorEvent.linkedStoryEvent.id = "OpenTheDoor";
+            GameEventBlink doorLights = Child("DoorLights", root).AddComponent<GameEventBlink>();
+            doorLights.transform.position = new Vector3(-4.5f, 4, 6);
+            doorLights.toBlinkGameObjects = new List<GameObject> { Child("Light", doorLights.gameObject) };
+            doorLights.eventSpeed = 0.5f;
+            doorLights.particlesOnEvent = new List<ParticleSystem>();
+            doorLights.soundsOnEvent = new List<AudioSource>();
+            doorLights.linkedStoryEvent = doorEvent.linkedStoryEvent;
+            GameEventShowDependingOnStoryEvent doorSigns = Child("DoorSigns", root).AddComponent<GameEventShowDependingOnStoryEvent>();
+            doorSigns.transform.position = new Vector3(-7.5f, 3, 6);
+            doorSigns.toShowWhenStoryEventIsSet = new List<GameObject> { Child("Open", doorSigns.gameObject) };
+            doorSigns.toHideWhenStoryEventIsSet = new List<GameObject> { Child("Closed", doorSigns.gameObject) };
+            doorSigns.particlesOnEvent = new List<ParticleSystem>();
+            doorSigns.soundsOnEvent = new List<AudioSource>();
+            doorSigns.linkedStoryEvent = doorEvent.linkedStoryEvent;
             GameObject lever = Child("Lever", root);
             lever.transform.position = new Vector3(-1.8f, 2.8f, -1.8f);
             lever.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);

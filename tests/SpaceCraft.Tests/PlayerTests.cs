@@ -341,15 +341,24 @@ namespace SpaceCraft.Tests
         {
             StartSession();
             GameObject door = World("Door");
+            GameObject light = World("DoorLights/Light");
+            bool lit = light.activeSelf;
+            Game.Frames(31);
+            Assert.NotEqual(lit, light.activeSelf);
+            Assert.False(World("DoorSigns/Open").activeSelf);
 
             Aim("Lever");
             Press(MainScene.ActionInput);
             Game.Frames(60);
             Assert.NotEqual(new Vector3(-6, 2, 6), door.transform.position);
+            Assert.False(World("DoorSigns/Closed").activeSelf);
+            Assert.True(World("DoorSigns/Open").activeSelf);
             Game.Frames(120);
 
             Assert.True(Vector3.Distance(new Vector3(-6, 6, 6), door.transform.position) < 0.001f);
             Assert.False(door.GetComponent<GameEvent>().enabled);
+            Game.Frames(31);
+            Assert.True(light.activeSelf);
         }
 
         [Fact]
