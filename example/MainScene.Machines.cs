@@ -45,8 +45,11 @@ namespace SpaceCraft.Example
         /// <summary>
         /// The constructibles' prefabs persist from one scene load to the next: they get their parts once. Each gets the
         /// rules of its ghost: it sits where the aim meets a surface, and not where its detector overlaps something. Its
-        /// triggers (detector, snaps) start 0.1 above its base: a trigger of the ghost touching the ground would block it.
-        /// A foundation is a solid floor, which another ghost's detector overlaps.
+        /// triggers (detector, snaps) start 0.1 above its base and the detector keeps 0.05 inside its sides: a trigger of
+        /// the ghost touching the ground, or a building flush beside it, would block it. A foundation is a solid floor,
+        /// which another ghost's detector overlaps; its snaps sit above that floor. A pod sits on a grid and has a wall
+        /// panel; a door is a panel: its ghost goes on a pod's wall, with none of the ground rules. A container shows one
+        /// of two states, after its setting.
         /// </summary>
         static void DecorateConstructibles()
         {
@@ -56,6 +59,10 @@ namespace SpaceCraft.Example
             }
             foreach (string id in Constructibles)
             {
+                if (id == "Door")
+                {
+                    continue;
+                }
                 GameObject prefab = Resources.Load<GameObject>(PrefabsFolder + id);
                 prefab.AddComponent<ConstraintOnSurfaces>().allowedTaggedSurfaces = new List<DataConfig.HomemadeTag>();
                 prefab.AddComponent<ConstraintNotColliding>();
@@ -64,7 +71,7 @@ namespace SpaceCraft.Example
                 BoxCollider detectorBox = detector.AddComponent<BoxCollider>();
                 detectorBox.isTrigger = true;
                 detectorBox.center = new Vector3(0, 1.6f, 0);
-                detectorBox.size = new Vector3(3, 3, 3);
+                detectorBox.size = new Vector3(2.9f, 3, 2.9f);
                 Child("Lights", prefab).AddComponent<DestroyIfGhost>();
             }
             GameObject foundation = Resources.Load<GameObject>(PrefabsFolder + "Foundation");
@@ -72,14 +79,34 @@ namespace SpaceCraft.Example
             floor.center = new Vector3(0, 0.25f, 0);
             floor.size = new Vector3(3, 0.5f, 3);
             SnapPoint snapPoint = IgnoredByRays(Child("SnapPoint", foundation)).AddComponent<SnapPoint>();
-            snapPoint.transform.localPosition = new Vector3(-1.5f, 0.6f, 0);
+            snapPoint.transform.localPosition = new Vector3(-1.5f, 1, 0);
             snapPoint.identifiersToSnap = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
-            snapPoint.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            SnapTrigger(snapPoint.gameObject);
             SnapReceiver snapReceiver = IgnoredByRays(Child("SnapReceiver", foundation)).AddComponent<SnapReceiver>();
-            snapReceiver.transform.localPosition = new Vector3(1.5f, 0.6f, 0);
+            snapReceiver.transform.localPosition = new Vector3(1.5f, 1, 0);
             snapReceiver.snapsIdentifiers = new List<DataConfig.SnapsIdentifier> { DataConfig.SnapsIdentifier.Foundation };
-            snapReceiver.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            SnapTrigger(snapReceiver.gameObject);
             Child("SnapTarget", snapReceiver.gameObject);
+
+            GameObject pod = Resources.Load<GameObject>(PrefabsFolder + "Pod");
+            ConstraintOnGrid grid = pod.AddComponent<ConstraintOnGrid>();
+            grid.gridSize = 1;
+            grid.noYAxis = true;
+            Panel wall = Child("Wall", pod).AddComponent<Panel>();
+            wall.gameObject.layer = LayerMask.NameToLayer(GameConfig.layerPanelName);
+            wall.transform.localPosition = new Vector3(1.45f, 1.5f, 0);
+            wall.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 2.9f, 2.9f);
+            wall.panelType = DataConfig.BuildPanelType.Wall;
+            wall.subPanelType = DataConfig.BuildPanelSubType.WallPlain;
+            wall.subPanelsModels = new List<GameObject> { null, null, Child("Plain", wall.gameObject), null, Child("Door", wall.gameObject) };
+            wall.subPanelsModels[4].SetActive(false);
+            ConstraintSamePanel door = Resources.Load<GameObject>(PrefabsFolder + "Door").AddComponent<ConstraintSamePanel>();
+            door.panelType = DataConfig.BuildPanelType.Wall;
+            door.panelSubType = DataConfig.BuildPanelSubType.WallDoor;
+
+            GameObject container = Resources.Load<GameObject>(PrefabsFolder + "Container1");
+            container.AddComponent<SettingProxy>();
+            container.AddComponent<WorldObjectMultipleStates>().states = new List<GameObject> { Child("State0", container), Child("State1", container) };
 
             BuildDrill(Resources.Load<GameObject>(PrefabsFolder + "Drill1"));
             BuildAutoCrafter(Resources.Load<GameObject>(PrefabsFolder + "AutoCrafter1"));
@@ -193,6 +220,14 @@ namespace SpaceCraft.Example
             ActionGroupSelector selector = lever.AddComponent<ActionGroupSelector>();
             selector.isAutoCrafter = true;
             selector.oreList = new List<GroupData>();
+        }
+
+        /// <summary>A snap's trigger, small enough to stay clear of the floor and of the next snap.</summary>
+        static void SnapTrigger(GameObject snap)
+        {
+            BoxCollider trigger = snap.AddComponent<BoxCollider>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector3(0.5f, 0.5f, 0.5f);
         }
 
         static GameObject IgnoredByRays(GameObject gameObject)

@@ -23,7 +23,7 @@ namespace SpaceCraft
 
         public enum BuildPanelType { Null, Wall, Floor }
 
-        public enum BuildPanelSubType { Null, WallNull, WallPlain, WallWindow }
+        public enum BuildPanelSubType { Null, WallNull, WallPlain, WallWindow, WallDoor }
 
         public enum EffectOnPlayerType { Null }
 

@@ -65,13 +65,14 @@ namespace SpaceCraft
         }
 
         /// <summary>
-        /// A panel of another building standing in the same place opens up, with this one.
+        /// A panel of another building standing in the same place opens up, with this one; the ghost this building was
+        /// placed from is no building.
         /// </summary>
         public void ChangePanelAndContigousPanel()
         {
             foreach (Panel panel in FindObjectsByType<Panel>(FindObjectsSortMode.None))
             {
-                if (panel.transform.root != transform.root && panel.panelType == panelType && Vector3.Distance(panel.transform.position, transform.position) < 0.1f)
+                if (panel.transform.root != transform.root && panel.GetComponentInParent<ConstructibleGhost>() == null && panel.panelType == panelType && Vector3.Distance(panel.transform.position, transform.position) < 0.1f)
                 {
                     panel.ChangePanel(DataConfig.BuildPanelSubType.WallNull, true, false);
                     ChangePanel(DataConfig.BuildPanelSubType.WallNull, true, false);

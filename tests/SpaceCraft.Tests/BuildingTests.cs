@@ -43,7 +43,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void F1_PlacingOnAnotherBuildingOrOffTheSurfaceIsRefusedAndCancellingDropsTheGhost()
+        public void F1_PlacingOnAnotherBuildingOrOffTheSurfaceIsRefusedCancellingDropsTheGhostAndANeighbourSnaps()
         {
             StartSession();
             Add("Iron", Backpack());
@@ -64,10 +64,44 @@ namespace SpaceCraft.Tests
             Press(MainScene.CancelActionInput);
             Assert.False(Player.GetPlayerBuilder().GetIsGhostExisting());
             Assert.Null(Object.FindFirstObjectByType<ConstructibleGhost>());
+
+            Choose("Foundation");
+            Aim(Spot + new Vector3(3.4f, 0, 0.3f), 40);
+            Press(MainScene.ActionInput);
+            Vector3 snapped = Placed("Foundation")[1].GetPosition();
+            Assert.Equal(Spot.x + 3, snapped.x, 3);
+            Assert.Equal(Spot.z, snapped.z, 3);
         }
 
         [Fact]
-        public void F2_AWorldObjectIsCreatedDroppedFoundByIdAndPositionAndDestroyed()
+        public void F1_APodSitsOnTheGridAndADoorTakesItsWallPanel()
+        {
+            StartSession();
+            for (int iron = 0; iron < 3; iron++)
+            {
+                Add("Iron", Backpack());
+            }
+            WalkAndAim(Spot + new Vector3(6, 0, 0), Spot + new Vector3(0.4f, 0, 0.3f));
+            Choose("Pod");
+            Game.Frames(20);
+            Press(MainScene.ActionInput);
+            Vector3 pod = Assert.Single(Placed("Pod")).GetPosition();
+            Assert.Equal((Spot.x, Spot.z), (pod.x, pod.z));
+
+            Panel wall = Find<Panel>();
+            Aim(wall.transform.position);
+            Choose("Door");
+            Game.Frames(20);
+            Press(MainScene.ActionInput);
+            Assert.Equal(DataConfig.BuildPanelSubType.WallDoor, wall.GetSubPanelType());
+            Assert.Empty(Backpack().GetInsideWorldObjects());
+
+            SaveAndReload();
+            Assert.Equal(DataConfig.BuildPanelSubType.WallDoor, Find<Panel>().GetSubPanelType());
+        }
+
+        [Fact]
+        public void F2_AWorldObjectIsCreatedDroppedFoundByIdAndPositionDestroyedAndKeepsTheStateShown()
         {
             StartSession();
             WorldObject iron = WorldObjectsHandler.Instance.CreateNewWorldObject(GroupsHandler.GetGroupViaId("Iron"));
@@ -84,6 +118,12 @@ namespace SpaceCraft.Tests
             Game.Frames(2);
             Assert.Null(WorldObjectsHandler.Instance.GetWorldObjectViaId(iron.GetId()));
             Assert.True(dropped == null);
+
+            Create("Container1", Spot).GetGameObject().GetComponent<WorldObjectMultipleStates>().SetStateIndex(1);
+            SaveAndReload();
+            WorldObjectMultipleStates states = Find<WorldObjectMultipleStates>();
+            Assert.Equal(1, states.GetStateIndex());
+            Assert.Equal(new[] { false, true }, states.states.ConvertAll(state => state.activeSelf));
         }
     }
 }
