@@ -197,6 +197,8 @@ namespace SpaceCraft.Example
             FlockController flock = new GameObject("Flock").AddComponent<FlockController>();
             flock.transform.position = FlockPosition;
             flock.area = Trigger(flock.gameObject, 30);
+            // Kept out of the ground rays: a walker's starts 0.25 above its spot, which may lie at the area's top.
+            flock.gameObject.layer = LayerMask.NameToLayer(GameConfig.layerIgnoreRaycast);
             GameObject insect = Child("Butterfly", flock.gameObject);
             insect.AddComponent<Animation>();
             FlockChildInsect flyer = insect.AddComponent<FlockChildInsect>();
@@ -248,7 +250,9 @@ namespace SpaceCraft.Example
             appear.startShowingAt = 20;
             appear.fullShowingAt = 5;
             appear.materialBaseTextureId = "";
-            Renderer("Sign", new GameObject("Signs")).gameObject.AddComponent<LookAtCamOnStart>();
+            MeshRenderer sign = Renderer("Sign", new GameObject("Signs"));
+            sign.transform.position = new Vector3(0, 3, 2);
+            sign.gameObject.AddComponent<LookAtCamOnStart>();
             GameObject helperMesh = new GameObject("EditorMarker");
             helperMesh.AddComponent<MeshFilter>();
             helperMesh.AddComponent<MeshRenderer>();

@@ -81,6 +81,8 @@ namespace SpaceCraft.Tests
             Assert.Equal(1f, beacon.GetFloat("_threshold"));
             Assert.Null(Named("EditorMarker").GetComponent<MeshRenderer>());
             Assert.False(billboard.activeSelf);
+            Transform sign = Find<LookAtCamOnStart>().transform, view = Camera.main.transform;
+            Assert.True(Vector3.Dot(sign.forward, (view.position - sign.position).normalized) > 0.999f);
 
             billboard.GetComponent<ShowMeAfterDelay>().SetDelay(1);
             MovePlayer(new Vector3(0, 0, 20));
@@ -121,6 +123,7 @@ namespace SpaceCraft.Tests
             Image overlay = Object.FindFirstObjectByType<SceneIntro>().dyingOveraly;
             Seconds(4.5f);
             Assert.Equal(1f, overlay.color.a);
+            Assert.True(Named("LooseCrate").GetComponent<Rigidbody>().velocity.y > 0);
             Seconds(2);
             Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the per-frame step of the physics triggers and video players, called once a frame by EngineLoop.
+// Stand-in for the Unity engine: the per-frame step of the physics triggers, renderer visibility and video players, called once a frame by EngineLoop.
 namespace UnityEngine
 {
     public static class EngineSystems
@@ -6,6 +6,7 @@ namespace UnityEngine
         public static void Step()
         {
             Physics.UpdateTriggers();
+            Renderer.UpdateVisibility();
             Video.VideoPlayer.StepAll(Time.unscaledDeltaTime);
         }
     }

@@ -137,7 +137,10 @@ namespace UnityEngine
         public bool isKinematic, useGravity = true, detectCollisions = true;
         public float drag, angularDrag = 0.05f;
         public Vector3 velocity, angularVelocity;
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (!isKinematic) velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime;
+        }
     }
 
     public static class Physics

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: rendering, inert (state only): renderers, meshes, materials, shaders, textures, cameras, lights.
+// Stand-in for the Unity engine: rendering, inert (state only): renderers, meshes, materials, shaders, textures, cameras, lights;
+// a renderer is told when its bounds' centre comes into the view of an enabled camera.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
@@ -62,6 +63,17 @@ namespace UnityEngine
                 return b;
             }
             set => _bounds = value;
+        }
+        [NonSerialized] bool _seen;
+        internal static void UpdateVisibility()
+        {
+            Camera[] cameras = Array.FindAll(FindObjectsByType<Camera>(FindObjectsSortMode.None), c => c.isActiveAndEnabled);
+            foreach (Renderer r in FindObjectsByType<Renderer>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+            {
+                bool seen = r.enabled && r.gameObject.activeInHierarchy && Array.Exists(cameras, c => c.Sees(r.bounds.center));
+                if (seen && !r._seen) r.gameObject.SendMessage("OnBecameVisible");
+                r._seen = seen;
+            }
         }
     }
 
@@ -168,6 +180,11 @@ namespace UnityEngine
             Quaternion q = transform.rotation;
             Vector3 d = q * new Vector3((2f * p.x - 1f) * th, (2f * p.y - 1f) * tv, 1f);
             return new Ray(transform.position + d * nearClipPlane, d);
+        }
+        internal bool Sees(Vector3 p)
+        {
+            Vector3 v = WorldToViewportPoint(p);
+            return v.z >= nearClipPlane && v.z <= farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
         }
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
