@@ -50,7 +50,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void G2_AnAutoCrafterCraftsItsLinkedRecipeFromItemsInRange()
+        public void D7_G2_AnAutoCrafterLinkedWithItsLeverSelectorCraftsItsRecipeFromItemsInRange()
         {
             StartSession();
             WorldObject autoCrafter = Create("AutoCrafter1", Site);
