@@ -21,8 +21,10 @@ namespace SpaceCraft.Example
 
         public static void Register()
         {
+            Controls.Build();
             SceneManager.RegisterScene("Intro", IntroScene.Build);
             SceneManager.RegisterScene(GameConfig.mainSceneName, MainScene.Build);
+            SceneManager.RegisterScene(IntroScene.CutsceneName, IntroScene.BuildCutscene);
         }
 
         public static void Frames(int count, float deltaSeconds = 1f / 60f)

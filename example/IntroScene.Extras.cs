@@ -18,8 +18,6 @@ namespace SpaceCraft.Example
 
         static void BuildJoinAndNewsletter(Intro intro, GameObject menu)
         {
-            SceneManager.RegisterScene(CutsceneName, BuildCutscene);
-
             MultiplayerMenu multiplayer = intro.multiplayerMenu.AddComponent<MultiplayerMenu>();
             multiplayer.playerName = Ui("PlayerNameInput", intro.multiplayerMenu).AddComponent<TMP_InputField>();
             multiplayer.server = Ui("ServerInput", intro.multiplayerMenu).AddComponent<TMP_InputField>();
@@ -41,7 +39,7 @@ namespace SpaceCraft.Example
         }
 
         /// <summary>The crash cutscene: the pod's lights and sparks grow, metal rattles, then a fade to black and the impact.</summary>
-        static void BuildCutscene()
+        internal static void BuildCutscene()
         {
             RenderSettings.skybox ??= new Material((Shader)null);
             GameObject managers = new GameObject("Managers");

@@ -14,21 +14,14 @@ namespace SpaceCraft.Example
     /// </summary>
     public static partial class IntroScene
     {
-        /// <summary>Input the host performs as a device would: gamepad delete/details on a save, cancel, F1, any gamepad or mouse input.</summary>
-        public static InputAction SaveDelete, SaveDetails, Cancel, PressF1;
-
         public static void Build()
         {
             // The network manager stands in the first scene and lives on through the others.
             if (Unity.Netcode.NetworkManager.Singleton == null) Object.Instantiate(MainScene.NetworkManagerPrefab);
-            SaveDelete = new InputAction("SaveDelete");
-            SaveDetails = new InputAction("SaveDetails");
-            PressF1 = new InputAction("PressF1");
 
             new GameObject("EventSystem").AddComponent<EventSystem>();
 
             MainScene.BuildGamepadConfig();
-            Cancel = MainScene.Cancel;
 
             GameObject managers = new GameObject("Managers");
             managers.tag = "Manager";
@@ -39,8 +32,7 @@ namespace SpaceCraft.Example
             IntroGameFeedback feedback = managers.AddComponent<IntroGameFeedback>();
             feedback.soundContainer = audio.uiAudioSource;
             managers.AddComponent<IntroPressKeys>();
-            PressF1.Enable();
-            PressF1.performed += context => managers.SendMessage("OnPressF1");
+            managers.AddComponent<PlayerInput>().actions = InputSystem.actions;
 
             IntroChangePlanet planetPreview = new GameObject("MenuPlanet").AddComponent<IntroChangePlanet>();
             planetPreview.planet = Renderer("Planet", planetPreview.gameObject);
@@ -130,8 +122,8 @@ namespace SpaceCraft.Example
 
             selector.toShowOnLoading = new List<GameObject> { intro.loadingContainer };
             selector.prefabSaveDisplayer = BuildSaveDisplayerPrefab();
-            selector.saveDeleteInput = InputActionReference.Create(SaveDelete);
-            selector.saveDetailsInput = InputActionReference.Create(SaveDetails);
+            selector.saveDeleteInput = Controls.Reference("SaveDelete");
+            selector.saveDetailsInput = Controls.Reference("SaveDetails");
             selector.gamepadButtons = Ui("GamepadButtons", container);
             selector.gamepadButtonDelete = Text("GamepadDelete", selector.gamepadButtons, "Menu_Delete").gameObject;
             selector.gamepadButtonDetails = Text("GamepadDetails", selector.gamepadButtons, "Menu_Settings").gameObject;
@@ -194,7 +186,7 @@ namespace SpaceCraft.Example
             root.SetActive(false);
             UiDropDownAndHover dropDown = root.AddComponent<UiDropDownAndHover>();
             dropDown.dropdown = Ui("Dropdown", root).AddComponent<TMP_Dropdown>();
-            Ui("Label", dropDown.dropdown.gameObject).AddComponent<TextMeshProUGUI>();
+            dropDown.dropdown.captionText = Ui("Label", dropDown.dropdown.gameObject).AddComponent<TextMeshProUGUI>();
             Ui("Arrow", dropDown.dropdown.gameObject);
             Ui("Template", dropDown.dropdown.gameObject).SetActive(false);
             dropDown.descriptionText = Text("Description", root, "");

@@ -14,9 +14,6 @@ namespace SpaceCraft.Example
     /// </summary>
     public static partial class MainScene
     {
-        /// <summary>The player's input, performed by the host as a device would.</summary>
-        public static InputAction ActionInput, CancelActionInput, RotateObjectInput, AccessibilityKeyInput, DeconstructModeInput, MoveInput, RunInput, JumpInput;
-
         /// <summary>The HUD and the managers of the player's feedback.</summary>
         static void BuildPlayerHud()
         {
@@ -136,14 +133,14 @@ namespace SpaceCraft.Example
             receiver.AddComponent<ExplodedForceToCharacterController>();
 
             PlayerInputDispatcher dispatcher = player.GetComponent<PlayerInputDispatcher>();
-            dispatcher.inputAction = InputActionReference.Create(ActionInput = new InputAction("Action"));
-            dispatcher.inputCancelAction = InputActionReference.Create(CancelActionInput = new InputAction("CancelAction"));
-            dispatcher.inputRotateObject = InputActionReference.Create(RotateObjectInput = new InputAction("RotateObject"));
-            dispatcher.inputAccessibilityKey = InputActionReference.Create(AccessibilityKeyInput = new InputAction("AccessibilityKey"));
-            dispatcher.inputDeconstructMode = InputActionReference.Create(DeconstructModeInput = new InputAction("DeconstructMode"));
-            dispatcher.inputMove = InputActionReference.Create(MoveInput = new InputAction("Move"));
-            dispatcher.inputRun = InputActionReference.Create(RunInput = new InputAction("Run"));
-            dispatcher.inputJump = InputActionReference.Create(JumpInput = new InputAction("Jump"));
+            dispatcher.inputAction = Controls.Reference("Action");
+            dispatcher.inputCancelAction = Controls.Reference("CancelAction");
+            dispatcher.inputRotateObject = Controls.Reference("RotateObject");
+            dispatcher.inputAccessibilityKey = Controls.Reference("AccessibilityKey");
+            dispatcher.inputDeconstructMode = Controls.Reference("DeconstructMode");
+            dispatcher.inputMove = Controls.Reference("Move");
+            dispatcher.inputRun = Controls.Reference("Run");
+            dispatcher.inputJump = Controls.Reference("Jump");
         }
 
         /// <summary>

@@ -15,20 +15,8 @@ namespace SpaceCraft.Example
     /// </summary>
     public static partial class MainScene
     {
-        /// <summary>The windows' input, performed by the host as a device would.</summary>
-        public static InputAction SendTextInput, NavigationInput, DecodeInput, ColorNavigateInput, ColorHueInput;
-
         static void BuildWindows(GameObject root)
         {
-            SendTextInput = new InputAction("SendText");
-            NavigationInput = new InputAction("Navigation");
-            DecodeInput = new InputAction("Decode");
-            ColorNavigateInput = new InputAction("ColorNavigate");
-            ColorHueInput = new InputAction("ColorHue");
-            foreach (InputAction input in new[] { SendTextInput, NavigationInput, DecodeInput, ColorNavigateInput, ColorHueInput })
-            {
-                input.Enable();
-            }
             if (Object.FindFirstObjectByType<EventSystem>() == null)
             {
                 Child("EventSystem", root).AddComponent<EventSystem>();
@@ -153,8 +141,8 @@ namespace SpaceCraft.Example
             GameObject hue = Child("HueSlider", picker.gameObject);
             hue.AddComponent<ColorSlider>().hsvpicker = picker;
             SetField(colorPicker, "_hueSlider", hue.GetComponent<Slider>());
-            SetField(colorPicker, "_inputNavigate", InputActionReference.Create(ColorNavigateInput));
-            SetField(colorPicker, "_inputHue", InputActionReference.Create(ColorHueInput));
+            SetField(colorPicker, "_inputNavigate", Controls.Reference("ColorNavigate"));
+            SetField(colorPicker, "_inputHue", Controls.Reference("ColorHue"));
             SetField(colorPicker, "_gamepadChangeColorButton", Child("GamepadChangeColor", colorPicker.gameObject));
             return colorPicker;
         }
@@ -185,7 +173,7 @@ namespace SpaceCraft.Example
             blueprints.buttonsSwitch = Child("ButtonsSwitch", window);
             blueprints.gamepadButtonDecode = Child("GamepadDecode", window);
             blueprints.gamepadButtonDecode.SetActive(false);
-            blueprints.inputDecode = InputActionReference.Create(DecodeInput);
+            blueprints.inputDecode = Controls.Reference("Decode");
             blueprints.biodomeGroup = Data("Vegetube1");
             UiButton("ButtonDecode", blueprints.containerList, blueprints.DecodeBlueprint);
             return blueprints;
@@ -204,8 +192,8 @@ namespace SpaceCraft.Example
             SetField(chat, "_inputField", Ui<TMP_InputField>("InputField", content));
             SetField(chat, "_textContent", textContent);
             SetField(chat, "_textField", textField);
-            SetField(chat, "_inputSendText", InputActionReference.Create(SendTextInput));
-            SetField(chat, "_inputNavigation", InputActionReference.Create(NavigationInput));
+            SetField(chat, "_inputSendText", Controls.Reference("SendText"));
+            SetField(chat, "_inputNavigation", Controls.Reference("Navigation"));
             SetField(chat, "_content", content);
             SetField(chat, "_scrollView", scrollView);
             GameObject emotes = Child("Emotes", content);

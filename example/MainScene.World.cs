@@ -24,10 +24,6 @@ namespace SpaceCraft.Example
         public const int WreckSiteId = 120001;
         public static readonly Vector3 SectorPosition = new Vector3(300, 0, 0), WreckSitePosition = new Vector3(-300, 0, 200), FlockPosition = new Vector3(60, 0, 60);
 
-        /// <summary>The skip input of the intro video and the gameplay input map it turns off while the video plays.</summary>
-        public static InputAction SkipIntro;
-        public static InputActionAsset GameplayInput;
-
         static void BuildWorld(GameObject root)
         {
             SceneManager.RegisterScene(SectorName, BuildSector);
@@ -280,8 +276,6 @@ namespace SpaceCraft.Example
         /// <summary>The intro video of a save's first session, its skip input, and the screen it fades from.</summary>
         static void BuildIntroVideo()
         {
-            SkipIntro = new InputAction("SkipIntro");
-            GameplayInput = ScriptableObject.CreateInstance<InputActionAsset>();
             GameObject intro = new GameObject("IntroVideo");
             IntroVideoPlayer player = intro.AddComponent<IntroVideoPlayer>();
             SetField(player, "_intro4K", new VideoClip { length = 0.5 });
@@ -290,8 +284,8 @@ namespace SpaceCraft.Example
             SetField(player, "_videoTexture", Child("VideoTexture", intro));
             SetField(player, "_background", Child("Background", intro).AddComponent<Image>());
             SetField(player, "_hud", Child("Hud", intro).AddComponent<CanvasGroup>());
-            SetField(player, "_inputMap", GameplayInput);
-            SetField(player, "_skipInput", InputActionReference.Create(SkipIntro));
+            SetField(player, "_inputMap", InputSystem.actions);
+            SetField(player, "_skipInput", Controls.Reference("SkipIntro"));
         }
 
         /// <summary>Tools for filming trailers, inactive in play; the one who films turns them on.</summary>

@@ -30,9 +30,6 @@ namespace SpaceCraft.Example
         static GameObject _networkManagerPrefab;
         public static GameObject NetworkManagerPrefab => _networkManagerPrefab ??= BuildNetworkManagerPrefab();
 
-        /// <summary>Input the host performs as a device would.</summary>
-        public static InputAction GamepadUsed, MouseUsed, Cancel, Pin;
-
         /// <summary>
         /// Prefabs are registered before any scene loads, so the group data read from then on finds them by path.
         /// </summary>
@@ -238,17 +235,13 @@ namespace SpaceCraft.Example
 
         internal static void BuildGamepadConfig()
         {
-            GamepadUsed = new InputAction("GamepadUsed");
-            MouseUsed = new InputAction("MouseUsed");
-            Cancel = new InputAction("Cancel");
-            Pin = new InputAction("Pin");
             GameObject gamepad = new GameObject("GamepadConfig");
             gamepad.SetActive(false);
             GamepadConfig gamepadConfig = gamepad.AddComponent<GamepadConfig>();
-            gamepadConfig.gamepadUsedInput = InputActionReference.Create(GamepadUsed);
-            gamepadConfig.mouseUsedInput = InputActionReference.Create(MouseUsed);
-            gamepadConfig.cancelInput = InputActionReference.Create(Cancel);
-            gamepadConfig.pinInput = InputActionReference.Create(Pin);
+            gamepadConfig.gamepadUsedInput = Controls.Reference("GamepadUsed");
+            gamepadConfig.mouseUsedInput = Controls.Reference("MouseUsed");
+            gamepadConfig.cancelInput = Controls.Reference("Cancel");
+            gamepadConfig.pinInput = Controls.Reference("Pin");
             gamepadConfig.gamepadHintButtons = new List<GameObject>();
             gamepad.SetActive(true);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,8 +8,9 @@ using UnityEngine.SceneManagement;
 namespace SpaceCraft.Example
 {
     /// <summary>
-    /// The host: registers the scenes built in code, loads the first one and runs the frame loop until the game quits or Ctrl-C.
-    /// Its screen is the console: the texts shown, printed again whenever they change.
+    /// The host: registers the scenes built in code, loads the first one (or the scene named as the argument) and runs the frame
+    /// loop until the game quits or Ctrl-C. Its screen is the console: the texts shown, printed again whenever they change. The
+    /// player's acts are the lines typed (see <see cref="Acts"/>).
     /// </summary>
     public static class Program
     {
@@ -19,7 +21,14 @@ namespace SpaceCraft.Example
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; Application.Quit(); };
             EngineLoop.OnFrameEnd += PrintScreen;
             Game.Register();
-            SceneManager.LoadScene("Intro");
+            new Thread(() =>
+            {
+                for (string line; (line = Console.ReadLine()) != null;)
+                {
+                    Acts.Add(line);
+                }
+            }) { IsBackground = true }.Start();
+            SceneManager.LoadScene(args.Length > 0 ? args[0] : "Intro");
             EngineLoop.Run();
         }
 

@@ -23,10 +23,10 @@ namespace SpaceCraft.Tests
 
             for (int notch = 0; notch < 3; notch++)
             {
-                Press(MainScene.RotateObjectInput, new Vector2(0, 120));
+                Act("press RotateObject 0,120");
             }
             Game.Frames(20);
-            Press(MainScene.ActionInput);
+            Act("press Action");
 
             WorldObject placed = Assert.Single(Placed("Foundation"));
             Assert.Equal(Spot.x, placed.GetPosition().x, 2);
@@ -52,22 +52,22 @@ namespace SpaceCraft.Tests
             Choose("Foundation");
             Game.Frames(30);
 
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Single(Placed("Foundation"));
             Assert.False(Object.FindFirstObjectByType<GhostPlacementChecker>().GetPositioningStatus());
 
             Aim(Player.transform.position + new Vector3(0, 50, 5));
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Single(Placed("Foundation"));
             Assert.Equal(new[] { "Iron" }, Ids(Backpack()));
 
-            Press(MainScene.CancelActionInput);
+            Act("press CancelAction");
             Assert.False(Player.GetPlayerBuilder().GetIsGhostExisting());
             Assert.Null(Object.FindFirstObjectByType<ConstructibleGhost>());
 
             Choose("Foundation");
             Aim(Spot + new Vector3(3.4f, 0, 0.3f), 40);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Vector3 snapped = Placed("Foundation")[1].GetPosition();
             Assert.Equal(Spot.x + 3, snapped.x, 3);
             Assert.Equal(Spot.z, snapped.z, 3);
@@ -84,7 +84,7 @@ namespace SpaceCraft.Tests
             WalkAndAim(Spot + new Vector3(6, 0, 0), Spot + new Vector3(0.4f, 0, 0.3f));
             Choose("Pod");
             Game.Frames(20);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Vector3 pod = Assert.Single(Placed("Pod")).GetPosition();
             Assert.Equal((Spot.x, Spot.z), (pod.x, pod.z));
 
@@ -92,7 +92,7 @@ namespace SpaceCraft.Tests
             Aim(wall.transform.position);
             Choose("Door");
             Game.Frames(20);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Equal(DataConfig.BuildPanelSubType.WallDoor, wall.GetSubPanelType());
             Assert.Empty(Backpack().GetInsideWorldObjects());
 

@@ -18,7 +18,7 @@ namespace SpaceCraft.Tests
         {
             Vector3 position = machine.GetPosition();
             WalkAndAim(position + new Vector3(2.5f, 0, 0), machine.GetGameObject().transform.Find("Selector").position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             UiWindowGroupSelector selector = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
             PointerDown(selector.groupList.grid.transform.Find(groupId).gameObject);
             selector.CloseAll();
@@ -74,7 +74,7 @@ namespace SpaceCraft.Tests
             Create("WindTurbine1", Site + new Vector3(5, 0, 0));
             Add("Seed0", Backpack());
             WalkAndAim(Site + new Vector3(0, 0, 2.5f), grower.GetGameObject().transform.Find("Screen").position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             UiWindowContainer container = (UiWindowContainer)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Container);
             PointerClick(container.playerInventoryContainer, "Seed0");
             container.CloseAll();
@@ -86,7 +86,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(spawnPoint, harvest.GetGameObject().transform.position);
 
             WalkAndAim(Site + new Vector3(2.5f, 0, 0), spawnPoint);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Equal(new[] { "Vegetable0Growable" }, Ids(Backpack()));
         }
 

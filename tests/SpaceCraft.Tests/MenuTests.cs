@@ -117,7 +117,7 @@ namespace SpaceCraft.Tests
             Assert.True(intro.saveFilesContainer.activeSelf);
 
             Assert.Contains("twitter.com/ExampleStudio", Url(() => Click(intro.socialCorner, "ButtonTwitter")));
-            Assert.Contains(Application.persistentDataPath, Url(() => IntroScene.PressF1.Perform()));
+            Assert.Contains(Application.persistentDataPath, Url(() => Act("press PressF1")));
 
             GameObject quit = intro.baseContainer.transform.Find("ButtonQuit").gameObject;
             quit.GetComponent<EventTrigger>().OnPointerEnter(Pointer());
@@ -194,9 +194,9 @@ namespace SpaceCraft.Tests
 
             SaveFileDisplayer second = Named(intro, "Standard-2");
             EventSystem.current.SetSelectedGameObject(second.loadButton);
-            IntroScene.SaveDelete.Perform();
+            Act("press SaveDelete");
             Assert.True(second.confirmDeleteContainer.activeSelf);
-            IntroScene.Cancel.Perform();
+            Act("press Cancel");
             Assert.False(second.confirmDeleteContainer.activeSelf);
             Assert.True(File.Exists(SavePath("Standard-2")));
         }
@@ -219,9 +219,9 @@ namespace SpaceCraft.Tests
             Assert.False(settingsUi.gameObject.activeSelf);
 
             EventSystem.current.SetSelectedGameObject(Named(intro, "My colony").loadButton);
-            IntroScene.SaveDetails.Perform();
+            Act("press SaveDetails");
             Assert.True(settingsUi.gameObject.activeSelf);
-            IntroScene.Cancel.Perform();
+            Act("press Cancel");
             Assert.False(settingsUi.gameObject.activeSelf);
             Assert.True(intro.saveFileSelector.filesListContainer.activeSelf);
         }

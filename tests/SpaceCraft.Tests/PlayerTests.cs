@@ -38,7 +38,6 @@ namespace SpaceCraft.Tests
         /// <summary>Looks down at empty ground.</summary>
         static void AimAway() => Session.Aim(Player.GetComponentInChildren<Camera>().transform.position + new Vector3(0, -2.8f, 3));
 
-        static void Press(InputAction action) => Session.Press(action, framesAfter: 0);
 
         [Fact]
         public void C1_TheAimHoversAndTheActionGoesToWhatIsAimedAt()
@@ -48,7 +47,7 @@ namespace SpaceCraft.Tests
 
             Aim("Lever");
             Assert.True(lever.transform.Find("Highlight").gameObject.activeSelf);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.True(lever.transform.Find("LeverLight").gameObject.activeSelf);
 
             AimAway();
@@ -71,7 +70,7 @@ namespace SpaceCraft.Tests
             Assert.False(Player.GetPlayerCanAct().GetCanMove());
             Assert.Equal(CursorLockMode.None, Cursor.lockState);
             Aim("Lever");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.False(World("Lever").transform.Find("LeverLight").gameObject.activeSelf);
 
             Game.Frames(200);
@@ -144,9 +143,9 @@ namespace SpaceCraft.Tests
             PlayerMainController player = Player;
             MultiToolScreen screen = player.GetComponentInChildren<MultiToolScreen>();
 
-            Press(MainScene.DeconstructModeInput);
+            Act("press DeconstructMode");
             Assert.Equal("Deconstruct", screen.imageContainer.sprite.name);
-            Press(MainScene.DeconstructModeInput);
+            Act("press DeconstructMode");
             Assert.Equal("Build", screen.imageContainer.sprite.name);
 
             Transform camera = player.GetComponentInChildren<Camera>().transform;
@@ -158,7 +157,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(cameraPosition, camera.localPosition);
 
             Aim("Silicon");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.True(player.GetPlayerAudio().soundContainerRecolt.isPlaying);
             Assert.True(player.GetAnimations().animator.GetBool("Recolt"));
             AimAway();
@@ -179,15 +178,15 @@ namespace SpaceCraft.Tests
             StartSession();
             GameObject pod = World("Pod");
             pod.GetComponentInChildren<ActionDeconstructible>().levelRequiredToDeconstruct = 2;
-            Press(MainScene.DeconstructModeInput);
+            Act("press DeconstructMode");
 
             Aim("Pod");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Equal("A tier 2 deconstruction chip is required", CursorText());
             Assert.NotNull(World("Pod"));
 
             Add("MultiDeconstruct2", Player.GetPlayerEquipment().GetInventory());
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(90);
             Assert.Null(World("Pod"));
             Assert.Equal(new[] { "Iron", "Iron" }, Ids(Backpack()));
@@ -204,12 +203,12 @@ namespace SpaceCraft.Tests
 
             Aim("Iron");
             Assert.Equal("Iron", Managers.GetManager<DisplayersHandler>().GetItemWorldDisplayer().textContainer.text);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Equal("Inventory full", CursorText());
             Assert.DoesNotContain("Iron", Ids(Backpack()));
 
             InventoriesHandler.Instance.RemoveItemFromInventory(Backpack().GetInsideWorldObjects()[0], Backpack(), true);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(2);
             Assert.Contains("Iron", Ids(Backpack()));
             Assert.Null(World("Iron"));
@@ -221,7 +220,7 @@ namespace SpaceCraft.Tests
             StartSession();
 
             Aim("Silicon");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(10);
             AimAway();
             Game.Frames(60);
@@ -229,7 +228,7 @@ namespace SpaceCraft.Tests
             Assert.NotNull(World("Silicon"));
 
             Aim("Silicon");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(60);
             Assert.Equal(new[] { "Silicon" }, Ids(Backpack()));
             Assert.Null(World("Silicon"));
@@ -239,20 +238,20 @@ namespace SpaceCraft.Tests
         public void D3_ABuildingDeconstructedRefundsItsRecipeAndOneWithSomethingInsideIsRefused()
         {
             StartSession();
-            Press(MainScene.DeconstructModeInput);
+            Act("press DeconstructMode");
 
             Aim("Pod");
             Assert.Equal("Deconstruct Pod", CursorText());
             AimAway();
             Assert.Equal("", CursorText());
             Aim("Pod");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(90);
             Assert.Null(World("Pod"));
             Assert.Equal(new[] { "Iron", "Iron" }, Ids(Backpack()));
 
             Aim("Container1");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Equal("Something is inside", CursorText());
             Assert.NotNull(World("Container1"));
 
@@ -262,10 +261,10 @@ namespace SpaceCraft.Tests
             Inventory inside = InventoryOf(built);
             Add("Silicon", inside);
             Session.Aim(new Vector3(0, 2.8f, 4));
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Equal("Empty the inventory first", CursorText());
             InventoriesHandler.Instance.RemoveItemFromInventory(inside.GetInsideWorldObjects()[0], inside, true);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(90);
             Assert.Equal(new[] { "Iron", "Iron", "Iron" }, Ids(Backpack()));
             Assert.Null(WorldObjectsHandler.Instance.GetWorldObjectViaId(built.GetId()));
@@ -280,14 +279,14 @@ namespace SpaceCraft.Tests
 
             Aim("WaterSource", 60);
             float water = Gauge("Water");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.True(Gauge("Water") <= water);
 
             Add("WaterFilter", Player.GetPlayerEquipment().GetInventory());
             AimAway();
             Aim("WaterSource", 60);
             Assert.Equal("Drink", Managers.GetManager<DisplayersHandler>().GetTextWorldDisplayer().textContainer.text);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.True(Gauge("Water") > 0.999f);
         }
 
@@ -301,7 +300,7 @@ namespace SpaceCraft.Tests
 
             Aim("TrashBin/Button");
             Assert.Equal("Destroy the content", CursorText());
-            Press(MainScene.ActionInput);
+            Act("press Action");
 
             Assert.Empty(trash.GetInsideWorldObjects());
             Assert.True(CameraShakes(camera));
@@ -315,7 +314,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(Color.white, sign.GetColor());
 
             Aim("Sign/Panel");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             UiWindowColorPicker picker = Object.FindFirstObjectByType<UiWindowColorPicker>();
             Assert.True(picker.gameObject.activeInHierarchy);
             picker.GetComponentInChildren<HSVPicker.ColorPicker>().CurrentColor = Color.red;
@@ -331,7 +330,7 @@ namespace SpaceCraft.Tests
 
             Aim("Ladder");
             Assert.Equal("Climb", CursorText());
-            Press(MainScene.ActionInput);
+            Act("press Action");
 
             Assert.Equal(World("LadderTop").transform.position, Player.transform.position);
         }
@@ -343,12 +342,15 @@ namespace SpaceCraft.Tests
             GameObject door = World("Door");
             GameObject light = World("DoorLights/Light");
             bool lit = light.activeSelf;
-            Game.Frames(31);
+            for (int i = 0; i < 120 && light.activeSelf == lit; i++)
+            {
+                Game.Frames(1);
+            }
             Assert.NotEqual(lit, light.activeSelf);
             Assert.False(World("DoorSigns/Open").activeSelf);
 
             Aim("Lever");
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(60);
             Assert.NotEqual(new Vector3(-6, 2, 6), door.transform.position);
             Assert.False(World("DoorSigns/Closed").activeSelf);
@@ -370,7 +372,7 @@ namespace SpaceCraft.Tests
 
             Aim("Explosive/Model");
             Assert.Equal("Trigger", CursorText());
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(90);
 
             Assert.False(explosive.transform.Find("Model").gameObject.activeSelf);

@@ -19,7 +19,7 @@ namespace SpaceCraft.Tests
         static void StartSession()
         {
             Start("");
-            MainScene.SkipIntro.Perform();
+            Act("press SkipIntro");
             Seconds(3);
         }
 
@@ -112,7 +112,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(1f, Camera.main.farClipPlane);
 
-            MainScene.SkipIntro.Perform();
+            Act("press SkipIntro");
             Seconds(11);
             Assert.Equal(1f, Time.timeScale);
             Assert.NotEqual(1f, Camera.main.farClipPlane);

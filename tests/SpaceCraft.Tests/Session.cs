@@ -34,6 +34,21 @@ namespace SpaceCraft.Tests
         /// <summary>Runs the button's action straight, where PointerClick goes through the button (ignored when hidden or disabled).</summary>
         public static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
 
+        /// <summary>Performs the acts one after another, as the player types them at the start, and lets a frame pass after the last.</summary>
+        public static void Act(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Acts.Add(line);
+            }
+            do
+            {
+                Game.Frames(1);
+            }
+            while (Acts.Busy);
+            Game.Frames(1);
+        }
+
         public static Intro StartIntro()
         {
             SceneManager.LoadScene("Intro");
@@ -80,7 +95,7 @@ namespace SpaceCraft.Tests
             }
         }
 
-        /// <summary>Loads the save with the menu and runs until the player is free to act.</summary>
+        /// <summary>Loads the save with the menu and runs until the player is free to act and the intro video has given the input back.</summary>
         static void LoadSave(Intro intro, string saveName)
         {
             ClickLoad(intro, saveName);
@@ -88,7 +103,7 @@ namespace SpaceCraft.Tests
             {
                 Game.Frames(1);
             }
-            Game.Frames(10);
+            Seconds(4);
         }
 
         /// <summary>Creates a game of the mode with the menu (its dying consequences changed if given) and loads it.</summary>
@@ -123,7 +138,7 @@ namespace SpaceCraft.Tests
         public static void Open(string save)
         {
             StartIntro().saveFileSelector.SelectedSaveFile(save);
-            Seconds(3);
+            Seconds(4);
         }
 
         /// <summary>Saves, goes back to the menu and opens the save again.</summary>
@@ -152,15 +167,6 @@ namespace SpaceCraft.Tests
         {
             MoveTo(position);
             Aim(target);
-        }
-
-        /// <summary>Performs the input for a frame, releases it and lets the frames after pass.</summary>
-        public static void Press(InputAction action, object value = null, int framesAfter = 1)
-        {
-            action.Perform(value);
-            Game.Frames(1);
-            action.Release();
-            Game.Frames(framesAfter);
         }
 
         /// <summary>Chooses the building in the construction window, as a click on its image would.</summary>

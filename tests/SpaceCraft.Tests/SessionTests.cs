@@ -23,7 +23,7 @@ namespace SpaceCraft.Tests
             // A save's first session opens on the intro video, which freezes time until it is skipped.
             if (PlanetLoaded())
             {
-                MainScene.SkipIntro.Perform();
+                Act("press SkipIntro");
             }
             Game.Frames(90);
         }

@@ -61,7 +61,7 @@ namespace SpaceCraft.Tests
             Add("Iron", Backpack());
             int crafted = CraftManager.GetTotalCraftedObjects();
             Aim(GameObject.Find("Crafter").transform.position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             UiWindowCraft craft = (UiWindowCraft)Windows().GetWindowViaUiId(DataConfig.UiType.Craft);
             Assert.True(craft.IsOpen);
 
@@ -71,7 +71,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(crafted + 1, CraftManager.GetTotalCraftedObjects());
 
             Game.Frames(1);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             PointerDown(Hovered(craft.grid.gameObject, "OxygenTank1"));
             Assert.Equal(new[] { "OxygenTank1" }, Ids(Backpack()));
             Assert.True(craft.IsOpen);
@@ -131,7 +131,7 @@ namespace SpaceCraft.Tests
             UiWindowBlueprints blueprints = Open<UiWindowBlueprints>(DataConfig.UiType.Blueprints);
             Assert.True(blueprints.containerList.activeSelf);
 
-            Press(MainScene.DecodeInput);
+            Act("press Decode");
 
             Assert.True(teleporter.GetIsGloballyUnlocked());
             Assert.Empty(Backpack().GetInsideWorldObjects());
@@ -146,7 +146,7 @@ namespace SpaceCraft.Tests
             StartSession();
             UiWindowChat chat = Open<UiWindowChat>(DataConfig.UiType.Chat);
             chat.GetComponentInChildren<TMP_InputField>().text = "Hello <b>";
-            Press(MainScene.SendTextInput);
+            Act("press SendText");
 
             Transform lines = chat.transform.Find("Content/ScrollView/TextContent");
             Assert.Contains("Hello <\u200Bb>", lines.GetChild(lines.childCount - 1).GetComponentInChildren<TMP_Text>().text);

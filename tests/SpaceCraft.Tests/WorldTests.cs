@@ -50,7 +50,7 @@ namespace SpaceCraft.Tests
             Assert.Contains(generated.GetGroup().GetId(), new[] { "Iron", "Silicon" });
             Assert.True(ProceduralInstancesHandler.Instance.IsGeneratedByAnInstance(generatedId));
             WalkAndAim(MainScene.WreckSitePosition + new Vector3(3, 0, 0), generated.GetGameObject().transform.position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Single(Backpack().GetInsideWorldObjects(), item => item.GetId() == generatedId);
 
             SaveAndReload();

@@ -52,6 +52,7 @@ namespace TMPro
         public class DropdownEvent : UnityEvent<int> { }
         public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
+        public TMP_Text captionText;
         int _value;
 
         public int value { get => _value; set => Set(value, true); }
@@ -63,11 +64,13 @@ namespace TMPro
             if (_value == v)
                 return;
             _value = v;
+            RefreshShownValue();
             if (notify)
                 onValueChanged.Invoke(v);
         }
 
-        public void AddOptions(List<string> list) { foreach (var s in list) options.Add(new OptionData(s)); }
+        public void AddOptions(List<string> list) { foreach (var s in list) options.Add(new OptionData(s)); RefreshShownValue(); }
+        void RefreshShownValue() { if (captionText) captionText.text = options.Count > _value ? options[_value].text : ""; }
         public void ClearOptions() { options.Clear(); _value = 0; }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Input System package: actions performed by the host as a device would, action assets.
 using System;
+using System.Collections.Generic;
 namespace UnityEngine.InputSystem
 {
     public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
@@ -28,6 +29,11 @@ namespace UnityEngine.InputSystem
         public InputAction(string name = null) { this.name = name; }
 
         public void Enable() => enabled = true;
+        internal void Disable()
+        {
+            Release();
+            enabled = false;
+        }
 
         public void Perform(object value = null)
         {
@@ -64,8 +70,22 @@ namespace UnityEngine.InputSystem
 
     public class InputActionAsset : ScriptableObject
     {
-        public void Enable() { }
-        public void Disable() { }
+        readonly List<InputAction> _actions = new List<InputAction>();
+        internal IEnumerable<InputAction> Actions => _actions;
+        public InputAction AddAction(string name)
+        {
+            var action = new InputAction(name);
+            _actions.Add(action);
+            return action;
+        }
+        public InputAction FindAction(string name) => _actions.Find(action => string.Equals(action.name, name, StringComparison.OrdinalIgnoreCase));
+        public void Enable() => _actions.ForEach(action => action.Enable());
+        public void Disable() => _actions.ForEach(action => action.Disable());
+    }
+
+    public static class InputSystem
+    {
+        public static InputActionAsset actions { get; set; }
     }
 
     public class InputActionReference : ScriptableObject
@@ -77,6 +97,28 @@ namespace UnityEngine.InputSystem
             var reference = CreateInstance<InputActionReference>();
             reference._action = action;
             return reference;
+        }
+    }
+}
+
+namespace UnityEngine.InputSystem
+{
+    public class PlayerInput : MonoBehaviour
+    {
+        public InputActionAsset actions;
+        readonly System.Collections.Generic.Dictionary<InputAction, System.Action<InputAction.CallbackContext>> _handlers = new();
+
+        void OnEnable()
+        {
+            foreach (var action in actions.Actions)
+                action.performed += _handlers[action] = context => gameObject.SendMessage("On" + action.name);
+        }
+
+        void OnDisable()
+        {
+            foreach (var pair in _handlers)
+                pair.Key.performed -= pair.Value;
+            _handlers.Clear();
         }
     }
 }
