@@ -50,6 +50,9 @@ namespace SpaceCraft.Example
             displayers.groupInfosDisplayer = groupInfos.AddComponent<GroupInfosDisplayer>();
             displayers.groupInfosDisplayer.textName = Child("Name", groupInfos).AddComponent<TextMeshProUGUI>();
             displayers.groupInfosDisplayer.textDescription = Child("Description", groupInfos).AddComponent<TextMeshProUGUI>();
+            displayers.groupInfosDisplayer.textRecipe = Child("Recipe", groupInfos).AddComponent<TextMeshProUGUI>();
+            displayers.groupInfosDisplayer.textUnits = Child("Units", groupInfos).AddComponent<TextMeshProUGUI>();
+            displayers.groupInfosDisplayer.textGeneticTrait = Child("GeneticTrait", groupInfos).AddComponent<TextMeshProUGUI>();
             displayers.builderDisplayer = Child("Builder", canvas).AddComponent<BuilderDisplayer>();
             displayers.builderDisplayer.snapsIcon = Child("SnapsIcon", displayers.builderDisplayer.gameObject);
 
@@ -148,7 +151,8 @@ namespace SpaceCraft.Example
 
         /// <summary>
         /// Around the spawn (0, 2, 0), each in its own direction within reach: an item to pick up, a rock to mine, water to drink, buildings to deconstruct, a trash bin,
-        /// an explosive and what it blows up, a sign, a lever and its door with its lights and signs, a ladder, info signs, and the volumes of
+        /// an explosive and what it blows up, a sign, a lever and its door with its lights and signs, a panel of two buttons sharing one
+        /// relay of their effects, a ladder, info signs, and the volumes of
         /// a livable place, a lake and the underground.
         /// </summary>
         static void BuildPlayerWorld(GameObject root)
@@ -266,6 +270,25 @@ namespace SpaceCraft.Example
             interactive.particlesOnAction = new List<ParticleSystem>();
             interactive.enableOnAction = new List<GameObject> { Child("LeverLight", lever) };
             interactive.enableOnAction[0].SetActive(false);
+
+            GameObject controlPanel = Child("ControlPanel", root);
+            controlPanel.transform.position = new Vector3(6, 2.8f, -1.8f);
+            controlPanel.AddComponent<Unity.Netcode.NetworkObject>();
+            controlPanel.AddComponent<ActionnableInteractiveProxy>();
+            foreach (string name in new[] { "ButtonA", "ButtonB" })
+            {
+                GameObject button = Child(name, controlPanel);
+                button.transform.localPosition = new Vector3(0, 0, name == "ButtonA" ? -0.4f : 0.4f);
+                button.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+                button.AddComponent<Actionnable>();
+                ActionnableInteractive buttonInteractive = button.AddComponent<ActionnableInteractive>();
+                buttonInteractive.enableOnHover = new List<GameObject>();
+                buttonInteractive.disableOnHover = new List<GameObject>();
+                buttonInteractive.soundsOnAction = new List<AudioSource>();
+                buttonInteractive.particlesOnAction = new List<ParticleSystem>();
+                buttonInteractive.enableOnAction = new List<GameObject> { Child("Light", button) };
+                buttonInteractive.enableOnAction[0].SetActive(false);
+            }
 
             GameObject ladder = Child("Ladder", root);
             ladder.transform.position = new Vector3(1.8f, 2.8f, -1.8f);

@@ -19,7 +19,12 @@ namespace SpaceCraft
             {
                 return false;
             }
-            InventoriesHandler.Instance.AddItemToInventory(groupItem, inventory);
+            bool added = false;
+            InventoriesHandler.Instance.AddItemToInventory(groupItem, inventory, (success, id) => added = success);
+            if (!added)
+            {
+                return false;
+            }
             sourceCrafter.CraftAnimation(groupItem);
             AddOneToTotalCraft();
             return true;

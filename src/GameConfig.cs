@@ -11,7 +11,7 @@ namespace SpaceCraft
         public static string saveHiddenIdentifier = "HiddenAutoSave";
         public static string CorruptedFileUrl = "https://www.example.com/ExampleStudio/help/corrupted-save";
         public static ushort defaultMultiplayerPort = 7777;
-        public static int proceduralGeneratorsVersion = 1;
+        public static int proceduralGeneratorsVersion = 3;
         public static float timeBeforeLockInInventory = 10f;
         public static string newsletterUrl = "http://127.0.0.1:4000/subscribe?mail=";
         public static string metricsUrl = "http://127.0.0.1:4001/metrics/";

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using TMPro;
@@ -7,8 +8,9 @@ using UnityEngine.UI;
 namespace SpaceCraft
 {
     /// <summary>
-    /// Shows a game's settings, one row a setting (switches for the on/off ones), read-only for an
-    /// existing save or editable for a new one. Validating edited switches makes the settings Custom.
+    /// Shows a game's settings, one row a setting (a switch for an on/off one, a slider for a modifier, a drop-down
+    /// for the dying consequences), read-only for an existing save or editable for a new one. Validating edited
+    /// rows makes the settings Custom.
     /// </summary>
     public class GameSettingsUi : MonoBehaviour
     {
@@ -66,11 +68,12 @@ namespace SpaceCraft
             for (int i = 0; i < rowsContainer.transform.childCount; i++)
             {
                 Transform row = rowsContainer.transform.GetChild(i);
-                Toggle toggle = row.GetComponent<Toggle>();
+                TMP_Dropdown dropdown = row.GetComponent<TMP_Dropdown>();
+                object value = row.GetComponent<Toggle>() != null ? row.GetComponent<Toggle>().isOn : row.GetComponent<Slider>() != null ? row.GetComponent<Slider>().value : dropdown.options[dropdown.value].text;
                 FieldInfo field = typeof(JsonableGameState).GetField(row.name);
-                if (toggle != null && (bool)field.GetValue(_settings) != toggle.isOn)
+                if (!value.Equals(field.GetValue(_settings)))
                 {
-                    field.SetValue(_settings, toggle.isOn);
+                    field.SetValue(_settings, value);
                     _settings.gameMode = DataConfig.GameSettingMode.Custom;
                 }
             }
@@ -99,6 +102,20 @@ namespace SpaceCraft
                     Toggle toggle = row.AddComponent<Toggle>();
                     toggle.isOn = (bool)field.GetValue(_settings);
                     toggle.interactable = _editable;
+                }
+                else if (field.FieldType == typeof(float))
+                {
+                    Slider slider = row.AddComponent<Slider>();
+                    slider.maxValue = 3;
+                    slider.value = (float)field.GetValue(_settings);
+                    slider.interactable = _editable;
+                }
+                else
+                {
+                    TMP_Dropdown dropdown = row.AddComponent<TMP_Dropdown>();
+                    dropdown.AddOptions(new List<string>(Enum.GetNames(typeof(DataConfig.GameSettingDyingConsequences))));
+                    dropdown.value = dropdown.options.FindIndex(option => option.text == _settings.dyingConsequencesLabel);
+                    dropdown.interactable = _editable;
                 }
             }
         }

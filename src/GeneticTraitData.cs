@@ -7,6 +7,8 @@ namespace SpaceCraft
         public DataConfig.GeneticTraitType geneticTraitType;
         public int geneticTraitValue;
         public GroupData extractedFromGroup;
+        [Tooltip("The higher, the less often the trait is picked at random")]
+        public int rarity = 1;
 
         public struct SerializedData
         {

@@ -47,7 +47,19 @@ namespace SpaceCraft
 
         public GeneticTraitData GetRandomGeneticTraitWithRarity()
         {
-            return _availableGeneticTraits.Count == 0 ? null : _availableGeneticTraits[UnityEngine.Random.Range(0, _availableGeneticTraits.Count)];
+            // Each trait weighs 1 / rarity: a trait of rarity 10 comes a tenth as often as one of rarity 1.
+            float total = 0;
+            _availableGeneticTraits.ForEach(trait => total += 1f / trait.rarity);
+            float pick = UnityEngine.Random.Range(0f, total);
+            foreach (GeneticTraitData trait in _availableGeneticTraits)
+            {
+                pick -= 1f / trait.rarity;
+                if (pick < 0)
+                {
+                    return trait;
+                }
+            }
+            return _availableGeneticTraits.Count == 0 ? null : _availableGeneticTraits[^1];
         }
 
         /// <summary>

@@ -162,7 +162,16 @@ namespace SpaceCraft
                 WorldObjectsHandler.Instance.UpdateWorldObjectSaveState(worldObject);
             }
             inventory.AddItem(worldObject);
+            if (grabbed)
+            {
+                DisplayInformation(worldObject.GetGroup(), "", DataConfig.UiInformationsType.InInventory);
+            }
             result?.Invoke(true);
+        }
+
+        private void DisplayInformation(Group group, string prefix, DataConfig.UiInformationsType type)
+        {
+            Managers.GetManager<DisplayersHandler>().GetInformationsDisplayer().AddInformation(2.5f, prefix + Readable.GetGroupName(group), type, group.GetImage());
         }
 
         public void RemoveItemFromInventory(WorldObject worldObject, Inventory inventory, bool destroy = false, Action<bool> result = null)
@@ -188,6 +197,10 @@ namespace SpaceCraft
             foreach (Group group in groups)
             {
                 RemoveItemFromInventory(inventory.GetWorldObjectsOfGroup(group)[0], inventory, destroy);
+                if (displayInformation)
+                {
+                    DisplayInformation(group, "- ", DataConfig.UiInformationsType.Null);
+                }
             }
             result?.Invoke(true);
         }

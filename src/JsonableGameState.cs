@@ -11,7 +11,7 @@ namespace SpaceCraft
         public string gameStartLocation;
         public int worldSeed;
         public DataConfig.GameSettingMode gameMode;
-        public string dyingConsequencesLabel = "DropSomeItems";
+        public string dyingConsequencesLabel;
         public bool freeCraft;
         public bool everythingUnlocked;
         public bool randomizeMineables;

@@ -3,7 +3,8 @@ using UnityEngine;
 namespace SpaceCraft
 {
     /// <summary>
-    /// A portal's gate: the local player entering its trigger is sent to the teleport position.
+    /// A portal's gate: the local player entering its trigger is sent to the teleport position; through the entry, the
+    /// player then respawns at its exit.
     /// </summary>
     public class MachinePortal : MonoBehaviour
     {
@@ -12,6 +13,7 @@ namespace SpaceCraft
 
         private Vector3 _teleportPosition;
         private Quaternion _teleportRotation;
+        private bool _isEntry;
 
         public GameObject GetExitPosition()
         {
@@ -22,6 +24,7 @@ namespace SpaceCraft
         {
             _teleportPosition = position;
             _teleportRotation = rotation;
+            _isEntry = isEntry;
         }
 
         private void OnTriggerEnter(Collider other)
@@ -29,6 +32,11 @@ namespace SpaceCraft
             PlayerMainController player = other.GetComponentInParent<PlayerMainController>();
             if (player != null && player == Managers.GetManager<PlayersManager>().GetActivePlayerController())
             {
+                // Going in through the entry, a player who dies on the other side comes back out of this portal.
+                if (_isEntry)
+                {
+                    player.GetPlayerStatus().SetLastBreathingPosition(exitPosition);
+                }
                 player.SetPlayerPlacement(_teleportPosition, _teleportRotation);
             }
         }
