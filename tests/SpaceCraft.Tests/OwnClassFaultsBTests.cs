@@ -67,7 +67,7 @@ namespace SpaceCraft.Tests
         {
             StartSession();
             Aim(GameObject.Find("Crafter").transform.position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             UiWindowCraft craft = (UiWindowCraft)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Craft);
             GroupInfosDisplayer infos = null;
             foreach (Transform image in craft.grid.transform)
@@ -101,7 +101,7 @@ namespace SpaceCraft.Tests
             }
             int crafted = CraftManager.GetTotalCraftedObjects();
             Aim(GameObject.Find("Crafter").transform.position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             UiWindowCraft craft = (UiWindowCraft)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Craft);
             GameObject tank = craft.grid.transform.Cast<Transform>().First(image => Hover(image.gameObject).textName.text == "OxygenTank1").gameObject;
 
@@ -157,7 +157,7 @@ namespace SpaceCraft.Tests
             StartSession();
             Transform panel = GameObject.Find("ControlPanel").transform;
             WalkAndAim(new Vector3(4.5f, 2, -2.2f), panel.Find("ButtonA").position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
 
             Assert.True(panel.Find("ButtonA/Light").gameObject.activeSelf);
             Assert.False(panel.Find("ButtonB/Light").gameObject.activeSelf);
@@ -168,13 +168,13 @@ namespace SpaceCraft.Tests
         {
             StartSession();
             Aim(GameObject.Find("PlayerWorld").transform.Find("Iron").position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Contains("+ Iron", InformationLines());
 
             WalkAndAim(MainScene.BuildGroundCenter + new Vector3(16, 0, 0), MainScene.BuildGroundCenter + new Vector3(10, 0, 0));
             Choose("Foundation");
             Game.Frames(20);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Assert.Single(Placed("Foundation"));
             Assert.Contains("- Iron", InformationLines());
 
@@ -183,9 +183,9 @@ namespace SpaceCraft.Tests
                 Add("Silicon", Backpack());
             }
             MoveTo(new Vector3(0, 2, 0));
-            Press(MainScene.DeconstructModeInput);
+            Act("press DeconstructMode");
             Aim(GameObject.Find("PlayerWorld").transform.Find("Pod").position);
-            Press(MainScene.ActionInput);
+            Act("press Action");
             Game.Frames(90);
             Assert.Contains("Iron (on the floor)", InformationLines());
         }
