@@ -149,11 +149,14 @@ namespace SpaceCraft.Example
         /// <summary>
         /// Around the spawn (0, 2, 0), each in its own direction within reach: an item to pick up, a rock to mine, water to drink, buildings to deconstruct, a trash bin,
         /// an explosive and what it blows up, a sign, a lever and its door with its lights and signs, a ladder, info signs, and the volumes of
-        /// a livable place, a lake and the underground.
+        /// a livable place, a lake, a no-fly zone and the underground, all on a ground plate under the player's feet.
         /// </summary>
         static void BuildPlayerWorld(GameObject root)
         {
             Material material = new Material(Shader.Find("Standard")) { name = "Rock" };
+            GameObject ground = Child("Ground", root);
+            ground.transform.position = new Vector3(8, 0.5f, 5);
+            ground.AddComponent<BoxCollider>().size = new Vector3(34, 1, 62);
 
             GameObject iron = SceneWorldObject("Iron", root, 101000001, new Vector3(2.5f, 2.8f, 0));
             iron.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
@@ -274,6 +277,9 @@ namespace SpaceCraft.Example
             movePlayer.uiLocalizationCode = "UI_Climb";
             movePlayer.destination = Child("LadderTop", root);
             movePlayer.destination.transform.position = new Vector3(2.5f, 8, -4);
+            BoxCollider landing = movePlayer.destination.AddComponent<BoxCollider>();
+            landing.center = new Vector3(0, -1.5f, 0);
+            landing.size = new Vector3(2, 1, 2);
 
             GameObject infoSign = Child("InfoSign", root);
             infoSign.transform.position = new Vector3(0.5f, 5.3f, 0.5f);
@@ -296,6 +302,7 @@ namespace SpaceCraft.Example
             Volume(root, "Livable", new Vector3(0, 2, -20), DataConfig.HomemadeTag.IsInsideLivable);
             Volume(root, "BreathingPoint", new Vector3(0, 2, -20), DataConfig.HomemadeTag.ResetLastBreathingPosition).GetComponent<BoxCollider>().size = Vector3.one;
             Volume(root, "Lake", new Vector3(20, 2, 0), DataConfig.HomemadeTag.IsUnderWater);
+            Volume(root, "NoFlyZone", new Vector3(10, 4, 20), DataConfig.HomemadeTag.NoFlyZone);
             Volume(root, "Underground", new Vector3(0, -50, 0), DataConfig.HomemadeTag.IsUnderTerrain);
         }
 

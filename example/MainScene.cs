@@ -136,6 +136,9 @@ namespace SpaceCraft.Example
             Terrain terrain = new GameObject("Terrain").AddComponent<Terrain>();
             terrain.terrainData = new TerrainData { terrainLayers = new[] { new TerrainLayer { name = "Ground", smoothness = 0.2f } } };
             terrain.transform.position = new Vector3(-500, 0, -500);
+            BoxCollider terrainCollider = terrain.gameObject.AddComponent<BoxCollider>();
+            terrainCollider.center = new Vector3(500, -0.5f, 500);
+            terrainCollider.size = new Vector3(1000, 1, 1000);
             BuildLake();
             BuildPlayerWorld(new GameObject("PlayerWorld"));
             BuildSpaceView();

@@ -66,6 +66,8 @@ namespace SpaceCraft
                 if (generated)
                 {
                     worldObject.SetLinkedInventoryId(inventoryFromScene.GetInventoryGeneratedId());
+                    // The link is kept in the save, else each load makes a new inventory and loot.
+                    worldObject.SetDontSaveMe(false);
                 }
                 _inventory = InventoriesHandler.Instance.GetInventoryById(worldObject.GetLinkedInventoryId());
                 if (generated)

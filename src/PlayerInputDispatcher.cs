@@ -22,6 +22,7 @@ namespace SpaceCraft
         private PlayerActionController _playerActionController;
         private PlayerBuilder _playerBuilder;
         private PlayerAudio _playerAudio;
+        private PlayerMovable _playerMovable;
         private PlayerMultitool _playerMultitool;
         private bool _listening;
 
@@ -34,6 +35,7 @@ namespace SpaceCraft
             _playerActionController = GetComponent<PlayerActionController>();
             _playerBuilder = GetComponent<PlayerBuilder>();
             _playerAudio = GetComponent<PlayerAudio>();
+            _playerMovable = GetComponent<PlayerMovable>();
             _playerMultitool = GetComponent<PlayerMultitool>();
             _listening = true;
 
@@ -113,16 +115,19 @@ namespace SpaceCraft
         private void OnMove(InputAction.CallbackContext context)
         {
             _playerAudio.InputOnMove(context.ReadValue<Vector2>());
+            _playerMovable.InputOnMove(context.ReadValue<Vector2>());
         }
 
         private void OnRun(InputAction.CallbackContext context)
         {
             _playerAudio.InputOnRun(context.ReadValue<float>());
+            _playerMovable.InputOnRun(context.ReadValue<float>());
         }
 
         private void OnJump(InputAction.CallbackContext context)
         {
             _playerAudio.InputOnJump(context.ReadValue<float>());
+            _playerMovable.InputOnJump(context.ReadValue<float>());
         }
     }
 }

@@ -85,7 +85,7 @@ namespace SpaceCraft.Tests
             Assert.True(Vector3.Dot(sign.forward, (view.position - sign.position).normalized) > 0.999f);
 
             billboard.GetComponent<ShowMeAfterDelay>().SetDelay(1);
-            MovePlayer(new Vector3(0, 0, 20));
+            MovePlayer(new Vector3(0, 0, 22));
             Assert.Equal(0f, beacon.GetFloat("_threshold"));
             Assert.True(billboard.activeSelf);
             Named("RangeView").GetComponent<RangeViewer>().SetRange(10);

@@ -105,7 +105,6 @@ namespace UnityEngine
         public CollisionFlags Move(Vector3 motion)
         {
             Vector3 start = transform.position;
-            float oldBottom = bounds.min.y;
             transform.position = start + motion;
             collisionFlags = CollisionFlags.None;
             if (motion.y <= 0f)
@@ -116,7 +115,8 @@ namespace UnityEngine
                 {
                     if (c == this || c.isTrigger || c.transform.IsChildOf(transform)) continue;
                     Bounds o = c.bounds;
-                    if (o.max.y > oldBottom + 0.01f || o.max.y < b.min.y - 0.01f) continue;
+                    // A top below the body's middle is stood on: landed on, stepped on, or risen out of when sunk in it.
+                    if (o.max.y > start.y + center.y || o.max.y < b.min.y - 0.01f) continue;
                     if (o.min.x > b.max.x || o.max.x < b.min.x || o.min.z > b.max.z || o.max.z < b.min.z) continue;
                     best = Mathf.Max(best, o.max.y);
                 }

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using SpaceCraft.Example;
+using UnityEngine;
+using Xunit;
+
+namespace SpaceCraft.Tests
+{
+    /// <summary>Faults mended in the added own classes: the player moving, a scene container kept in the save, a locked item, an outside grower.</summary>
+    public class OwnClassFaultsATests
+    {
+        [Fact]
+        public void C_ThePlayerWalksRunsJumpsFallsSwimsAndFlies()
+        {
+            StartSession();
+            Vector3 start = Player.transform.position;
+            MainScene.MoveInput.Perform(new Vector2(0, 1));
+            Game.Frames(30);
+            float walked = Player.transform.position.z - start.z;
+            MainScene.RunInput.Perform(1f);
+            Game.Frames(30);
+            float ran = Player.transform.position.z - start.z - walked;
+            MainScene.MoveInput.Release();
+            MainScene.RunInput.Release();
+            Assert.InRange(walked, 2f, 3f);
+            Assert.True(ran > 1.5f * walked);
+            Assert.Equal(start.y, Player.transform.position.y, 3);
+
+            Press(MainScene.JumpInput, 1f, 10);
+            Assert.True(Player.transform.position.y > start.y + 0.5f);
+            Game.Frames(60);
+            Assert.Equal(start.y, Player.transform.position.y, 3);
+
+            Player.SetPlayerPlacement(new Vector3(20, 4, 0), Quaternion.identity);
+            Game.Frames(60);
+            Assert.Equal(4f, Player.transform.position.y, 1);
+            Player.GetPlayerMovable().SetFlyMode(true);
+            MoveTo(new Vector3(8, 6, 8));
+            Game.Frames(60);
+            Assert.Equal(6f, Player.transform.position.y, 1);
+            MoveTo(new Vector3(10, 6, 20));
+            Game.Frames(60);
+            Assert.Equal(start.y, Player.transform.position.y, 3);
+        }
+
+        [Fact]
+        public void F2_ASceneContainerKeepsWhatIsPutInItThroughASave()
+        {
+            StartSession();
+            Inventory inventory = null;
+            GameObject.Find("PlayerWorld").transform.Find("Container1").GetComponent<InventoryAssociated>().GetInventory(result => inventory = result);
+            Add("WaterBottle1", inventory);
+            List<string> inside = Ids(inventory);
+
+            SaveAndReload();
+            GameObject.Find("PlayerWorld").transform.Find("Container1").GetComponent<InventoryAssociated>().GetInventory(result => inventory = result);
+            Assert.Equal(inside, Ids(inventory));
+        }
+    }
+}
