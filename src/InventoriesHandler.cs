@@ -212,7 +212,7 @@ namespace SpaceCraft
 
         public void TransferItem(Inventory from, Inventory to, WorldObject worldObject)
         {
-            if (to.IsFull() || !from.RemoveItem(worldObject))
+            if (to.IsFull() || worldObject.GetIsLockedInInventory() || !from.RemoveItem(worldObject))
             {
                 return;
             }

@@ -56,5 +56,24 @@ namespace SpaceCraft.Tests
             GameObject.Find("PlayerWorld").transform.Find("Container1").GetComponent<InventoryAssociated>().GetInventory(result => inventory = result);
             Assert.Equal(inside, Ids(inventory));
         }
+
+        [Fact]
+        public void G3_TheSeedOfAGrownHarvestIsLockedInItsGrower()
+        {
+            StartSession();
+            Vector3 site = MainScene.BuildGroundCenter + new Vector3(0, 0, 8);
+            WorldObject grower = Create("Vegetube1", site);
+            Create("WindTurbine1", site + new Vector3(5, 0, 0));
+            Add("Seed0", InventoryOf(grower));
+            Game.Frames(120, 0.1f);
+            Assert.Single(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, worldObject => worldObject.GetGroup().GetId() == "Vegetable0Growable");
+
+            WalkAndAim(site + new Vector3(0, 0, 2.5f), grower.GetGameObject().transform.Find("Screen").position);
+            Press(MainScene.ActionInput);
+            UiWindowContainer container = (UiWindowContainer)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Container);
+            PointerClick(container.containerInventoryContainer, "Seed0");
+            Assert.Equal(new[] { "Seed0" }, Ids(InventoryOf(grower)));
+            Assert.Empty(Backpack().GetInsideWorldObjects());
+        }
     }
 }
