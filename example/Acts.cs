@@ -14,7 +14,8 @@ namespace SpaceCraft.Example
 {
     /// <summary>
     /// The player's acts, typed as lines, performed as the mouse, the keyboard and the event system would: one act at the end of
-    /// a frame, the next once a press, hold or wait is over. The start takes them from the console; the tests use them too.
+    /// a frame, the next once a wait is over; a held input stays performed meanwhile. The start takes them from the console; the
+    /// tests use them too.
     /// <code>
     /// click what | hover what | press input [x,y] | hold input seconds [x,y] | type text | choose what option
     /// look x y z | look what | wait seconds
@@ -25,8 +26,8 @@ namespace SpaceCraft.Example
     {
         static readonly ConcurrentQueue<string> _lines = new ConcurrentQueue<string>();
         static readonly List<GameObject> _hovered = new List<GameObject>();
-        static InputAction _held;
-        static float _releaseAt, _waitUntil;
+        static readonly Dictionary<InputAction, float> _held = new Dictionary<InputAction, float>();
+        static float _waitUntil;
 
         static Acts()
         {
@@ -35,23 +36,23 @@ namespace SpaceCraft.Example
             {
                 _lines.Clear();
                 _hovered.Clear();
-                _held = null;
-                _releaseAt = _waitUntil = 0f;
+                _held.Clear();
+                _waitUntil = 0f;
             };
         }
 
         public static void Add(string line) => _lines.Enqueue(line);
 
-        public static bool Busy => !_lines.IsEmpty || _held != null || Time.unscaledTime < _waitUntil;
+        public static bool Busy => !_lines.IsEmpty || _held.Count > 0 || Time.unscaledTime < _waitUntil;
 
         static void Next()
         {
-            if (_held != null && Time.unscaledTime > _releaseAt)
+            foreach (InputAction action in _held.Where(held => Time.unscaledTime > held.Value).Select(held => held.Key).ToList())
             {
-                _held.Release();
-                _held = null;
+                action.Release();
+                _held.Remove(action);
             }
-            if (_held == null && Time.unscaledTime >= _waitUntil && _lines.TryDequeue(out string line))
+            if (Time.unscaledTime >= _waitUntil && _lines.TryDequeue(out string line))
             {
                 Do(line.Trim());
             }
@@ -199,8 +200,7 @@ namespace SpaceCraft.Example
                 value = new Vector2(Number(xy[0]), Number(xy[1]));
             }
             action.Perform(value);
-            _held = action;
-            _releaseAt = Time.unscaledTime + seconds;
+            _held[action] = Time.unscaledTime + seconds;
         }
 
         static void TypeText(string text)
