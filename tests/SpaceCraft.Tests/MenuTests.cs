@@ -49,7 +49,7 @@ namespace SpaceCraft.Tests
 
         static List<SaveFileDisplayer> OpenSaveList(Intro intro)
         {
-            Click(intro.baseContainer, "ButtonPlay");
+            Act("click ButtonPlay");
             Game.Frames(3);
             return Displayers(intro);
         }
@@ -105,25 +105,22 @@ namespace SpaceCraft.Tests
         {
             Intro intro = StartIntro();
 
-            Click(intro.baseContainer, "ButtonOptions");
+            Act("click ButtonOptions");
             Assert.True(intro.optionsMenu.activeSelf);
             Assert.False(intro.baseContainer.activeSelf);
-            Click(intro.optionsMenu, "ButtonBack");
+            Act("click ButtonBack");
             Assert.True(intro.baseContainer.activeSelf);
-            Click(intro.baseContainer, "ButtonMultiplayer");
+            Act("click ButtonMultiplayer");
             Assert.True(intro.multiplayerMenu.activeSelf);
-            Click(intro.multiplayerMenu, "ButtonBack");
-            Click(intro.baseContainer, "ButtonPlay");
+            Act("click ButtonBack");
+            Assert.Contains("twitter.com/ExampleStudio", Url(() => Act("click ButtonTwitter")));
+            Act("hover Quit");
+            Assert.Equal(1.05f, intro.baseContainer.transform.Find("ButtonQuit").localScale.x, 3);
+            Act("click ButtonPlay");
             Assert.True(intro.saveFilesContainer.activeSelf);
-
-            Assert.Contains("twitter.com/ExampleStudio", Url(() => Click(intro.socialCorner, "ButtonTwitter")));
             Assert.Contains(Application.persistentDataPath, Url(() => Act("press PressF1")));
 
-            GameObject quit = intro.baseContainer.transform.Find("ButtonQuit").gameObject;
-            quit.GetComponent<EventTrigger>().OnPointerEnter(Pointer());
-            Assert.Equal(1.05f, quit.transform.localScale.x, 3);
-
-            Click(intro.baseContainer, "ButtonQuit");
+            Act("click Back", "click ButtonQuit");
             Assert.True(EngineLoop.QuitRequested);
         }
 
@@ -163,7 +160,7 @@ namespace SpaceCraft.Tests
 
             createNew.dropDownGameMode.dropdown.value = (int)DataConfig.GameSettingMode.Hardcore;
             Assert.Equal("Hardcore-1", createNew.newNameInput.text);
-            Click(selector.newGameContainer, "ButtonCreate");
+            Act("click ButtonCreate");
             Game.Frames(2);
 
             JsonableGameState saved = ScriptableObject.CreateInstance<JsonableGameState>();
@@ -183,22 +180,22 @@ namespace SpaceCraft.Tests
             Intro intro = StartIntro();
             OpenSaveList(intro);
 
-            SaveFileDisplayer first = Named(intro, "Standard-1");
-            Click(first.gameObject, "DeleteIcon");
-            Assert.True(first.confirmDeleteContainer.activeSelf);
-            Assert.True(File.Exists(SavePath("Standard-1")));
-            Click(first.gameObject, "ConfirmDelete/ButtonConfirm");
-            Assert.False(File.Exists(SavePath("Standard-1")));
+            Act("click DeleteIcon");
+            SaveFileDisplayer first = Displayers(intro).Find(displayer => displayer.confirmDeleteContainer.activeSelf);
+            string deleted = first.nameText.text, kept = deleted == "Standard-1" ? "Standard-2" : "Standard-1";
+            Assert.True(File.Exists(SavePath(deleted)));
+            Act("click ButtonConfirm");
+            Assert.False(File.Exists(SavePath(deleted)));
             Game.Frames(1);
             Assert.Single(Displayers(intro));
 
-            SaveFileDisplayer second = Named(intro, "Standard-2");
+            SaveFileDisplayer second = Named(intro, kept);
             EventSystem.current.SetSelectedGameObject(second.loadButton);
             Act("press SaveDelete");
             Assert.True(second.confirmDeleteContainer.activeSelf);
             Act("press Cancel");
             Assert.False(second.confirmDeleteContainer.activeSelf);
-            Assert.True(File.Exists(SavePath("Standard-2")));
+            Assert.True(File.Exists(SavePath(kept)));
         }
 
         [Fact]
@@ -209,13 +206,13 @@ namespace SpaceCraft.Tests
             OpenSaveList(intro);
             GameSettingsUi settingsUi = Object.FindAnyObjectByType<GameSettingsUi>(FindObjectsInactive.Include);
 
-            Click(Named(intro, "My colony").gameObject, "ContentContainer/ButtonSettings");
+            Act("click ButtonSettings");
             Assert.True(settingsUi.gameObject.activeSelf);
             Assert.False(intro.saveFileSelector.filesListContainer.activeSelf);
             Assert.Equal("My colony", settingsUi.titleText.text);
             Assert.Equal("On death : DeleteSaveFile", settingsUi.rowsContainer.transform.Find("dyingConsequencesLabel").GetComponent<TextMeshProUGUI>().text);
             Assert.False(settingsUi.validateButton.gameObject.activeSelf);
-            Click(settingsUi.gameObject, "ButtonBack");
+            Act("click ButtonBack");
             Assert.False(settingsUi.gameObject.activeSelf);
 
             EventSystem.current.SetSelectedGameObject(Named(intro, "My colony").loadButton);
@@ -230,19 +227,19 @@ namespace SpaceCraft.Tests
         public void A8_OptionsTabs()
         {
             Intro intro = StartIntro();
-            Click(intro.baseContainer, "ButtonOptions");
+            Act("click ButtonOptions");
             Game.Frames(1);
             OptionsPanel options = intro.optionsMenu.GetComponent<OptionsPanel>();
 
             Assert.True(options.tabsContent[0].activeSelf);
-            Click(intro.optionsMenu, "TabControls");
+            Act("click TabControls");
             Assert.True(options.tabsContent[2].activeSelf);
             Assert.False(options.tabsContent[0].activeSelf);
             Assert.False(options.tabsButtons[2].GetComponent<Selectable>().interactable);
-            Click(intro.optionsMenu, "TabLeft");
+            Act("click TabLeft");
             Assert.True(options.tabsContent[1].activeSelf);
             Assert.False(options.tabsContent[2].activeSelf);
-            Click(intro.optionsMenu, "TabRight");
+            Act("click TabRight");
             Assert.True(options.tabsContent[2].activeSelf);
             Assert.False(options.tabsContent[1].activeSelf);
         }
@@ -282,7 +279,7 @@ namespace SpaceCraft.Tests
 
             SaveFileDisplayer broken = Named(intro, "Broken");
             Assert.Equal("This save file is corrupted", broken.informationsText.text);
-            Assert.Contains(GameConfig.CorruptedFileUrl, Url(() => Click(broken.gameObject, "ContentContainer/ButtonLoad")));
+            Assert.Contains(GameConfig.CorruptedFileUrl, Url(() => Act("click ButtonLoad")));
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
         }
 

@@ -38,11 +38,11 @@ namespace SpaceCraft.Tests
         {
             Game.Reset();
             Intro intro = StartIntro();
-            Click(intro.baseContainer, "ButtonMultiplayer");
+            Act("click ButtonMultiplayer");
             Input(intro.multiplayerMenu, "PlayerNameInput").text = "Ada";
             Input(intro.multiplayerMenu, "ServerInput").text = " 127.0.0.1:7780 ";
 
-            Click(intro.multiplayerMenu, "ButtonJoin");
+            Act("click ButtonJoin");
             Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
             Game.Frames(1);
             Assert.True(NetworkManager.Singleton.IsClient);
@@ -52,13 +52,13 @@ namespace SpaceCraft.Tests
             Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
             Assert.StartsWith("Network error: ", GameObject.Find("ErrorText").GetComponent<TMP_Text>().text);
             intro = Find<Intro>();
-            Click(intro.baseContainer, "ButtonMultiplayer");
+            Act("click ButtonMultiplayer");
             Game.Frames(1);
             Assert.Equal("Ada", Input(intro.multiplayerMenu, "PlayerNameInput").text);
             Assert.Equal("127.0.0.1:7780", Input(intro.multiplayerMenu, "ServerInput").text);
 
             intro.saveFileSelector.codeInput.GetComponent<TMP_InputField>().text = "76561-42";
-            Click(intro.saveFileSelector.joinContainer, "ButtonJoin");
+            Act("click ButtonJoin");
             Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
             SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
             Assert.Equal(76561ul, savedDataHandler.hostId);
@@ -76,7 +76,7 @@ namespace SpaceCraft.Tests
             GameObject newsletter = StartIntro().transform.Find("Newsletter").gameObject;
 
             Input(newsletter, "Form/EmailInput").text = "ada@example.com";
-            Click(newsletter, "Form/ButtonSubmit");
+            Act("click ButtonSubmit");
 
             Assert.StartsWith("GET /subscribe?mail=ada@example.com&source=", Request(server, 0));
             Assert.True(newsletter.transform.Find("Thanks").gameObject.activeSelf);

@@ -29,7 +29,7 @@ namespace SpaceCraft.Tests
         {
             Game.Reset();
             Intro intro = StartIntro();
-            Click(intro.baseContainer, "ButtonPlay");
+            Act("click ButtonPlay");
             Game.Frames(3);
             SaveFilesSelector selector = intro.saveFileSelector;
             selector.newGame.onClick.Invoke();
@@ -41,7 +41,7 @@ namespace SpaceCraft.Tests
             rows.Find("dyingConsequencesLabel").GetComponent<TMP_Dropdown>().value = (int)DataConfig.GameSettingDyingConsequences.None;
             rows.Find("randomizeMineables").GetComponent<Toggle>().isOn = true;
             PointerClick(settingsUi.validateButton);
-            Click(selector.newGameContainer, "ButtonCreate");
+            Act("click ButtonCreate");
             Game.Frames(2);
 
             Open("Custom-1");

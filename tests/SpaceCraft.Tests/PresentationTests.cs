@@ -100,10 +100,8 @@ namespace SpaceCraft.Tests
         public void I4_TheIntroVideoIsSkippedAndTheCrashCutsceneLeadsToTheMainScene()
         {
             Game.Reset();
-            SaveFilesSelector selector = StartIntro().saveFileSelector;
-            selector.newGame.onClick.Invoke();
-            Click(selector.newGameContainer, "ButtonCreate");
-            selector.SelectedSaveFile("Standard-1");
+            StartIntro();
+            Act("click Play", "click New game", "click Create", "click Standard-1");
             for (int i = 0; i < 600 && Time.timeScale > 0; i++)
             {
                 Game.Frames(1);

@@ -31,8 +31,6 @@ namespace SpaceCraft.Tests
         public static void PointerDown(GameObject image) => image.GetComponent<EventTrigger>().OnPointerDown(Pointer());
         public static void PointerClick(Button button) => button.OnPointerClick(Pointer());
         public static void PointerClick(GameObject parent, string path) => PointerClick(parent.transform.Find(path).GetComponent<Button>());
-        /// <summary>Runs the button's action straight, where PointerClick goes through the button (ignored when hidden or disabled).</summary>
-        public static void Click(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().onClick.Invoke();
 
         /// <summary>Performs the acts one after another, as the player types them at the start, and lets a frame pass after the last.</summary>
         public static void Act(params string[] lines)
@@ -59,13 +57,7 @@ namespace SpaceCraft.Tests
         /// <summary>Makes a new game of the mode with the menu; it is saved as "Mode-1".</summary>
         public static void CreateSave(Intro intro, DataConfig.GameSettingMode mode = DataConfig.GameSettingMode.Standard)
         {
-            Click(intro.baseContainer, "ButtonPlay");
-            Game.Frames(3);
-            SaveFilesSelector selector = intro.saveFileSelector;
-            selector.newGame.onClick.Invoke();
-            selector.newGameContainer.GetComponent<SaveFilesCreateNew>().dropDownGameMode.dropdown.value = (int)mode;
-            Click(selector.newGameContainer, "ButtonCreate");
-            Game.Frames(2);
+            Act("click Play", "click New game", "choose DropDownGameMode " + (int)mode, "click Create");
         }
 
         /// <summary>Rewrites the game state of the save, as if it had been saved so.</summary>
@@ -77,22 +69,14 @@ namespace SpaceCraft.Tests
             JSONExport.WriteSections(saveName, new Dictionary<string, object> { { JSONExport.SectionGameState, gameState } });
         }
 
-        /// <summary>Clicks the load button of the save's row in the menu's list, opening the list first.</summary>
+        /// <summary>Clicks the save's row in the menu's list, opening the list first.</summary>
         public static void ClickLoad(Intro intro, string saveName)
         {
             if (!intro.saveFileSelector.filesListContainer.activeInHierarchy)
             {
-                Click(intro.baseContainer, "ButtonPlay");
-                Game.Frames(3);
+                Act("click Play");
             }
-            Transform displayers = intro.saveFileSelector.displayersContainer.transform;
-            for (int i = 0; i < displayers.childCount; i++)
-            {
-                if (displayers.GetChild(i).GetComponent<SaveFileDisplayer>().nameText.text == saveName)
-                {
-                    Click(displayers.GetChild(i).gameObject, "ContentContainer/ButtonLoad");
-                }
-            }
+            Act("click " + saveName);
         }
 
         /// <summary>Loads the save with the menu and runs until the player is free to act and the intro video has given the input back.</summary>
@@ -151,8 +135,7 @@ namespace SpaceCraft.Tests
         /// <summary>Turns the player's camera to the point, as the mouse would, and lets the aim follow.</summary>
         public static void Aim(Vector3 target, int frames = 10)
         {
-            Transform camera = Player.GetComponentInChildren<Camera>().transform;
-            camera.rotation = Quaternion.LookRotation(target - camera.position);
+            Act(System.FormattableString.Invariant($"look {target.x} {target.y} {target.z}"));
             Game.Frames(frames);
         }
 
