@@ -46,11 +46,13 @@ namespace SpaceCraft.Tests
             Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
             Game.Frames(1);
             Assert.True(NetworkManager.Singleton.IsClient);
-            Game.Frames(5);
+            Seconds(55, 1f);
+            Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
+            Seconds(10, 1f);
 
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
-            Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
-            Assert.StartsWith("Network error: ", GameObject.Find("ErrorText").GetComponent<TMP_Text>().text);
+            Assert.Equal("", NetworkManager.Singleton.DisconnectReason);
+            Assert.Equal("", GameObject.Find("ErrorText").GetComponent<TMP_Text>().text);
             intro = Find<Intro>();
             Click(intro.baseContainer, "ButtonMultiplayer");
             Game.Frames(1);
@@ -63,7 +65,7 @@ namespace SpaceCraft.Tests
             SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
             Assert.Equal(76561ul, savedDataHandler.hostId);
             Assert.Equal(42, savedDataHandler.sessionId);
-            Game.Frames(5);
+            Seconds(65, 1f);
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
         }
 

@@ -102,10 +102,10 @@ namespace SpaceCraft.Tests
             savedDataHandler.saveFileName = "";
             savedDataHandler.serverJoinAddress = "localhost:7777";
             SceneManager.LoadScene(GameConfig.mainSceneName);
-            Game.Frames(5);
+            Seconds(65, 1f);
 
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
-            Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
+            Assert.Equal("", NetworkManager.Singleton.DisconnectReason);
         }
 
         [Fact]

@@ -13,6 +13,8 @@ namespace Unity.Netcode.Transports.UTP
             public string ServerListenAddress;
         }
 
+        public int MaxConnectAttempts = 60;
+        public int ConnectTimeoutMS = 1000;
         public ConnectionAddressData ConnectionData = new ConnectionAddressData { Address = "127.0.0.1", Port = 7777 };
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for Netcode for GameObjects: NetworkManager as a local host (this process is server and client 0; a client finds no host).
+// Stand-in for Netcode for GameObjects: NetworkManager as a local host (this process is server and client 0; a client finds no host and fails once the transport's connect attempts run out).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Unity.Netcode.Transports.UTP;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 namespace Unity.Netcode
@@ -36,7 +37,6 @@ namespace Unity.Netcode
     public class NetworkManager : MonoBehaviour
     {
         public const ulong ServerClientId = 0;
-        const string NoHostReason = "no host";
         public static NetworkManager Singleton { get; private set; }
 
         public class ConnectionApprovalRequest
@@ -191,11 +191,11 @@ namespace Unity.Netcode
 
         IEnumerator FailToConnect()
         {
-            yield return null;
+            var transport = (UnityTransport)NetworkConfig.NetworkTransport;
+            yield return new WaitForSecondsRealtime(transport.MaxConnectAttempts * transport.ConnectTimeoutMS / 1000f);
             if (!IsListening || IsServer)
                 yield break;
-            Debug.Log($"[Netcode] Client could not connect: {NoHostReason}.");
-            DisconnectReason = NoHostReason;
+            Debug.Log("[Netcode] Client could not connect: the transport's connect attempts ran out.");
             OnClientDisconnectCallback?.Invoke(LocalClientId);
             Shutdown();
         }
