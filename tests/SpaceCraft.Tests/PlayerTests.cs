@@ -102,12 +102,12 @@ namespace SpaceCraft.Tests
             Transform effects = GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase/Effects");
             Assert.Equal(2, effects.childCount);
             Assert.Same(effect.effectIcon, effects.GetChild(1).GetComponent<UiActiveEffectIcon>().image.sprite);
-            Game.Frames(5, 1f);
+            Seconds(5, Time.maximumDeltaTime);
             Assert.Equal(1, effects.childCount);
 
             Add("Iron", Backpack());
             player.SetPlayerPlacement(new Vector3(0, 2, 30), Quaternion.identity);
-            Game.Frames(60, 1f);
+            Seconds(60, Time.maximumDeltaTime);
             Assert.Equal(World("BreathingPoint").transform.position, player.transform.position);
             Assert.Empty(Backpack().GetInsideWorldObjects());
             Assert.Equal(new[] { "Iron" }, Ids(InventoryOf(Canister())));
@@ -377,7 +377,7 @@ namespace SpaceCraft.Tests
             Assert.False(wall.transform.Find("Intact").gameObject.activeSelf);
             Assert.True(wall.transform.Find("Rubble").gameObject.activeSelf);
             Assert.InRange(Gauge("Health"), 0.01f, 0.6f);
-            Game.Frames(21, 1f);
+            Seconds(21, Time.maximumDeltaTime);
             Assert.Null(World("Explosive"));
             Assert.Null(World("RockWall"));
         }

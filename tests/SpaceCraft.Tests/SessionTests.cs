@@ -73,7 +73,7 @@ namespace SpaceCraft.Tests
             Add("Iron", InventoryOf(container));
             Add("Seed0", InventoryOf(container));
 
-            Game.Frames(601, 1f);
+            Seconds(601, Time.maximumDeltaTime);
 
             Assert.True(JSONExport.SaveFileExists(GameConfig.saveHiddenIdentifier));
             JsonableWorldState saved = JSONExport.ReadSection<JsonableWorldState>("Standard-1", JSONExport.SectionWorldState);

@@ -128,7 +128,7 @@ namespace SpaceCraft.Tests
             Start("\"unitHeatLevel\":10");
             StoryEventsHandler storyEvents = Managers.GetManager<StoryEventsHandler>();
             StoryEventData signal = storyEvents.GetStoryEventDataViaId("Signal"), reply = storyEvents.GetStoryEventDataViaId("Reply");
-            Seconds(301, 1f);
+            Seconds(301, Time.maximumDeltaTime);
             Assert.False(storyEvents.EventHasBeenTriggered(signal));
             Assert.False(storyEvents.EventHasBeenTriggered(reply));
 
@@ -141,7 +141,7 @@ namespace SpaceCraft.Tests
             Assert.True(GroupsHandler.GetGroupViaId("Recycler1").GetIsGloballyUnlocked());
             Assert.False(storyEvents.EventHasBeenTriggered(reply));
 
-            Seconds(300, 1f);
+            Seconds(300, Time.maximumDeltaTime);
 
             Assert.True(storyEvents.EventHasBeenTriggered(reply));
             Assert.True(ReceivedMessage(reply.GetStoryEventMessageDataStart()));

@@ -61,7 +61,7 @@ namespace UnityEngine
                 Time.unscaledDeltaTime = deltaSeconds;
                 Time.unscaledTime += deltaSeconds;
                 Time.realtimeSinceStartup += deltaSeconds;
-                Time.deltaTime = deltaSeconds * Time.timeScale;
+                Time.deltaTime = Math.Min(deltaSeconds, Time.maximumDeltaTime) * Time.timeScale;
                 Time.time += Time.deltaTime;
                 RunStarts();
                 float frameDelta = Time.deltaTime;
