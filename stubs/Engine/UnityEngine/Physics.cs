@@ -232,8 +232,8 @@ namespace UnityEngine
                 {
                     Collider t = all[i], o = all[j];
                     if (j == i || (o.isTrigger && j < i) || t.gameObject == o.gameObject || !b[i].Intersects(b[j])) continue;
-                    Rigidbody rt = t.attachedRigidbody;
-                    if (rt != null && rt == o.attachedRigidbody) continue;
+                    Rigidbody rt = t.attachedRigidbody, ro = o.attachedRigidbody;
+                    if ((rt != null && rt == ro) || (rt == null && ro == null && !(t is CharacterController) && !(o is CharacterController))) continue;
                     now.Add((t, o));
                 }
             }
