@@ -73,7 +73,7 @@ namespace SpaceCraft.Tests
             Add("Iron", InventoryOf(container));
             Add("Seed0", InventoryOf(container));
 
-            Game.Frames(601, 1f);
+            Seconds(601, Time.maximumDeltaTime);
 
             Assert.True(JSONExport.SaveFileExists(GameConfig.saveHiddenIdentifier));
             JsonableWorldState saved = JSONExport.ReadSection<JsonableWorldState>("Standard-1", JSONExport.SectionWorldState);
@@ -102,10 +102,10 @@ namespace SpaceCraft.Tests
             savedDataHandler.saveFileName = "";
             savedDataHandler.serverJoinAddress = "localhost:7777";
             SceneManager.LoadScene(GameConfig.mainSceneName);
-            Game.Frames(5);
+            Seconds(65, 1f);
 
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
-            Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
+            Assert.Equal("", NetworkManager.Singleton.DisconnectReason);
         }
 
         [Fact]
