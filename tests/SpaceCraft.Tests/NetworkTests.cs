@@ -38,11 +38,7 @@ namespace SpaceCraft.Tests
         {
             Game.Reset();
             Intro intro = StartIntro();
-            Act("click ButtonMultiplayer");
-            Input(intro.multiplayerMenu, "PlayerNameInput").text = "Ada";
-            Input(intro.multiplayerMenu, "ServerInput").text = " 127.0.0.1:7780 ";
-
-            Act("click ButtonJoin");
+            Act("click ButtonMultiplayer", "click PlayerNameInput", "type Ada", "click ServerInput", "type  127.0.0.1:7780 ", "click ButtonJoin");
             Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
             Game.Frames(1);
             Assert.True(NetworkManager.Singleton.IsClient);
@@ -59,14 +55,9 @@ namespace SpaceCraft.Tests
             Assert.Equal("Ada", Input(intro.multiplayerMenu, "PlayerNameInput").text);
             Assert.Equal("127.0.0.1:7780", Input(intro.multiplayerMenu, "ServerInput").text);
 
-            intro.saveFileSelector.codeInput.GetComponent<TMP_InputField>().text = "76561-42";
-            Act("click ButtonJoin");
-            Assert.Equal(GameConfig.mainSceneName, SceneManager.GetActiveScene().name);
-            SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
-            Assert.Equal(76561ul, savedDataHandler.hostId);
-            Assert.Equal(42, savedDataHandler.sessionId);
-            Seconds(65, 1f);
-            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+            // Joining by code goes through Steam, which is not here: its panel stays hidden.
+            Act("click Back", "click Play");
+            Assert.False(intro.saveFileSelector.joinContainer.activeInHierarchy);
         }
 
         [Fact]
