@@ -10,7 +10,6 @@ namespace Unity.Netcode.Transports.UTP
         {
             public string Address;
             public ushort Port;
-            public string ServerListenAddress;
         }
 
         public int MaxConnectAttempts = 60;

@@ -1,6 +1,7 @@
 // Stand-in for Netcode for GameObjects: NetworkObject and NetworkBehaviour spawned in place on the local host.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 namespace Unity.Netcode
 {
@@ -9,19 +10,16 @@ namespace Unity.Netcode
     {
         public bool DontDestroyWithOwner;
         [field: NonSerialized] public bool IsSpawned { get; private set; }
-        [field: NonSerialized] public bool IsPlayerObject { get; private set; }
-        [field: NonSerialized] public bool? IsSceneObject { get; private set; }
-        public bool DestroyWithScene { get; set; }
         [field: NonSerialized] public ulong NetworkObjectId { get; private set; }
-        [field: NonSerialized] public ulong OwnerClientId { get; private set; }
-        public NetworkManager NetworkManager => NetworkManager.Singleton;
+        [field: NonSerialized] internal ulong OwnerClientId { get; private set; }
+        [NonSerialized] bool _isSceneObject;
+        NetworkManager NetworkManager => NetworkManager.Singleton;
         public bool IsOwner => NetworkManager != null && OwnerClientId == NetworkManager.LocalClientId;
 
-        public void Spawn(bool destroyWithScene = false) => SpawnInternal(NetworkManager.ServerClientId, false, false, destroyWithScene);
-        public void SpawnWithOwnership(ulong clientId, bool destroyWithScene = false) => SpawnInternal(clientId, false, false, destroyWithScene);
-        public void SpawnAsPlayerObject(ulong clientId, bool destroyWithScene = false) => SpawnInternal(clientId, true, false, destroyWithScene);
+        public void Spawn(bool destroyWithScene = false) => SpawnInternal(NetworkManager.ServerClientId, false);
+        public void SpawnWithOwnership(ulong clientId, bool destroyWithScene = false) => SpawnInternal(clientId, false);
 
-        internal void SpawnInternal(ulong ownerClientId, bool playerObject, bool sceneObject, bool destroyWithScene)
+        internal void SpawnInternal(ulong ownerClientId, bool sceneObject)
         {
             var manager = NetworkManager;
             if (manager == null || !manager.IsListening)
@@ -34,15 +32,10 @@ namespace Unity.Netcode
                 return;
             }
             IsSpawned = true;
-            IsPlayerObject = playerObject;
-            IsSceneObject = sceneObject;
-            DestroyWithScene = destroyWithScene;
+            _isSceneObject = sceneObject;
             OwnerClientId = ownerClientId;
             NetworkObjectId = manager.SpawnManager.NextId++;
             manager.SpawnManager.SpawnedObjects[NetworkObjectId] = this;
-            manager.SpawnManager.SpawnedObjectsList.Add(this);
-            if (playerObject)
-                manager.RegisterPlayerObject(ownerClientId, this);
             foreach (var behaviour in ChildBehaviours())
                 if (behaviour.gameObject.activeInHierarchy)
                     behaviour.OnNetworkSpawn();
@@ -62,7 +55,7 @@ namespace Unity.Netcode
         internal void DespawnOnShutdown()
         {
             DespawnInternal();
-            if (IsSceneObject != true)
+            if (!_isSceneObject)
                 Destroy(gameObject);
         }
 
@@ -70,38 +63,12 @@ namespace Unity.Netcode
         {
             if (!IsSpawned)
                 return;
-            var manager = NetworkManager;
-            if (manager != null)
-            {
-                manager.SpawnManager.SpawnedObjects.Remove(NetworkObjectId);
-                manager.SpawnManager.SpawnedObjectsList.Remove(this);
-                if (IsPlayerObject)
-                    manager.RegisterPlayerObject(OwnerClientId, null);
-            }
-            foreach (var behaviour in ChildBehaviours())
-                behaviour.OnNetworkDespawn();
+            if (NetworkManager != null)
+                NetworkManager.SpawnManager.SpawnedObjects.Remove(NetworkObjectId);
             IsSpawned = false;
         }
 
-        public void ChangeOwnership(ulong newOwnerClientId)
-        {
-            if (!NetworkManager.IsServer)
-                throw new NotServerException("Only the server can change ownership");
-            if (!IsSpawned)
-                throw new SpawnStateException("Object is not spawned");
-            if (OwnerClientId == newOwnerClientId)
-                return;
-            var behaviours = ChildBehaviours();
-            bool wasOwner = IsOwner;
-            OwnerClientId = newOwnerClientId;
-            foreach (var behaviour in behaviours)
-                if (wasOwner && !IsOwner)
-                    behaviour.OnLostOwnership();
-                else if (!wasOwner && IsOwner)
-                    behaviour.OnGainedOwnership();
-        }
-
-        public bool IsNetworkVisibleTo(ulong clientId) => IsSpawned && NetworkManager != null && NetworkManager.ConnectedClients.ContainsKey(clientId);
+        public bool IsNetworkVisibleTo(ulong clientId) => IsSpawned && NetworkManager != null && NetworkManager.ConnectedClientsIds.Contains(clientId);
 
         List<NetworkBehaviour> ChildBehaviours()
         {
@@ -133,9 +100,6 @@ namespace Unity.Netcode
         public ulong OwnerClientId => NetworkObject != null ? NetworkObject.OwnerClientId : 0;
 
         public virtual void OnNetworkSpawn() { }
-        public virtual void OnNetworkDespawn() { }
-        public virtual void OnGainedOwnership() { }
-        public virtual void OnLostOwnership() { }
         public virtual void OnDestroy() { }
     }
 }

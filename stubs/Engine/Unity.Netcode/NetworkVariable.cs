@@ -32,16 +32,9 @@ namespace Unity.Netcode
         }
     }
 
-    public struct NetworkListEvent<T>
-    {
-        public enum EventType : byte { Add, Insert, Remove, RemoveAt, Value, Clear, Full }
-        public EventType Type;
-        public T Value;
-        public T PreviousValue;
-        public int Index;
-    }
+    public struct NetworkListEvent<T> { }
 
-    public class NetworkList<T> : IEnumerable<T>, IDisposable
+    public class NetworkList<T> : IEnumerable<T>
     {
         public delegate void OnListChangedDelegate(NetworkListEvent<T> changeEvent);
         public event OnListChangedDelegate OnListChanged;
@@ -49,8 +42,7 @@ namespace Unity.Netcode
 
         public NetworkList() { }
 
-        void Raise(NetworkListEvent<T>.EventType type, T value, int index, T previous = default) =>
-            OnListChanged?.Invoke(new NetworkListEvent<T> { Type = type, Value = value, Index = index, PreviousValue = previous });
+        void Raise() => OnListChanged?.Invoke(new NetworkListEvent<T>());
 
         public int Count => _list.Count;
 
@@ -62,27 +54,25 @@ namespace Unity.Netcode
                 var previous = _list[index];
                 _list[index] = value;
                 if (!EqualityComparer<T>.Default.Equals(previous, value))
-                    Raise(NetworkListEvent<T>.EventType.Value, value, index, previous);
+                    Raise();
             }
         }
 
         public void Add(T item)
         {
             _list.Add(item);
-            Raise(NetworkListEvent<T>.EventType.Add, item, _list.Count - 1);
+            Raise();
         }
 
         public void RemoveAt(int index)
         {
-            var value = _list[index];
             _list.RemoveAt(index);
-            Raise(NetworkListEvent<T>.EventType.RemoveAt, value, index);
+            Raise();
         }
 
         public int IndexOf(T item) => _list.IndexOf(item);
         public bool Contains(T item) => _list.Contains(item);
         public IEnumerator<T> GetEnumerator() => _list.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public void Dispose() { }
     }
 }

@@ -10,10 +10,8 @@ namespace Unity.Netcode
     public class ClientRpcAttribute : Attribute { }
 
     public struct ServerRpcReceiveParams { public ulong SenderClientId; }
-    public struct ServerRpcSendParams { }
     public struct ServerRpcParams
     {
-        public ServerRpcSendParams Send;
         public ServerRpcReceiveParams Receive;
     }
 
@@ -21,11 +19,9 @@ namespace Unity.Netcode
     {
         public NativeArray<ulong>? TargetClientIdsNativeArray;
     }
-    public struct ClientRpcReceiveParams { }
     public struct ClientRpcParams
     {
         public ClientRpcSendParams Send;
-        public ClientRpcReceiveParams Receive;
     }
 
     public interface INetworkSerializeByMemcpy { }

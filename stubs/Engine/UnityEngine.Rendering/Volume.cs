@@ -7,21 +7,16 @@ namespace UnityEngine.Rendering
     public class VolumeParameter<T>
     {
         public T value;
-        public bool overrideState;
-        public VolumeParameter(T value, bool overrideState = false) { this.value = value; this.overrideState = overrideState; }
-        public void Override(T x) { overrideState = true; value = x; }
+        public VolumeParameter(T value, bool overrideState = false) { this.value = value; }
+        public void Override(T x) { value = x; }
     }
     public class FloatParameter : VolumeParameter<float> { public FloatParameter(float value, bool overrideState = false) : base(value, overrideState) { } }
     public class ClampedFloatParameter : FloatParameter
     {
-        public float min, max;
-        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState) { this.min = min; this.max = max; }
+        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState) { }
     }
 
-    public class VolumeComponent : ScriptableObject
-    {
-        public bool active = true;
-    }
+    public class VolumeComponent : ScriptableObject { }
 
     public class VolumeProfile : ScriptableObject
     {
@@ -36,9 +31,8 @@ namespace UnityEngine.Rendering
 
     public class Volume : Behaviour
     {
-        public float weight = 1f, priority, blendDistance;
-        public VolumeProfile sharedProfile;
-        public VolumeProfile profile { get => sharedProfile ??= new VolumeProfile(); set => sharedProfile = value; }
+        VolumeProfile _profile;
+        public VolumeProfile profile { get => _profile ??= new VolumeProfile(); set => _profile = value; }
     }
 }
 namespace UnityEngine.Rendering.Universal

@@ -10,9 +10,7 @@ namespace UnityEngine
         Action<AsyncOperation> _completed;
         internal Action _action;
         internal Func<bool> _ready;
-        public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
+        internal bool isDone { get; set; }
         public event Action<AsyncOperation> completed
         {
             add { if (isDone) value(this); else _completed += value; }
@@ -28,7 +26,6 @@ namespace UnityEngine
         {
             _action();
             isDone = true;
-            progress = 1f;
             _completed?.Invoke(this);
         }
     }
@@ -65,7 +62,7 @@ namespace UnityEngine.SceneManagement
         static SceneData _active, _building, _dontDestroy;
         static int _handles, _loading;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        internal static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static void RegisterScene(string name, Action build) => _builders[name] = build;
 
@@ -95,7 +92,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!_builders.ContainsKey(sceneName)) { NotFound(sceneName); return null; }
-            var op = new AsyncOperation { _action = () => Load(sceneName, mode), progress = 0.9f };
+            var op = new AsyncOperation { _action = () => Load(sceneName, mode) };
             _pending.Add(op);
             return op;
         }
@@ -104,7 +101,7 @@ namespace UnityEngine.SceneManagement
         {
             var s = _loaded.FirstOrDefault(x => x.name == sceneName);
             if (s == null) return null;
-            var op = new AsyncOperation { _action = () => Unload(s), progress = 0.9f };
+            var op = new AsyncOperation { _action = () => Unload(s) };
             _pending.Add(op);
             return op;
         }
@@ -118,7 +115,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach (var op in _pending.ToArray())
             {
-                if (!op.allowSceneActivation || (op._ready != null && !op._ready())) continue;
+                if (op._ready != null && !op._ready()) continue;
                 _pending.Remove(op);
                 op.Complete();
             }

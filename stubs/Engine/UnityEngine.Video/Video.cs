@@ -12,32 +12,26 @@ namespace UnityEngine.Video
         static readonly List<VideoPlayer> _playing = new List<VideoPlayer>();
         public delegate void EventHandler(VideoPlayer source);
         public event EventHandler loopPointReached;
-        public event EventHandler prepareCompleted;
         public VideoClip clip;
-        public bool isLooping, playOnAwake = true;
-        public double time;
-        public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
+        double _time;
         public bool isPrepared { get; private set; }
-        public void Prepare() { isPrepared = true; prepareCompleted?.Invoke(this); }
+        public void Prepare() => isPrepared = true;
         public void Play()
         {
-            isPrepared = true; isPlaying = true; isPaused = false;
+            isPrepared = true;
             if (!_playing.Contains(this)) _playing.Add(this);
         }
-        public void Stop() { isPlaying = false; isPaused = false; time = 0; _playing.Remove(this); }
+        public void Stop() { _time = 0; _playing.Remove(this); }
 
         internal static void StepAll(float unscaledDeltaTime)
         {
             foreach (VideoPlayer p in _playing.ToArray())
             {
                 if (p == null) { _playing.Remove(p); continue; }
-                if (!p.isPlaying) continue;
-                p.time += unscaledDeltaTime;
-                double length = p.clip != null ? p.clip.length : 0;
-                if (p.time < length) continue;
-                if (p.isLooping) p.time -= length;
-                else { p.isPlaying = false; p.time = 0; _playing.Remove(p); }
+                p._time += unscaledDeltaTime;
+                if (p._time < (p.clip != null ? p.clip.length : 0)) continue;
+                p._time = 0;
+                _playing.Remove(p);
                 p.loopPointReached?.Invoke(p);
             }
         }

@@ -39,8 +39,7 @@ namespace UnityEngine
     public class Logger
     {
         public LogType filterLogType { get; set; } = LogType.Log;
-        public bool logEnabled { get; set; } = true;
-        internal bool Allowed(LogType t) => logEnabled && (t == LogType.Exception || (filterLogType != LogType.Exception && t <= filterLogType));
+        internal bool Allowed(LogType t) => (t == LogType.Exception || (filterLogType != LogType.Exception && t <= filterLogType));
     }
 
     public static class Debug
@@ -55,9 +54,9 @@ namespace UnityEngine
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogWarning(object message) => Write(LogType.Warning, message);
+        internal static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogException(Exception exception) => Write(LogType.Exception, exception, exception.StackTrace);
+        internal static void LogException(Exception exception) => Write(LogType.Exception, exception, exception.StackTrace);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 

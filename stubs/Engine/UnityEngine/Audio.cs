@@ -1,26 +1,19 @@
 // Stand-in for the Unity engine: audio, inert (state only): AudioSource, AudioClip, AudioListener.
 namespace UnityEngine
 {
-    public class AudioClip : Object
-    {
-        public float length;
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, spatialBlend, time;
-        public bool loop, mute, playOnAwake = true;
+        public float volume = 1f, pitch = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) { }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-    }
+    public class AudioListener : Behaviour { }
 }
 namespace UnityEngine.Audio
 {

@@ -12,7 +12,7 @@ namespace UnityEngine
         public Transform transform => _gameObject._transform;
         internal override string GetName() => _gameObject?.name;
         internal override void SetName(string value) => _gameObject.name = value;
-        public bool CompareTag(string tag) => _gameObject.tag == tag;
+        internal bool CompareTag(string tag) => _gameObject.tag == tag;
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
@@ -40,7 +40,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour b) EngineLoop.UpdateEnabled(b);
             }
         }
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
+        internal bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -94,7 +94,7 @@ namespace UnityEngine
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
-        public abstract bool keepWaiting { get; }
+        internal abstract bool keepWaiting { get; }
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
@@ -103,13 +103,13 @@ namespace UnityEngine
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         float _until = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
+        readonly float _waitTime;
+        public WaitForSecondsRealtime(float time) { _waitTime = time; }
+        internal override bool keepWaiting
         {
             get
             {
-                if (_until < 0f) _until = Time.realtimeSinceStartup + waitTime;
+                if (_until < 0f) _until = Time.realtimeSinceStartup + _waitTime;
                 bool wait = Time.realtimeSinceStartup < _until;
                 if (!wait) _until = -1f;
                 return wait;

@@ -30,8 +30,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { DeleteKey(key); Data.s[key] = value; Save(); }
         public static string GetString(string key, string defaultValue = "") => Data.s.TryGetValue(key, out var v) ? v : defaultValue;
-        public static void DeleteKey(string key) { Data.i.Remove(key); Data.f.Remove(key); Data.s.Remove(key); }
-        public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data));
+        static void DeleteKey(string key) { Data.i.Remove(key); Data.f.Remove(key); Data.s.Remove(key); }
+        static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data));
     }
 
     public static class JsonUtility

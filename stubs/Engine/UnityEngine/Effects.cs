@@ -13,9 +13,7 @@ namespace UnityEngine
         }
         public struct MinMaxGradient
         {
-            public Color color;
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient();
         }
         public struct MainModule
         {
@@ -53,35 +51,30 @@ namespace UnityEngine
         readonly Dictionary<string, object> _params = new Dictionary<string, object>();
         public float speed = 1f;
         public AnimatorCullingMode cullingMode;
-        public string CurrentState { get; private set; }
         T Get<T>(string n) => _params.TryGetValue(n, out object v) && v is T t ? t : default;
         public void SetBool(string n, bool v) => _params[n] = v;
         public bool GetBool(string n) => Get<bool>(n);
         public void SetInteger(string n, int v) => _params[n] = v;
         public void SetTrigger(string n) => _params[n] = true;
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => CurrentState = stateName;
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
 
     public class AnimationState
     {
-        public string name;
-        public float speed = 1f, normalizedTime, time, length = 1f, weight;
-        public bool enabled;
+        public float speed = 1f, normalizedTime;
     }
 
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-        public bool isPlaying { get; private set; }
-        public AnimationState this[string name] => _states.TryGetValue(name, out AnimationState s) ? s : _states[name] = new AnimationState { name = name };
-        public bool Play(string name) { this[name].enabled = true; isPlaying = true; return true; }
+        public AnimationState this[string name] => _states.TryGetValue(name, out AnimationState s) ? s : _states[name] = new AnimationState();
+        public bool Play(string name) => true;
     }
 
     public class TerrainLayer : Object
     {
-        public Texture2D diffuseTexture, normalMapTexture, maskMapTexture;
         public float smoothness, metallic;
-        public Vector4 diffuseRemapMin, diffuseRemapMax = Vector4.one;
+        public Vector4 diffuseRemapMax = Vector4.one;
     }
 
     public class TerrainData : Object
@@ -95,8 +88,8 @@ namespace UnityEngine
     public class Terrain : Behaviour
     {
         public TerrainData terrainData;
-        public bool drawTreesAndFoliage = true, drawInstanced, drawHeightmap = true;
-        public float heightmapPixelError = 5f, basemapDistance = 1000f, treeDistance = 5000f, detailObjectDistance = 80f;
+        public bool drawTreesAndFoliage = true, drawInstanced;
+        public float heightmapPixelError = 5f;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.TwoSided;
         public float SampleHeight(Vector3 worldPosition) => 0f;
         public Vector3 GetPosition() => transform.position;

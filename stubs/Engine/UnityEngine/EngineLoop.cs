@@ -16,11 +16,11 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        internal static float unscaledDeltaTime { get; set; }
+        internal static float unscaledTime { get; set; }
+        internal static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static float realtimeSinceStartup { get; internal set; }
+        internal static float realtimeSinceStartup { get; set; }
         internal static void Reset()
         {
             deltaTime = time = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = 0f;
@@ -30,8 +30,7 @@ namespace UnityEngine
 
     public static class EngineLoop
     {
-        public static event Action OnReset;
-        public static event Action OnFixedStep;
+        internal static event Action OnReset;
         public static event Action OnFrameEnd;
         public static bool QuitRequested { get; internal set; }
 
@@ -71,7 +70,6 @@ namespace UnityEngine
                     _fixedAcc -= Time.fixedDeltaTime;
                     Time.deltaTime = Time.fixedDeltaTime;
                     foreach (var b in Sorted()) if (b._on && b._started) Call(b, "FixedUpdate");
-                    OnFixedStep?.Invoke();
                     RunCoroutines(3);
                 }
                 Time.deltaTime = frameDelta;

@@ -1,9 +1,9 @@
 // Stand-in for the Unity engine: the per-frame step of the physics triggers, renderer visibility and video players, called once a frame by EngineLoop.
 namespace UnityEngine
 {
-    public static class EngineSystems
+    internal static class EngineSystems
     {
-        public static void Step()
+        internal static void Step()
         {
             Physics.UpdateTriggers();
             Renderer.UpdateVisibility();

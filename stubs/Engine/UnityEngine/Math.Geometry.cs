@@ -12,7 +12,7 @@ namespace UnityEngine
         public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
         public Vector3 min { get => _center - _extents; set => SetMinMax(value, max); }
         public Vector3 max { get => _center + _extents; set => SetMinMax(min, value); }
-        public void SetMinMax(Vector3 min, Vector3 max) { _extents = (max - min) * 0.5f; _center = min + _extents; }
+        internal void SetMinMax(Vector3 min, Vector3 max) { _extents = (max - min) * 0.5f; _center = min + _extents; }
         public bool Contains(Vector3 p)
         {
             Vector3 a = min, b = max;
@@ -25,7 +25,7 @@ namespace UnityEngine
         }
         public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
         public void Encapsulate(Bounds b) { Encapsulate(b.center - b.extents); Encapsulate(b.center + b.extents); }
-        public void Expand(float amount) => _extents += new Vector3(amount, amount, amount) * 0.5f;
+        internal void Expand(float amount) => _extents += new Vector3(amount, amount, amount) * 0.5f;
         public Vector3 ClosestPoint(Vector3 p)
         {
             Vector3 a = min, b = max;
@@ -53,8 +53,8 @@ namespace UnityEngine
     {
         Vector3 _normal; float _distance;
         public Plane(Vector3 inNormal, Vector3 inPoint) { _normal = inNormal.normalized; _distance = -Vector3.Dot(_normal, inPoint); }
-        public Vector3 normal { get => _normal; set => _normal = value; }
-        public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(_normal, p) + _distance;
+        internal Vector3 normal => _normal;
+        internal float GetDistanceToPoint(Vector3 p) => Vector3.Dot(_normal, p) + _distance;
     }
 
     public struct Rect : IEquatable<Rect>
@@ -99,7 +99,7 @@ namespace UnityEngine
     public static class Random
     {
         [Serializable]
-        public struct State { public uint s0, s1, s2, s3; }
+        internal struct State { public uint s0, s1, s2, s3; }
         static State _s = Seed((int)DateTime.Now.Ticks);
         static State Seed(int seed)
         {

@@ -40,7 +40,7 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (!(obj is null)) EngineLoop.QueueDestroy(obj, t); }
         public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
-        public static void DontDestroyOnLoad(Object target) => SceneManager.MoveToDontDestroy(target);
+        internal static void DontDestroyOnLoad(Object target) => SceneManager.MoveToDontDestroy(target);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);

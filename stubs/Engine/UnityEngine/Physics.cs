@@ -35,7 +35,7 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public bool enabled = true;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         protected virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.one);
         public virtual Bounds bounds => BoxToWorld(LocalBox);
         protected Bounds BoxToWorld(Bounds local)
@@ -96,7 +96,7 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        public float height = 2f, radius = 0.5f, slopeLimit = 45f, stepOffset = 0.3f, skinWidth = 0.08f;
+        public float height = 2f, radius = 0.5f;
         public Vector3 center;
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
@@ -134,9 +134,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic, useGravity = true, detectCollisions = true;
-        public float drag, angularDrag = 0.05f;
-        public Vector3 velocity, angularVelocity;
+        public bool isKinematic;
+        public Vector3 velocity;
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (!isKinematic) velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime;
@@ -145,8 +144,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5, AllLayers = -1, IgnoreRaycastLayer = 4;
-        public static bool queriesHitTriggers = true;
+        internal const int DefaultRaycastLayers = -5, AllLayers = -1;
 
         internal static List<Collider> Active()
         {
@@ -157,7 +155,7 @@ namespace UnityEngine
         }
 
         static bool Keep(Collider c, int mask, QueryTriggerInteraction q) =>
-            (mask & (1 << c.gameObject.layer)) != 0 && (!c.isTrigger || q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers));
+            (mask & (1 << c.gameObject.layer)) != 0 && (!c.isTrigger || q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal);
 
         internal static bool HitCollider(Collider c, Ray ray, float maxDistance, float radius, out RaycastHit hit)
         {
@@ -202,7 +200,7 @@ namespace UnityEngine
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
             Raycast(new Ray(start, end - start), out hitInfo, (end - start).magnitude, layerMask, q);
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             List<Collider> l = new List<Collider>();
             foreach (Collider c in Active()) if (Keep(c, layerMask, q) && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) l.Add(c);
@@ -219,7 +217,7 @@ namespace UnityEngine
         static readonly HashSet<(Collider, Collider)> _overlaps = new HashSet<(Collider, Collider)>();
         static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
 
-        public static void UpdateTriggers()
+        internal static void UpdateTriggers()
         {
             List<Collider> all = Active();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();

@@ -8,7 +8,7 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
-        public Bounds bounds;
+        internal Bounds bounds;
         public bool isReadable = true;
         public int vertexCount => vertices.Length;
     }
@@ -42,7 +42,7 @@ namespace UnityEngine
             }
             set { sharedMaterials = value; _instanced = true; }
         }
-        protected virtual Bounds LocalBounds
+        Bounds LocalBounds
         {
             get
             {
@@ -82,8 +82,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
-        public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
-        protected override Bounds LocalBounds => localBounds;
     }
 
     public class Shader : Object
@@ -94,12 +92,10 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> _props = new Dictionary<string, object>();
-        public Shader shader;
-        public int renderQueue = -1;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
-            shader = source.shader; name = source.name; renderQueue = source.renderQueue;
+            name = source.name;
             foreach (var p in source._props) _props[p.Key] = p.Value;
         }
         T Get<T>(string n) => _props.TryGetValue(n, out object v) && v is T t ? t : default;
@@ -131,9 +127,8 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color[] _pixels;
-        public TextureFormat format;
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; this.format = format; _pixels = new Color[width * height]; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; _pixels = new Color[width * height]; }
         public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
@@ -141,29 +136,17 @@ namespace UnityEngine
         public byte[] EncodeToPNG() => new byte[0];
     }
 
-    public class RenderTexture : Texture
-    {
-        public static RenderTexture active;
-        public int depth;
-    }
-
-    public class Sprite : Object
-    {
-        public Texture2D texture;
-        public Rect rect;
-    }
+    public class Sprite : Object { }
 
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
+        public float fieldOfView = 60f, farClipPlane = 1000f;
+        internal float nearClipPlane = 0.3f;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
-        public RenderTexture targetTexture;
-        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
-        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
-        public float aspect => (float)pixelWidth / pixelHeight;
+        internal float aspect => (float)Screen.width / Screen.height;
         public static Camera main
         {
             get
@@ -194,20 +177,17 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
-
     public class Light : Behaviour
     {
-        public LightType type = LightType.Point;
         public Color color = Color.white;
-        public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f, bounceIntensity = 1f;
+        public float intensity = 1f;
     }
 
     public static class RenderSettings
     {
         public static Material skybox;
-        public static Color fogColor = Color.gray, ambientSkyColor, ambientEquatorColor, ambientGroundColor, ambientLight;
-        public static float fogStartDistance, fogEndDistance = 300f, fogDensity = 0.01f, reflectionIntensity = 1f, ambientIntensity = 1f;
+        public static Color fogColor = Color.gray, ambientSkyColor, ambientEquatorColor, ambientGroundColor;
+        public static float fogStartDistance, fogEndDistance = 300f, reflectionIntensity = 1f;
     }
 
     public class CanvasGroup : Behaviour

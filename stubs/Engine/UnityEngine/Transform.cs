@@ -15,7 +15,7 @@ namespace UnityEngine
 
         protected Transform() { }
 
-        internal void CopyLocal(Transform src) { _lp = src._lp; _lr = src._lr; _ls = src._ls; if (this is RectTransform r && src is RectTransform s) r.CopyRect(s); }
+        internal void CopyLocal(Transform src) { _lp = src._lp; _lr = src._lr; _ls = src._ls; if (this is RectTransform r && src is RectTransform s) r.offsetMin = s.offsetMin; }
 
         internal void ReplaceWith(Transform t)
         {
@@ -83,7 +83,7 @@ namespace UnityEngine
         public Transform GetChild(int index) => _children[index];
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
         public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == (object)p) return true; return false; }
+        internal bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == (object)p) return true; return false; }
         public void SetSiblingIndex(int index)
         {
             if (_parent == null) return;
@@ -104,17 +104,17 @@ namespace UnityEngine
             return t;
         }
 
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             var q = _lp + _lr * Vector3.Scale(_ls, p);
             return _parent == null ? q : _parent.TransformPoint(q);
         }
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             var q = _parent == null ? p : _parent.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(_lr) * (q - _lp), _ls);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        internal Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
@@ -147,17 +147,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; }
-        public Vector2 anchorMin { get; set; }
-        public Vector2 anchorMax { get; set; }
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 offsetMin { get; set; }
-        public Vector2 offsetMax { get; set; }
-        internal void CopyRect(RectTransform s)
-        {
-            anchoredPosition = s.anchoredPosition; sizeDelta = s.sizeDelta; anchorMin = s.anchorMin; anchorMax = s.anchorMax;
-            pivot = s.pivot; offsetMin = s.offsetMin; offsetMax = s.offsetMax;
-        }
     }
 }
