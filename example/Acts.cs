@@ -260,7 +260,7 @@ namespace SpaceCraft.Example
             }
             Transform camera = player.GetComponentInChildren<Camera>().transform;
             Vector3 flat = new Vector3(point.x - player.transform.position.x, 0, point.z - player.transform.position.z);
-            if (flat.sqrMagnitude > 0.0001f)
+            if (flat != Vector3.zero)
             {
                 player.transform.rotation = Quaternion.LookRotation(flat);
             }

@@ -40,7 +40,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour b) EngineLoop.UpdateEnabled(b);
             }
         }
-        internal bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -17,7 +17,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         internal static float unscaledDeltaTime { get; set; }
-        internal static float unscaledTime { get; set; }
+        public static float unscaledTime { get; internal set; }
         internal static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         internal static float realtimeSinceStartup { get; set; }
@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public static class EngineLoop
     {
-        internal static event Action OnReset;
+        public static event Action OnReset;
         public static event Action OnFrameEnd;
         public static bool QuitRequested { get; internal set; }
 

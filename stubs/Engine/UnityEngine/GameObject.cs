@@ -109,7 +109,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) => _components.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponent<T>() { foreach (var c in _components) if (c is T t) return t; return default; }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        internal T[] GetComponents<T>() => _components.OfType<T>().ToArray();
+        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
         internal void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(_components.OfType<T>()); }
 
         List<GameObject> Tree(bool includeInactive) { var l = new List<GameObject>(); Walk(includeInactive, l); return l; }
@@ -126,7 +126,7 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => Parents(includeInactive).SelectMany(g => g._components.OfType<T>()).FirstOrDefault();
-        internal T[] GetComponentsInParent<T>(bool includeInactive) => Parents(includeInactive).SelectMany(g => g._components.OfType<T>()).ToArray();
+        public T[] GetComponentsInParent<T>(bool includeInactive) => Parents(includeInactive).SelectMany(g => g._components.OfType<T>()).ToArray();
 
 
         static IEnumerable<GameObject> Live() => EngineLoop.Objects.Where(g => g._live && g.activeInHierarchy).ToArray();
