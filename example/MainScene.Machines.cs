@@ -113,6 +113,7 @@ namespace SpaceCraft.Example
             BuildGrower(Resources.Load<GameObject>(PrefabsFolder + "Vegetube1"));
             BuildConverter(Resources.Load<GameObject>(PrefabsFolder + "Incubator1"));
             BuildPortalGenerator(Resources.Load<GameObject>(PrefabsFolder + "PortalGenerator1"));
+            BuildOutsideGrower(Resources.Load<GameObject>(PrefabsFolder + "SeedSpreader1"));
         }
 
         /// <summary>Generates its vein's ore while powered.</summary>
@@ -185,6 +186,17 @@ namespace SpaceCraft.Example
             generator.returnPortalGameObject = GameObject.CreatePrefab("ReturnPortal");
             Portal(generator.returnPortalGameObject);
             portalGenerator.AddComponent<RequireEnergy>();
+        }
+
+        /// <summary>Grows vegetables on the ground around it while powered, up to three standing at once.</summary>
+        static void BuildOutsideGrower(GameObject spreader)
+        {
+            MachineOutsideGrower grower = spreader.AddComponent<MachineOutsideGrower>();
+            grower.groupsToGrow = new List<GroupData> { Data("Vegetable0Growable") };
+            grower.radius = 5;
+            grower.spawnEveryXSec = 5;
+            grower.maxGrown = 3;
+            spreader.AddComponent<RequireEnergy>();
         }
 
         /// <summary>A portal's gate: a trigger the player walks into, and where one arrives through the other end.</summary>

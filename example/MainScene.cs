@@ -24,7 +24,7 @@ namespace SpaceCraft.Example
 
         /// <summary>The group data assets with a prefab of their own: items (a model) and constructibles (networked).</summary>
         public static readonly string[] Items = { "Iron", "Silicon", "WaterBottle1", "WaterFilter", "Backpack1", "OxygenTank1", "MultiBuild", "Vegetable0Growable", "Seed0", "Drone1", "GeneticTrait", "DNASequence" };
-        public static readonly string[] Constructibles = { "Foundation", "Pod", "Door", "Container1", "CraftStation1", "Drill1", "AutoCrafter1", "Vegetube1", "Recycler1", "PortalGenerator1", "Teleporter1", "SpaceTrader1", "WindTurbine1", "Heater1", "ScreenTerraformation", "ScreenUnlockables", "ScreenTerraStage", "RocketMoss1", "Incubator1" };
+        public static readonly string[] Constructibles = { "Foundation", "Pod", "Door", "Container1", "CraftStation1", "Drill1", "AutoCrafter1", "Vegetube1", "Recycler1", "PortalGenerator1", "Teleporter1", "SpaceTrader1", "WindTurbine1", "Heater1", "ScreenTerraformation", "ScreenUnlockables", "ScreenTerraStage", "RocketMoss1", "Incubator1", "SeedSpreader1" };
 
         /// <summary>The network manager outlives the scene and keeps its player prefab, so both are built once an engine run.</summary>
         static GameObject _networkManagerPrefab;

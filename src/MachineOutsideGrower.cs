@@ -1,12 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace SpaceCraft
 {
     /// <summary>
-    /// Grows world objects around the machine, one every spawnEveryXSec while powered, up to maxGrown;
-    /// the count is kept as the world object's growth, so it survives a reload.
+    /// Grows world objects on the ground around the machine, one every spawnEveryXSec while powered, while fewer
+    /// than maxGrown of its groups stand within radius of it: a harvested one grows back.
     /// </summary>
     public class MachineOutsideGrower : MonoBehaviour
     {
@@ -29,12 +30,18 @@ namespace SpaceCraft
             while (true)
             {
                 yield return wait;
-                if (_worldObject.GetEnergy() > 0 && _worldObject.GetGrowth() < maxGrown)
+                int grown = WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Count(worldObject => worldObject.GetIsPlaced()
+                    && groupsToGrow.Exists(groupData => groupData.id == worldObject.GetGroup().GetId())
+                    && Vector3.Scale(worldObject.GetPosition() - transform.position, new Vector3(1, 0, 1)).magnitude <= radius);
+                if (_worldObject.GetEnergy() > 0 && grown < maxGrown)
                 {
                     Group group = GroupsHandler.GetGroupViaId(groupsToGrow[Random.Range(0, groupsToGrow.Count)].id);
-                    Vector3 position = transform.position + new Vector3(Random.Range(-radius, radius), 0, Random.Range(-radius, radius));
-                    WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(group, position, Quaternion.Euler(0, Random.Range(0f, 360f), 0));
-                    _worldObject.SetGrowth(_worldObject.GetGrowth() + 1);
+                    Vector2 offset = Random.insideUnitCircle * radius;
+                    Vector3 position = transform.position + new Vector3(offset.x, radius, offset.y);
+                    if (Physics.Raycast(position, Vector3.down, out RaycastHit hit, radius * 2, ~LayerMask.GetMask(GameConfig.commonIgnoredLayers)))
+                    {
+                        WorldObjectsHandler.Instance.CreateAndInstantiateWorldObject(group, hit.point, Quaternion.Euler(0, Random.Range(0f, 360f), 0));
+                    }
                 }
             }
         }
