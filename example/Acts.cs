@@ -217,18 +217,28 @@ namespace SpaceCraft.Example
             field.text = text;
         }
 
-        /// <summary>Picks the option, by its text or number, of the drop-down that the first words name.</summary>
+        /// <summary>Picks the option, by its text or number, of the drop-down that the first words name, or drags the slider to the value.</summary>
         static void Choose(string[] words)
         {
             for (int split = words.Length - 1; split > 1; split--)
             {
-                GameObject target = Find(string.Join(" ", words.Skip(1).Take(split - 1)), o => o.GetComponentInParent<TMP_Dropdown>() != null);
+                GameObject target = Find(string.Join(" ", words.Skip(1).Take(split - 1)), o => o.GetComponentInParent<TMP_Dropdown>() != null || o.GetComponentInParent<Slider>() != null);
                 TMP_Dropdown dropdown = target == null ? null : target.GetComponentInParent<TMP_Dropdown>() ?? target.GetComponentInChildren<TMP_Dropdown>();
+                Slider slider = target == null ? null : target.GetComponentInParent<Slider>() ?? target.GetComponentInChildren<Slider>();
+                string option = string.Join(" ", words.Skip(split));
+                if ((dropdown != null && !dropdown.IsInteractable()) || (slider != null && !slider.IsInteractable()))
+                {
+                    return;
+                }
                 if (dropdown != null)
                 {
-                    string option = string.Join(" ", words.Skip(split));
                     int index = dropdown.options.FindIndex(data => string.Equals(data.text, option, StringComparison.OrdinalIgnoreCase));
                     dropdown.value = index >= 0 ? index : int.TryParse(option, out int number) ? number : dropdown.value;
+                    return;
+                }
+                if (slider != null && float.TryParse(option, NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+                {
+                    slider.value = value;
                     return;
                 }
             }

@@ -96,12 +96,15 @@ namespace SpaceCraft
                 }
                 GameObject row = new GameObject(field.Name);
                 row.transform.SetParent(rowsContainer.transform);
-                row.AddComponent<TextMeshProUGUI>().text = Readable.GetGameSettingsLabel(field.Name) + " : " + field.GetValue(_settings);
+                TextMeshProUGUI text = row.AddComponent<TextMeshProUGUI>();
+                string label = Readable.GetGameSettingsLabel(field.Name) + " : ";
+                text.text = label + field.GetValue(_settings);
                 if (field.FieldType == typeof(bool))
                 {
                     Toggle toggle = row.AddComponent<Toggle>();
                     toggle.isOn = (bool)field.GetValue(_settings);
                     toggle.interactable = _editable;
+                    toggle.onValueChanged.AddListener(isOn => text.text = label + isOn);
                 }
                 else if (field.FieldType == typeof(float))
                 {
@@ -109,6 +112,7 @@ namespace SpaceCraft
                     slider.maxValue = 3;
                     slider.value = (float)field.GetValue(_settings);
                     slider.interactable = _editable;
+                    slider.onValueChanged.AddListener(value => text.text = label + value);
                 }
                 else
                 {
@@ -116,6 +120,7 @@ namespace SpaceCraft
                     dropdown.AddOptions(new List<string>(Enum.GetNames(typeof(DataConfig.GameSettingDyingConsequences))));
                     dropdown.value = dropdown.options.FindIndex(option => option.text == _settings.dyingConsequencesLabel);
                     dropdown.interactable = _editable;
+                    dropdown.onValueChanged.AddListener(index => text.text = label + dropdown.options[index].text);
                 }
             }
         }
