@@ -150,7 +150,7 @@ namespace SpaceCraft.Example
         /// Around the spawn (0, 2, 0), each in its own direction within reach: an item to pick up, a rock to mine, water to drink, buildings to deconstruct, a trash bin,
         /// an explosive and what it blows up, a sign, a lever and its door with its lights and signs, a panel of two buttons sharing one
         /// relay of their effects, a ladder, info signs, and the volumes of a livable place, a lake, a no-fly zone and the
-        /// underground, all on a ground plate under the player's feet.
+        /// underground, all on a ground plate under the player's feet. The pod takes a tier 2 deconstruction chip.
         /// </summary>
         static void BuildPlayerWorld(GameObject root)
         {
@@ -178,7 +178,7 @@ namespace SpaceCraft.Example
             drink.groupDataWaterFilter = Data("WaterFilter");
 
             GameObject pod = SceneWorldObject("Pod", root, 101000003, new Vector3(0, 2.8f, 4));
-            Deconstructible(pod);
+            Deconstructible(pod).levelRequiredToDeconstruct = 2;
             GameObject container = SceneWorldObject("Container1", root, 101000004, new Vector3(0, 2.8f, -6));
             container.AddComponent<InventoryFromScene>();
             container.AddComponent<InventoryAssociated>();
@@ -338,11 +338,13 @@ namespace SpaceCraft.Example
         }
 
         /// <summary>The collider aimed at in deconstruct mode.</summary>
-        static void Deconstructible(GameObject building)
+        static ActionDeconstructible Deconstructible(GameObject building)
         {
             GameObject collider = Child("Deconstruct", building);
             collider.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1.5f);
-            collider.AddComponent<ActionDeconstructible>().gameObjectRoot = building;
+            ActionDeconstructible deconstructible = collider.AddComponent<ActionDeconstructible>();
+            deconstructible.gameObjectRoot = building;
+            return deconstructible;
         }
 
         static GameObject Volume(GameObject root, string name, Vector3 position, DataConfig.HomemadeTag tag)

@@ -61,23 +61,6 @@ namespace SpaceCraft.Example
             dayNight.fullDayStayTime = 1f;
             dayNight.nightFallSpeed = 2f;
 
-            TerrainMossUpdater mossUpdater = UnityEngine.Object.FindFirstObjectByType<TerrainMossUpdater>();
-            mossUpdater.layersToMoss = new List<TerrainLayer> { new TerrainLayer { name = "Ground" } };
-            mossUpdater.naturalMossLayersCount = 1;
-            mossUpdater.mossTimeToGrowAfterRocket = 2f;
-
-            PlanetData prime = Resources.Load<PlanetData>("Planets/Prime");
-            if (!prime.evolutionners.Exists(evolutionner => evolutionner is MaterialEvolutionnerData))
-            {
-                MaterialEvolutionnerData vegetation = ScriptableObject.CreateInstance<MaterialEvolutionnerData>();
-                vegetation.startTerraformStage = moss;
-                vegetation.stopTerraformStage = trees;
-                vegetation.valueToChangeName = "_Growth";
-                vegetation.materials = new List<Material> { new Material((Shader)null) { name = "Vegetation" } };
-                vegetation.stopValue = 1;
-                prime.evolutionners.Add(vegetation);
-            }
-
             BuildStages(water, moss);
             BuildSectorTriggers();
             BuildWreckSite();

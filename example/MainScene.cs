@@ -30,6 +30,9 @@ namespace SpaceCraft.Example
         static GameObject _networkManagerPrefab;
         public static GameObject NetworkManagerPrefab => _networkManagerPrefab ??= BuildNetworkManagerPrefab();
 
+        /// <summary>The terrain layer asset that the planet's terrain is painted with and that the moss updater greens.</summary>
+        static TerrainLayer _groundLayer;
+
         /// <summary>
         /// Prefabs are registered before any scene loads, so the group data read from then on finds them by path.
         /// </summary>
@@ -111,7 +114,10 @@ namespace SpaceCraft.Example
             mossUpdater.startMossTerraStage = Resources.Load<TerraformStage>("TerraformStages/Moss");
             mossUpdater.endMossTerraStage = Resources.Load<TerraformStage>("TerraformStages/Trees");
             mossUpdater.rocketMossGroup = Data("RocketMoss1");
-            mossUpdater.layersToMoss = new List<TerrainLayer>();
+            _groundLayer = new TerrainLayer { name = "Ground", smoothness = 0.2f };
+            mossUpdater.layersToMoss = new List<TerrainLayer> { _groundLayer };
+            mossUpdater.naturalMossLayersCount = 1;
+            mossUpdater.mossTimeToGrowAfterRocket = 2f;
             mossUpdater.mossPotentialColors = new List<Color> { new Color(0.3f, 0.5f, 0.2f) };
             terrainVisualsHandler.terrainMossUpdater = mossUpdater;
 
@@ -131,7 +137,7 @@ namespace SpaceCraft.Example
         {
             new GameObject("PlanetScene").AddComponent<PlanetScene>().planetList = Resources.Load<PlanetList>("PlanetList");
             Terrain terrain = new GameObject("Terrain").AddComponent<Terrain>();
-            terrain.terrainData = new TerrainData { terrainLayers = new[] { new TerrainLayer { name = "Ground", smoothness = 0.2f } } };
+            terrain.terrainData = new TerrainData { terrainLayers = new[] { _groundLayer } };
             terrain.transform.position = new Vector3(-500, 0, -500);
             BoxCollider terrainCollider = terrain.gameObject.AddComponent<BoxCollider>();
             terrainCollider.center = new Vector3(500, -0.5f, 500);

@@ -139,10 +139,7 @@ namespace SpaceCraft.Tests
             Assert.Equal(2, displayers.Count);
             SaveFileDisplayer standard = Named(intro, "Standard-1");
             Assert.Equal("Standard", standard.gameModeText.text);
-            SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
-            savedDataHandler.GetSavedDataInfos("Standard-1");
-            Assert.Equal(200000f, savedDataHandler.GetSavedDataTerraformUnit().GetValue());
-            Assert.Equal(savedDataHandler.GetSavedDataTerraformUnit().GetValueString(), standard.informationsText.text);
+            Assert.Equal("200.00 kTi", standard.informationsText.text);
             Assert.Equal("Hardcore", Named(intro, "My colony").gameModeText.text);
 
             standard.gameObject.GetComponent<EventTrigger>().OnPointerEnter(Pointer());

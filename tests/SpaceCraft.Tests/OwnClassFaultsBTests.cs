@@ -182,6 +182,7 @@ namespace SpaceCraft.Tests
             {
                 Add("Silicon", Backpack());
             }
+            Add("MultiDeconstruct2", Player.GetPlayerEquipment().GetInventory());
             MoveTo(new Vector3(0, 2, 0));
             Act("press DeconstructMode");
             Aim(GameObject.Find("PlayerWorld").transform.Find("Pod").position);

@@ -94,9 +94,7 @@ namespace SpaceCraft.Tests
             Assert.False(animator.GetBool("Swimming"));
             Assert.True(Gauge("Oxygen") > oxygenUnderWater);
 
-            EffectOnPlayer effect = ScriptableObject.CreateInstance<EffectOnPlayer>();
-            effect.effectDuration = 3;
-            effect.effectIcon = new Sprite();
+            EffectOnPlayer effect = Resources.Load<EffectOnPlayer>("Effects/TimedEffect");
             player.GetComponent<PlayerEffects>().ActivateEffect(effect);
             Transform effects = GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase/Effects");
             Assert.Equal(2, effects.childCount);
@@ -173,26 +171,6 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void C5_TheEquipmentsChipLetsThePlayerDeconstructWhatNeedsIt()
-        {
-            StartSession();
-            GameObject pod = World("Pod");
-            pod.GetComponentInChildren<ActionDeconstructible>().levelRequiredToDeconstruct = 2;
-            Act("press DeconstructMode");
-
-            Aim("Pod");
-            Act("press Action");
-            Assert.Equal("A tier 2 deconstruction chip is required", CursorText());
-            Assert.NotNull(World("Pod"));
-
-            Add("MultiDeconstruct2", Player.GetPlayerEquipment().GetInventory());
-            Act("press Action");
-            Game.Frames(90);
-            Assert.Null(World("Pod"));
-            Assert.Equal(new[] { "Iron", "Iron" }, Ids(Backpack()));
-        }
-
-        [Fact]
         public void D1_AnItemPickedUpLandsInTheBackpackAndAFullBackpackRefusesIt()
         {
             StartSession();
@@ -235,7 +213,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D3_ABuildingDeconstructedRefundsItsRecipeAndOneWithSomethingInsideIsRefused()
+        public void C5_D3_ABuildingDeconstructedWithTheChipItNeedsRefundsItsRecipeAndOneWithSomethingInsideIsRefused()
         {
             StartSession();
             Act("press DeconstructMode");
@@ -245,6 +223,10 @@ namespace SpaceCraft.Tests
             AimAway();
             Assert.Equal("", CursorText());
             Aim("Pod");
+            Act("press Action");
+            Assert.Equal("A tier 2 deconstruction chip is required", CursorText());
+            Assert.NotNull(World("Pod"));
+            Add("MultiDeconstruct2", Player.GetPlayerEquipment().GetInventory());
             Act("press Action");
             Game.Frames(90);
             Assert.Null(World("Pod"));
@@ -405,18 +387,13 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D12_ASignsTextIsReadAndSet()
+        public void D12_ASignShowsTheTextThatItsWorldObjectHolds()
         {
-            StartSession();
+            Start("", "{\"id\":101000007,\"gId\":\"Sign\",\"pos\":\"-1.8:2.8:1.8\",\"rot\":\"0:0:0:1\",\"text\":\"Base camp\"}");
             WorldObjectText sign = World("Sign").GetComponent<WorldObjectText>();
-            Assert.Equal("...", sign.textContainer.text);
-            Assert.False(sign.GetTextIsSet());
-
-            sign.SetText("Base camp");
 
             Assert.Equal("Base camp", sign.textContainer.text);
-            Assert.Equal("Base camp", sign.GetText());
-            Assert.Equal("Base camp", World("Sign").GetComponent<WorldObjectAssociated>().GetWorldObject().GetText());
+            Assert.True(sign.GetTextIsSet());
         }
     }
 }

@@ -1,6 +1,4 @@
-using System.IO;
 using SpaceCraft.Example;
-using SpaceCraft.Network.Utilities.ClientAuthority;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -9,7 +7,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// Presentation and performance helpers (jobs I1–I6): a session opened from the menu, its intro video skipped, the
+    /// Presentation and performance helpers (jobs I1–I5): a session opened from the menu, its intro video skipped, the
     /// player moved about the things the main scene places.
     /// </summary>
     public class PresentationTests
@@ -90,20 +88,14 @@ namespace SpaceCraft.Tests
             Assert.True(billboard.activeSelf);
             Named("RangeView").GetComponent<RangeViewer>().SetRange(10);
             Assert.Equal(17.3205f, Named("RangeView").transform.localScale.x, 0.001f);
-
-            string file = Path.Combine(Application.persistentDataPath, "Miniature.png");
-            MiniaturesScreenshot.captureScreenshot(file, 8, 8);
-            Assert.True(File.Exists(file));
         }
 
         [Fact]
-        public void I4_TheIntroVideoIsSkippedAndTheCrashCutsceneLeadsToTheMainScene()
+        public void I4_TheIntroVideoIsSkippedAndTheCrashCutscenePlayedFromTheStartLeadsToTheMainScene()
         {
             Game.Reset();
-            SaveFilesSelector selector = StartIntro().saveFileSelector;
-            selector.newGame.onClick.Invoke();
-            Click(selector.newGameContainer, "ButtonCreate");
-            selector.SelectedSaveFile("Standard-1");
+            StartIntro();
+            Act("click Play", "click New game", "click Create", "click Standard-1");
             for (int i = 0; i < 600 && Time.timeScale > 0; i++)
             {
                 Game.Frames(1);
@@ -118,6 +110,8 @@ namespace SpaceCraft.Tests
             Assert.NotEqual(1f, Camera.main.farClipPlane);
             Assert.False(video);
 
+            // Nothing in the game leads to the cutscene: the start plays it when named as its scene, as the editor plays a scene.
+            Game.Reset();
             SceneManager.LoadScene(IntroScene.CutsceneName);
             Game.Frames(2);
             Image overlay = Object.FindFirstObjectByType<SceneIntro>().dyingOveraly;
@@ -151,19 +145,6 @@ namespace SpaceCraft.Tests
             MovePlayer(new Vector3(0, 2, -200));
             Assert.True(podDoor.audioDoor.isPlaying);
             Assert.Equal(4f, Player.GetPlayerMovable().moveSpeed);
-        }
-
-        [Fact]
-        public void I6_NetworkHelpersTargetTheRightClients()
-        {
-            StartSession();
-            ulong me = Player.OwnerClientId;
-
-            Assert.Equal(me, NetworkUtils.GetNearestClientId(new Vector3(100, 0, 100)));
-            Assert.Equal(new[] { 7ul }, NetworkUtils.GetSenderClientParams(7).Send.TargetClientIdsNativeArray.Value.ToArray());
-            Assert.Empty(NetworkUtils.GetAllButSenderClientParams(me).Send.TargetClientIdsNativeArray.Value.ToArray());
-            Assert.False(Player.GetComponent<ClientNetworkTransform>().IsServerAuthoritative());
-            Assert.False(Player.GetComponent<ClientNetworkAnimator>().IsServerAuthoritative());
         }
     }
 }

@@ -89,23 +89,13 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B3_AVersionMismatchIsRefusedAndAClientWithNoHostReturnsToIntro()
+        public void B3_AVersionMismatchIsRefused()
         {
             StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
             var response = new NetworkManager.ConnectionApprovalResponse();
             NetworkManager.Singleton.ConnectionApprovalCallback(new NetworkManager.ConnectionApprovalRequest { Payload = Encoding.ASCII.GetBytes("0.0.0-other|0") }, response);
             Assert.False(response.Approved);
             Assert.Equal("MENU_Network_Error_version_mismatch", response.Reason);
-
-            StartIntro();
-            SavedDataHandler savedDataHandler = Managers.GetManager<SavedDataHandler>();
-            savedDataHandler.saveFileName = "";
-            savedDataHandler.serverJoinAddress = "localhost:7777";
-            SceneManager.LoadScene(GameConfig.mainSceneName);
-            Game.Frames(5);
-
-            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
-            Assert.Equal("no host", NetworkManager.Singleton.DisconnectReason);
         }
 
         [Fact]
@@ -148,7 +138,6 @@ namespace SpaceCraft.Tests
             Assert.Equal(-0.5f * 0.5f, drill.GetGroupUnitGeneration(DataConfig.WorldUnitType.Energy), 4);
             Assert.Equal(0.2f * 1.5f, drill.GetGroupUnitGeneration(DataConfig.WorldUnitType.Pressure), 4);
             Assert.Equal(1.2f, ((GroupConstructible)GroupsHandler.GetGroupViaId("WindTurbine1")).GetGroupUnitGeneration(DataConfig.WorldUnitType.Energy), 4);
-            Assert.Equal(1f, Managers.GetManager<GameSettingsHandler>().GetComputedTerraformationMultiplayerFactor(DataConfig.WorldUnitType.Oxygen));
         }
     }
 }

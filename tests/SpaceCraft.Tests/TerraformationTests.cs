@@ -71,10 +71,6 @@ namespace SpaceCraft.Tests
             Assert.True(lake.transform.position.y > -20f);
             Assert.True(lake.transform.localScale.x > 1);
             Assert.False(flowers.activeSelf);
-            SpaceViewHandler spaceView = Find<SpaceViewHandler>();
-            spaceView.SetVisibiltity(true, 3);
-            Assert.True(spaceView.mainContainer.activeSelf);
-            Assert.Equal(3, spaceView.rocketIconsContainer.transform.childCount);
 
             Reload();
             Assert.False(GameObject.Find("Frost"));

@@ -16,10 +16,7 @@ namespace SpaceCraft.Tests
         public void B7_EnteringASectorLoadsItsSceneAndLeavingUnloadsIt()
         {
             StartSession();
-            ShowChildSectors sectors = Object.FindFirstObjectByType<ShowChildSectors>();
-            sectors.SetSectorsForThisScene();
-            Sector sector = Assert.Single(sectors.GetSectorsForThisScene());
-            GameObject decoy = sector.decoyGameObjects[0];
+            GameObject decoy = Find<Sector>().decoyGameObjects[0];
             Assert.False(SceneManager.GetSceneByName(MainScene.SectorName).isLoaded);
             Assert.True(decoy.activeSelf);
 

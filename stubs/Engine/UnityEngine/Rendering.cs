@@ -96,6 +96,7 @@ namespace UnityEngine
         readonly Dictionary<string, object> _props = new Dictionary<string, object>();
         public Shader shader;
         public int renderQueue = -1;
+        Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
