@@ -11,7 +11,7 @@ namespace SpaceCraft
     public class SavedDataHandler : MonoBehaviour
     {
         private static string _saveFileName;
-        private static string _serverJoinAddress;
+        private static string _serverJoinAddress = "";
         private static string _localPlayerName;
         private static int _sessionId;
         private static ulong _hostId;
