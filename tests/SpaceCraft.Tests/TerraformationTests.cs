@@ -102,7 +102,7 @@ namespace SpaceCraft.Tests
             Start("\"unitHeatLevel\":750000");
             TerrainLayer ground = Find<Terrain>().terrainData.terrainLayers[0];
             TerrainLayerEvolutionData tint = Resources.Load<TerrainLayerEvolutionData>("Evolutionners/GroundTint");
-            MaterialEvolutionnerData vegetation = (MaterialEvolutionnerData)Resources.Load<PlanetData>("Planets/Prime").GetPlanetEvolutionners()[1];
+            MaterialEvolutionnerData vegetation = Resources.Load<MaterialEvolutionnerData>("Evolutionners/Vegetation");
             Seconds(10);
 
             Color moss = Find<TerrainMossUpdater>().mossPotentialColors[0];
