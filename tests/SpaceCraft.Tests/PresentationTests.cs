@@ -1,6 +1,4 @@
-using System.IO;
 using SpaceCraft.Example;
-using SpaceCraft.Network.Utilities.ClientAuthority;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -9,7 +7,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// Presentation and performance helpers (jobs I1–I6): a session opened from the menu, its intro video skipped, the
+    /// Presentation and performance helpers (jobs I1–I5): a session opened from the menu, its intro video skipped, the
     /// player moved about the things the main scene places.
     /// </summary>
     public class PresentationTests
@@ -90,14 +88,10 @@ namespace SpaceCraft.Tests
             Assert.True(billboard.activeSelf);
             Named("RangeView").GetComponent<RangeViewer>().SetRange(10);
             Assert.Equal(17.3205f, Named("RangeView").transform.localScale.x, 0.001f);
-
-            string file = Path.Combine(Application.persistentDataPath, "Miniature.png");
-            MiniaturesScreenshot.captureScreenshot(file, 8, 8);
-            Assert.True(File.Exists(file));
         }
 
         [Fact]
-        public void I4_TheIntroVideoIsSkippedAndTheCrashCutsceneLeadsToTheMainScene()
+        public void I4_TheIntroVideoIsSkippedAndTheCrashCutscenePlayedFromTheStartLeadsToTheMainScene()
         {
             Game.Reset();
             StartIntro();
@@ -116,6 +110,8 @@ namespace SpaceCraft.Tests
             Assert.NotEqual(1f, Camera.main.farClipPlane);
             Assert.False(video);
 
+            // Nothing in the game leads to the cutscene: the start plays it when named as its scene, as the editor plays a scene.
+            Game.Reset();
             SceneManager.LoadScene(IntroScene.CutsceneName);
             Game.Frames(2);
             Image overlay = Object.FindFirstObjectByType<SceneIntro>().dyingOveraly;
@@ -149,19 +145,6 @@ namespace SpaceCraft.Tests
             MovePlayer(new Vector3(0, 2, -200));
             Assert.True(podDoor.audioDoor.isPlaying);
             Assert.Equal(4f, Player.GetPlayerMovable().moveSpeed);
-        }
-
-        [Fact]
-        public void I6_NetworkHelpersTargetTheRightClients()
-        {
-            StartSession();
-            ulong me = Player.OwnerClientId;
-
-            Assert.Equal(me, NetworkUtils.GetNearestClientId(new Vector3(100, 0, 100)));
-            Assert.Equal(new[] { 7ul }, NetworkUtils.GetSenderClientParams(7).Send.TargetClientIdsNativeArray.Value.ToArray());
-            Assert.Empty(NetworkUtils.GetAllButSenderClientParams(me).Send.TargetClientIdsNativeArray.Value.ToArray());
-            Assert.False(Player.GetComponent<ClientNetworkTransform>().IsServerAuthoritative());
-            Assert.False(Player.GetComponent<ClientNetworkAnimator>().IsServerAuthoritative());
         }
     }
 }

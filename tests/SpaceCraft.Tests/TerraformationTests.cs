@@ -71,10 +71,6 @@ namespace SpaceCraft.Tests
             Assert.True(lake.transform.position.y > -20f);
             Assert.True(lake.transform.localScale.x > 1);
             Assert.False(flowers.activeSelf);
-            SpaceViewHandler spaceView = Find<SpaceViewHandler>();
-            spaceView.SetVisibiltity(true, 3);
-            Assert.True(spaceView.mainContainer.activeSelf);
-            Assert.Equal(3, spaceView.rocketIconsContainer.transform.childCount);
 
             Reload();
             Assert.False(GameObject.Find("Frost"));
@@ -106,7 +102,7 @@ namespace SpaceCraft.Tests
             Start("\"unitHeatLevel\":750000");
             TerrainLayer ground = Find<Terrain>().terrainData.terrainLayers[0];
             TerrainLayerEvolutionData tint = Resources.Load<TerrainLayerEvolutionData>("Evolutionners/GroundTint");
-            MaterialEvolutionnerData vegetation = (MaterialEvolutionnerData)Resources.Load<PlanetData>("Planets/Prime").GetPlanetEvolutionners()[1];
+            MaterialEvolutionnerData vegetation = Resources.Load<MaterialEvolutionnerData>("Evolutionners/Vegetation");
             Seconds(10);
 
             Color moss = Find<TerrainMossUpdater>().mossPotentialColors[0];

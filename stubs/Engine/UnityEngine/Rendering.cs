@@ -92,6 +92,7 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> _props = new Dictionary<string, object>();
+        Material() { }
         public Material(Shader shader) { }
         public Material(Material source)
         {
