@@ -34,7 +34,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A9_B3_JoiningByAddressOrCodeWithNoHostReturnsToTheMenu()
+        public void A9_B3_JoiningByAddressWithNoHostReturnsToTheMenu()
         {
             Game.Reset();
             Intro intro = StartIntro();
