@@ -6,7 +6,7 @@ namespace SpaceCraft.Example
     /// <summary>
     /// Building and machines: the build ground with an ore vein under a drill's spot, the managers of world instances, the
     /// map and the randomizer, a world instance with its player spawn, and the constructibles' prefabs given their
-    /// building rules (what the ghost checks) and their machine parts.
+    /// building rules (what the ghost checks), their machine parts and a container's door.
     /// </summary>
     static partial class MainScene
     {
@@ -107,6 +107,7 @@ namespace SpaceCraft.Example
             GameObject container = Resources.Load<GameObject>(PrefabsFolder + "Container1");
             container.AddComponent<SettingProxy>();
             container.AddComponent<WorldObjectMultipleStates>().states = new List<GameObject> { Child("State0", container), Child("State1", container) };
+            ContainerDoor(container).uiSettingType = DataConfig.UiSettingType.OnOff;
 
             BuildDrill(Resources.Load<GameObject>(PrefabsFolder + "Drill1"));
             BuildAutoCrafter(Resources.Load<GameObject>(PrefabsFolder + "AutoCrafter1"));
@@ -209,6 +210,14 @@ namespace SpaceCraft.Example
             screen.transform.localPosition = new Vector3(0, 1, 0.6f);
             screen.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.1f);
             screen.AddComponent<ActionOpenable>();
+        }
+
+        /// <summary>The door the player opens a container by.</summary>
+        static ActionOpenable ContainerDoor(GameObject container)
+        {
+            GameObject door = Child("ContainerDoor", container);
+            door.AddComponent<BoxCollider>().size = new Vector3(0.9f, 0.9f, 0.9f);
+            return door.AddComponent<ActionOpenable>();
         }
 
         /// <summary>A lever that opens the choice of the group the machine works on.</summary>

@@ -182,6 +182,7 @@ namespace SpaceCraft.Example
             GameObject container = SceneWorldObject("Container1", root, 101000004, new Vector3(0, 2.8f, -6));
             container.AddComponent<InventoryFromScene>();
             container.AddComponent<InventoryAssociated>();
+            ContainerDoor(container);
             Deconstructible(container);
             GameObject trashBin = SceneWorldObject("Container1", root, 101000008, new Vector3(1.2f, 1.4f, 1.2f));
             trashBin.name = "TrashBin";

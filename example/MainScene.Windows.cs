@@ -11,7 +11,8 @@ namespace SpaceCraft.Example
 {
     /// <summary>
     /// The windows: their canvas with each window and its inspector fields, the windows' managers (popups, pinned recipes,
-    /// messages, tokens, chat), a crafter and a departure platform to open them from.
+    /// messages, tokens, chat), the HUD buttons that open the player's own windows, and a crafter, the DNA machines and a
+    /// departure platform to open the others from.
     /// </summary>
     public static partial class MainScene
     {
@@ -57,17 +58,26 @@ namespace SpaceCraft.Example
                 DNASynthetizerWindow(canvas), DeparturePlatformWindow(canvas), BalancingWindow(canvas), MessagesWindow(canvas)
             };
 
+            GameObject hudButtons = Child("WindowsButtons", canvas);
+            foreach (DataConfig.UiType uiType in new[] { DataConfig.UiType.Construction, DataConfig.UiType.Blueprints, DataConfig.UiType.Chat, DataConfig.UiType.Messages, DataConfig.UiType.Balancing })
+            {
+                UiButton("Button" + uiType, hudButtons, () => windowsHandler.OpenAndReturnUi(uiType));
+            }
+
             BuildCrafter(root);
+            BuildDNAMachine(root, DataConfig.UiType.DNAExtractor, 101000102, new Vector3(8, 1.5f, -8));
+            BuildDNAMachine(root, DataConfig.UiType.DNASynthetizer, 101000103, new Vector3(10, 1.5f, -8));
             BuildDeparturePlatform(root);
         }
 
-        /// <summary>A window: inactive until opened, with its title.</summary>
+        /// <summary>A window: inactive until opened, with its title and its close button.</summary>
         static T Window<T>(GameObject canvas, string name) where T : UiWindow
         {
             GameObject window = Child("Window" + name, canvas);
             window.SetActive(false);
             T uiWindow = window.AddComponent<T>();
             uiWindow.title = Child("Title", window).AddComponent<TextMeshProUGUI>();
+            UiButton("ButtonClose", window, uiWindow.CloseAll);
             return uiWindow;
         }
 
@@ -290,12 +300,31 @@ namespace SpaceCraft.Example
             actionCrafter.craftSpawn.AddComponent<MeshRenderer>();
         }
 
-        /// <summary>A departure platform of the scene: its inventory, and one ending sequence (a countdown) per ending.</summary>
+        /// <summary>A DNA machine of the scene: its inventory, opened in the machine's window from its screen.</summary>
+        static void BuildDNAMachine(GameObject root, DataConfig.UiType uiType, int uniqueId, Vector3 position)
+        {
+            GameObject machine = SceneWorldObject(uiType.ToString(), root, uniqueId, position);
+            machine.AddComponent<InventoryFromScene>();
+            machine.AddComponent<InventoryAssociated>();
+            GameObject screen = Child("Screen", machine);
+            screen.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+            screen.AddComponent<ActionOpenable>().uiType = uiType;
+        }
+
+        /// <summary>
+        /// A departure platform of the scene: its inventory, filled from its hatch, its console that opens its window, and one ending
+        /// sequence (a countdown) per ending.
+        /// </summary>
         static void BuildDeparturePlatform(GameObject root)
         {
-            GameObject platform = SceneWorldObject("DeparturePlatform", root, 101000101, new Vector3(-20, 2, -20));
+            GameObject platform = SceneWorldObject("DeparturePlatform", root, 101000101, new Vector3(12, 1.5f, -8));
             platform.AddComponent<InventoryFromScene>();
             platform.AddComponent<InventoryAssociated>();
+            platform.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+            GameObject hatch = Child("PlatformHatch", platform);
+            hatch.transform.localPosition = new Vector3(1.2f, 0, 0);
+            hatch.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+            hatch.AddComponent<ActionOpenable>();
             MachineDeparturePlatform departurePlatform = platform.AddComponent<MachineDeparturePlatform>();
             departurePlatform.endingSequences = new List<GameObject>();
             foreach (MachineDeparturePlatform.EndingType ending in new[] { MachineDeparturePlatform.EndingType.Sentinel, MachineDeparturePlatform.EndingType.Riley, MachineDeparturePlatform.EndingType.Wardens })

@@ -1,4 +1,5 @@
 using Unity.Netcode;
+using UnityEngine;
 
 namespace SpaceCraft
 {
@@ -8,6 +9,11 @@ namespace SpaceCraft
     /// </summary>
     public class ActionOpenable : Actionnable
     {
+        [Tooltip("The container window to open: a machine with a window of its own (DNA extractor, synthetizer) opens that one")]
+        public DataConfig.UiType uiType = DataConfig.UiType.Container;
+        [Tooltip("The setting row shown for the object's SettingProxy, if any")]
+        public DataConfig.UiSettingType uiSettingType;
+
         private const string TextHoverId = "UI_Open";
         private GroupData _groupLoading;
 
@@ -35,9 +41,11 @@ namespace SpaceCraft
         private void OpenInventories(Inventory inventory)
         {
             Inventory playerInventory = Managers.GetManager<PlayersManager>().GetActivePlayerController().GetPlayerBackpack().GetInventory();
-            UiWindowContainer windowContainer = (UiWindowContainer)Managers.GetManager<WindowsHandler>().OpenAndReturnUi(DataConfig.UiType.Container);
+            UiWindowContainer windowContainer = (UiWindowContainer)Managers.GetManager<WindowsHandler>().OpenAndReturnUi(uiType);
             windowContainer.SetInventories(playerInventory, inventory, GetComponentInParent<WorldObjectFromScene>() != null);
             windowContainer.SetGroupLoading(_groupLoading != null, _groupLoading != null ? GroupsHandler.GetGroupViaId(_groupLoading.id) : null, true);
+            SettingProxy settingProxy = GetComponentInParent<SettingProxy>();
+            windowContainer.SetSettingsData(setting => settingProxy.SetSetting(setting), settingProxy != null ? settingProxy.GetSetting() : 0, uiSettingType);
         }
 
         public override void OnHover()

@@ -4,14 +4,21 @@ using UnityEngine;
 namespace SpaceCraft
 {
     /// <summary>
-    /// Starts the chosen ending: the windows close and that ending's sequence object comes alive.
+    /// The platform the player uses to leave: it opens its window on its own inventory, and starts the chosen ending: the
+    /// windows close and that ending's sequence object comes alive.
     /// </summary>
-    public class MachineDeparturePlatform : MonoBehaviour
+    public class MachineDeparturePlatform : Actionnable
     {
         public enum EndingType { Sentinel, Riley, Wardens }
 
         [Tooltip("One sequence per ending, in EndingType order")]
         public List<GameObject> endingSequences;
+
+        public override void OnAction()
+        {
+            UiWindowDeparturePlatform window = (UiWindowDeparturePlatform)Managers.GetManager<WindowsHandler>().OpenAndReturnUi(DataConfig.UiType.DeparturePlatform);
+            window.SetInventoryDeparturePlatform(GetComponentInParent<InventoryAssociated>(), this);
+        }
 
         public void StartEndingSequence(EndingType endingType)
         {

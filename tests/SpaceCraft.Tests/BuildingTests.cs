@@ -12,14 +12,18 @@ namespace SpaceCraft.Tests
     {
         static readonly Vector3 Spot = MainScene.BuildGroundCenter + new Vector3(10, 0, 0);
 
+        /// <summary>Opens the construction window with its HUD button and clicks the building's image (jobs E3, F1).</summary>
+        static void Build(string groupId) => Act("click ButtonConstruction", "click " + groupId);
+
         [Fact]
         public void F1_ABuildingChosenRotatedAndPlacedIsPaidForAndKeptInTheSave()
         {
             StartSession();
             Add("Iron", Backpack());
             WalkAndAim(Spot + new Vector3(6, 0, 0), Spot);
-            Choose("Foundation");
+            Build("Foundation");
             Assert.True(Player.GetPlayerBuilder().GetIsGhostExisting());
+            Assert.False(Managers.GetManager<WindowsHandler>().GetHasUiOpen());
 
             for (int notch = 0; notch < 3; notch++)
             {
@@ -49,7 +53,7 @@ namespace SpaceCraft.Tests
             Add("Iron", Backpack());
             Create("Foundation", Spot);
             WalkAndAim(Spot + new Vector3(6, 0, 0), Spot + new Vector3(1.5f, 0, 0));
-            Choose("Foundation");
+            Build("Foundation");
             Game.Frames(30);
 
             Act("press Action");
@@ -65,7 +69,7 @@ namespace SpaceCraft.Tests
             Assert.False(Player.GetPlayerBuilder().GetIsGhostExisting());
             Assert.Null(Object.FindFirstObjectByType<ConstructibleGhost>());
 
-            Choose("Foundation");
+            Build("Foundation");
             Aim(Spot + new Vector3(3.4f, 0, 0.3f), 40);
             Act("press Action");
             Vector3 snapped = Placed("Foundation")[1].GetPosition();
@@ -82,7 +86,7 @@ namespace SpaceCraft.Tests
                 Add("Iron", Backpack());
             }
             WalkAndAim(Spot + new Vector3(6, 0, 0), Spot + new Vector3(0.4f, 0, 0.3f));
-            Choose("Pod");
+            Build("Pod");
             Game.Frames(20);
             Act("press Action");
             Vector3 pod = Assert.Single(Placed("Pod")).GetPosition();
@@ -90,7 +94,7 @@ namespace SpaceCraft.Tests
 
             Panel wall = Find<Panel>();
             Aim(wall.transform.position);
-            Choose("Door");
+            Build("Door");
             Game.Frames(20);
             Act("press Action");
             Assert.Equal(DataConfig.BuildPanelSubType.WallDoor, wall.GetSubPanelType());

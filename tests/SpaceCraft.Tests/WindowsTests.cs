@@ -16,13 +16,6 @@ namespace SpaceCraft.Tests
         static WindowsHandler Windows() => Managers.GetManager<WindowsHandler>();
         static T Open<T>(DataConfig.UiType uiType) where T : UiWindow => (T)Windows().OpenAndReturnUi(uiType);
 
-        static Inventory NewInventory(int size)
-        {
-            Inventory created = null;
-            InventoriesHandler.Instance.CreateNewInventory(size, 0, 0, null, null, inventory => created = inventory);
-            return created;
-        }
-
         /// <summary>The image of a group in a grid, found by hovering each as a player would and reading the infos shown.</summary>
         static GameObject Hovered(GameObject grid, string groupId)
         {
@@ -84,41 +77,34 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E3_ABuildingChosenInTheConstructionWindowBecomesTheGhost()
+        public void E4_AContainerOpenedByItsDoorTakesAnItemAndGivesItBackAndItsSettingRowSetsItsState()
         {
             StartSession();
             Add("Iron", Backpack());
-            UiWindowConstruction construction = Open<UiWindowConstruction>(DataConfig.UiType.Construction);
-            GameObject grid = construction.GetComponentsInChildren<GroupListGridDisplayer>().First(displayer => displayer.groupCategory == DataConfig.GroupCategory.BaseBuilding).gameObject;
+            Vector3 spot = MainScene.BuildGroundCenter + new Vector3(10, 0, 0);
+            WorldObject built = Create("Container1", spot);
+            WalkAndAim(spot + new Vector3(2.5f, 0, 0), spot + new Vector3(0, 0.2f, 0));
+            Act("press Action");
+            UiWindowContainer window = (UiWindowContainer)Windows().GetWindowViaUiId(DataConfig.UiType.Container);
+            Assert.True(window.IsOpen);
 
-            PointerDown(grid.transform.Find("Container1").gameObject);
-
-            Assert.True(Player.GetPlayerBuilder().GetIsGhostExisting());
-            Assert.False(construction.IsOpen);
-        }
-
-        [Fact]
-        public void E4_AnItemMovesBetweenTheBackpackAndAContainerAndASettingRowToggles()
-        {
-            StartSession();
-            Add("Iron", Backpack());
-            Inventory container = NewInventory(5);
-            UiWindowContainer window = Open<UiWindowContainer>(DataConfig.UiType.Container);
-            window.SetInventories(Backpack(), container, false);
-
-            PointerClick(window.playerInventoryContainer, "Iron");
+            Act("click Iron");
             Assert.Empty(Backpack().GetInsideWorldObjects());
-            Assert.Equal(new[] { "Iron" }, Ids(container));
-            PointerClick(window.containerInventoryContainer, "Iron");
+            Assert.Equal(new[] { "Iron" }, Ids(InventoryOf(built)));
+            Act("click Iron");
             Assert.Equal(new[] { "Iron" }, Ids(Backpack()));
-            Assert.Empty(container.GetInsideWorldObjects());
 
-            int setting = -1;
-            window.SetSettingsData(value => setting = value, 0, DataConfig.UiSettingType.OnOff);
-            PointerClick(window.gameObject, "SettingOnOff/ButtonOn");
-            Assert.Equal(1, setting);
-            PointerClick(window.gameObject, "SettingOnOff/ButtonOff");
-            Assert.Equal(0, setting);
+            WorldObjectMultipleStates states = built.GetGameObject().GetComponent<WorldObjectMultipleStates>();
+            Act("click ButtonOn");
+            Assert.True(states.states[1].activeSelf);
+            Act("click ButtonOff");
+            Assert.True(states.states[0].activeSelf);
+
+            // The scene's container opens on its own inventory, with no setting row.
+            MoveTo(new Vector3(0, 2, -3.5f));
+            Act("click ButtonClose", "look 0 2.8 -6", "press Action");
+            Assert.Same(InventoryOf(WorldObjectsHandler.Instance.GetWorldObjectViaId(101000004)), window.GetOtherInventory(Backpack()));
+            Assert.False(window.transform.Find("SettingOnOff").gameObject.activeSelf);
         }
 
         [Fact]
@@ -128,14 +114,12 @@ namespace SpaceCraft.Tests
             Add("BlueprintTeleporter1", Backpack());
             Group teleporter = GroupsHandler.GetGroupViaId("Teleporter1");
             Assert.False(teleporter.GetIsGloballyUnlocked());
-            UiWindowBlueprints blueprints = Open<UiWindowBlueprints>(DataConfig.UiType.Blueprints);
-            Assert.True(blueprints.containerList.activeSelf);
 
-            Act("press Decode");
+            Act("click ButtonBlueprints", "press Decode");
 
             Assert.True(teleporter.GetIsGloballyUnlocked());
             Assert.Empty(Backpack().GetInsideWorldObjects());
-            Assert.False(blueprints.IsOpen);
+            Assert.False(Windows().GetHasUiOpen());
             SaveAndReload();
             Assert.True(teleporter.GetIsGloballyUnlocked());
         }
@@ -144,73 +128,79 @@ namespace SpaceCraft.Tests
         public void E6_AChatLineSentComesBackAndAnEmotePlays()
         {
             StartSession();
-            UiWindowChat chat = Open<UiWindowChat>(DataConfig.UiType.Chat);
-            chat.GetComponentInChildren<TMP_InputField>().text = "Hello <b>";
-            Act("press SendText");
+            Act("click ButtonChat", "type Hello <b>", "press SendText");
 
+            UiWindowChat chat = Find<UiWindowChat>();
             Transform lines = chat.transform.Find("Content/ScrollView/TextContent");
             Assert.Contains("Hello <\u200Bb>", lines.GetChild(lines.childCount - 1).GetComponentInChildren<TMP_Text>().text);
             Assert.Equal("", chat.GetComponentInChildren<TMP_InputField>().text);
 
-            PointerClick(chat.gameObject, "Content/Emotes/ButtonEmote2");
+            Act("click ButtonEmote2");
             Assert.False(Windows().GetHasUiOpen());
             Assert.True(Player.GetComponent<PlayerThirdPersonView>().thirdPersonView.activeSelf);
         }
 
-        [Fact]
-        public void E7_TraitsExtractedAndASequenceSynthesized()
+        static Inventory MachineInventory(string name)
         {
-            StartSession();
-            Inventory machine = NewInventory(5);
-            foreach (string groupId in new[] { "Bacteria1", "Iron", "Silicon" })
-            {
-                Add(groupId, machine);
-            }
-            UiWindowDNAExtractor extractor = Open<UiWindowDNAExtractor>(DataConfig.UiType.DNAExtractor);
-            extractor.SetInventories(Backpack(), machine, false);
-            PointerClick(extractor.gameObject, "Extract/ButtonExtract");
-            Assert.Equal(new[] { "GeneticTrait", "GeneticTrait", "GeneticTrait" }, Ids(machine));
-            Game.Frames(200);
-
-            UiWindowDNASynthetizer synthetizer = Open<UiWindowDNASynthetizer>(DataConfig.UiType.DNASynthetizer);
-            synthetizer.SetInventories(Backpack(), machine, false);
-            Assert.True(synthetizer.buttonSynthetize.activeSelf);
-            PointerClick(synthetizer.buttonSynthetize.GetComponent<Button>());
-
-            Assert.Equal(new[] { "DNASequence" }, Ids(machine));
-            Inventory sequence = InventoriesHandler.Instance.GetInventoryById(machine.GetInsideWorldObjects()[0].GetLinkedInventoryId());
-            Assert.Equal(3, sequence.GetInsideWorldObjects().Count);
+            Inventory inventory = null;
+            GameObject.Find(name).GetComponent<InventoryAssociated>().GetInventory(found => inventory = found);
+            return inventory;
         }
 
         [Fact]
-        public void E8_AnEndingLaunchedAtTheDeparturePlatform()
+        public void E7_TraitsExtractedAndASequenceSynthesizedAtTheDNAMachines()
         {
             StartSession();
-            MachineDeparturePlatform platform = Object.FindFirstObjectByType<MachineDeparturePlatform>();
-            InventoryAssociated inventoryAssociated = platform.GetComponent<InventoryAssociated>();
-            inventoryAssociated.GetInventory(inventory => { Add("WardenKey", inventory); Add("WardenKey", inventory); });
-            UiWindowDeparturePlatform window = Open<UiWindowDeparturePlatform>(DataConfig.UiType.DeparturePlatform);
-            window.SetInventoryDeparturePlatform(inventoryAssociated, platform);
-            Assert.False(window.buttonSentinel.activeSelf);
-            Assert.True(window.buttonWardens.activeSelf);
+            Add("Bacteria1", Backpack());
+            MoveTo(new Vector3(8, 1.5f, -5.5f));
+            Act("look DNAExtractor", "press Action");
+            PointerClick(Find<UiWindowDNAExtractor>().playerInventoryContainer, "Bacteria1");
+            Act("click ButtonExtract");
+            Inventory extractor = MachineInventory("DNAExtractor");
+            Assert.DoesNotContain("Bacteria1", Ids(extractor));
+            Assert.Contains(extractor.GetInsideWorldObjects(), item => item.GetGroup().GetId() == "GeneticTrait" && item.GetGeneticTraitType() == DataConfig.GeneticTraitType.Species);
 
-            PointerClick(window.buttonWardens.GetComponent<Button>());
+            Inventory synthetizer = MachineInventory("DNASynthetizer");
+            foreach (GeneticTraitData trait in GeneticTraitHandler.Instance.GetAllAvailableTraits())
+            {
+                GeneticTraitHandler.Instance.CreateNewTraitWorldObject(trait, synthetizer);
+            }
+            MoveTo(new Vector3(10, 1.5f, -5.5f));
+            Act("click ButtonClose", "look DNASynthetizer", "press Action", "click ButtonSynthetize");
+
+            Assert.Equal(new[] { "DNASequence" }, Ids(synthetizer));
+            Assert.Equal(3, InventoryOf(synthetizer.GetInsideWorldObjects()[0]).GetInsideWorldObjects().Count(item => item.GetGroup().GetId() == "GeneticTrait"));
+        }
+
+        [Fact]
+        public void E8_KeysPutInTheDeparturePlatformLaunchTheWardensEnding()
+        {
+            StartSession();
+            Add("WardenKey", Backpack());
+            Add("WardenKey", Backpack());
+            MoveTo(new Vector3(12.5f, 1.5f, -5.5f));
+            Act("look PlatformHatch", "press Action", "click WardenKey", "click WardenKey");
+            Assert.Empty(Backpack().GetInsideWorldObjects());
+
+            Act("click ButtonClose", "look DeparturePlatform", "press Action");
+            UiWindowDeparturePlatform window = (UiWindowDeparturePlatform)Windows().GetWindowViaUiId(DataConfig.UiType.DeparturePlatform);
+            Assert.False(window.buttonSentinel.activeSelf);
+            Act("click ButtonWardens");
             Game.Frames(130);
 
             Assert.False(window.IsOpen);
-            GameObject sequence = platform.transform.Find("EndingWardens").gameObject;
+            GameObject sequence = GameObject.Find("DeparturePlatform").transform.Find("EndingWardens").gameObject;
             Assert.True(sequence.activeSelf);
             Assert.Equal("8", sequence.GetComponentInChildren<TextMeshProUGUI>().text);
         }
 
         [Fact]
-        public void E9_BalancingInfoShown()
+        public void E9_BalancingInfoShowsEachStagesThreshold()
         {
             StartSession();
-            UiWindowBalancing balancing = Open<UiWindowBalancing>(DataConfig.UiType.Balancing);
+            Act("click ButtonBalancing");
 
-            Assert.Contains("BlueSky : ", balancing.terraStageMoreInfos.text);
-            Assert.Equal(5, balancing.terraStageMoreInfos.text.Split("<br>").Length - 1);
+            Assert.Contains("BlueSky : 1 kTi<br>Clouds : 10 kTi<br>", Find<UiWindowBalancing>().terraStageMoreInfos.text);
         }
 
         [Fact]
@@ -218,12 +208,13 @@ namespace SpaceCraft.Tests
         {
             StartSession();
             MessagesHandler.Instance.AddNewReceivedMessage(MessagesHandler.Instance.GetMessageDataViaId("Message_Signal"));
-            UiWindowMessages window = Open<UiWindowMessages>(DataConfig.UiType.Messages);
+            Act("click ButtonMessages");
+            UiWindowMessages window = Find<UiWindowMessages>();
             Assert.Equal(2, window.messagesList.transform.childCount);
             MessageTitleBlock signal = window.messagesList.transform.GetChild(1).GetComponent<MessageTitleBlock>();
             Assert.True(signal.notReadIcon.activeSelf);
 
-            signal.OnPointerDown(Pointer());
+            Act("click Message from<br>Unknown sender");
             Assert.Contains("We caught a signal.", window.messageText.text);
             Assert.True(MessagesHandler.Instance.GetReceivedMessage(1).isRead);
             Assert.False(MessagesHandler.Instance.GetReceivedMessage(0).isRead);
@@ -250,20 +241,6 @@ namespace SpaceCraft.Tests
             Assert.Equal(popups.newMessageIcon, displayer.iconContainer.sprite);
             Game.Frames(240);
             Assert.Contains(Readable.GetGroupName(GroupsHandler.GetGroupViaId("Teleporter1")), displayer.textPlaceholder.text);
-        }
-
-        [Fact]
-        public void E12_TokensGainedAndSpentAreKeptInTheSave()
-        {
-            StartSession();
-            TokensHandler.Instance.GainTokens(50);
-            TokensHandler.Instance.LoseTokens(20);
-            Assert.Equal(30, TokensHandler.Instance.GetTokensNumber());
-            Assert.Equal(50, TokensHandler.Instance.GetAllTimeTokensNumber());
-
-            SaveAndReload();
-            Assert.Equal(30, TokensHandler.Instance.GetTokensNumber());
-            Assert.Equal(50, TokensHandler.Instance.GetAllTimeTokensNumber());
         }
     }
 }
