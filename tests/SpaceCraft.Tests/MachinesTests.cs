@@ -18,10 +18,7 @@ namespace SpaceCraft.Tests
         {
             Vector3 position = machine.GetPosition();
             WalkAndAim(position + new Vector3(2.5f, 0, 0), machine.GetGameObject().transform.Find("Selector").position);
-            Act("press Action");
-            UiWindowGroupSelector selector = (UiWindowGroupSelector)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.GroupSelector);
-            PointerDown(selector.groupList.grid.transform.Find(groupId).gameObject);
-            selector.CloseAll();
+            Act("press Action", "click " + groupId, "click ButtonClose");
         }
 
         [Fact]
@@ -74,10 +71,7 @@ namespace SpaceCraft.Tests
             Create("WindTurbine1", Site + new Vector3(5, 0, 0));
             Add("Seed0", Backpack());
             WalkAndAim(Site + new Vector3(0, 0, 2.5f), grower.GetGameObject().transform.Find("Screen").position);
-            Act("press Action");
-            UiWindowContainer container = (UiWindowContainer)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Container);
-            PointerClick(container.playerInventoryContainer, "Seed0");
-            container.CloseAll();
+            Act("press Action", "click Seed0", "click ButtonClose");
             Assert.Equal(new[] { "Seed0" }, Ids(InventoryOf(grower)));
 
             Game.Frames(120, 0.1f);

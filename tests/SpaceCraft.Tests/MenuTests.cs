@@ -139,7 +139,7 @@ namespace SpaceCraft.Tests
             Assert.Equal("200.00 kTi", standard.informationsText.text);
             Assert.Equal("Hardcore", Named(intro, "My colony").gameModeText.text);
 
-            standard.gameObject.GetComponent<EventTrigger>().OnPointerEnter(Pointer());
+            Act("hover Standard-1");
             Assert.Equal(1f, Object.FindFirstObjectByType<IntroChangePlanet>().planet.sharedMaterials[0].GetFloat("_EnableWater"));
         }
 

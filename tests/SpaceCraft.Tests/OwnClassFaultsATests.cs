@@ -43,10 +43,13 @@ namespace SpaceCraft.Tests
         public void F2_ASceneContainerKeepsWhatIsPutInItThroughASave()
         {
             StartSession();
+            Add("OxygenTank1", Backpack());
+            WalkAndAim(new Vector3(0, 2, -3.5f), new Vector3(0, 2.8f, -6));
+            Act("press Action", "click OxygenTank1", "click ButtonClose");
             Inventory inventory = null;
             GameObject.Find("PlayerWorld").transform.Find("Container1").GetComponent<InventoryAssociated>().GetInventory(result => inventory = result);
-            Add("WaterBottle1", inventory);
             List<string> inside = Ids(inventory);
+            Assert.Contains("OxygenTank1", inside);
 
             SaveAndReload();
             GameObject.Find("PlayerWorld").transform.Find("Container1").GetComponent<InventoryAssociated>().GetInventory(result => inventory = result);
@@ -65,9 +68,7 @@ namespace SpaceCraft.Tests
             Assert.Single(WorldObjectsHandler.Instance.GetAllWorldObjects().Values, worldObject => worldObject.GetGroup().GetId() == "Vegetable0Growable");
 
             WalkAndAim(site + new Vector3(0, 0, 2.5f), grower.GetGameObject().transform.Find("Screen").position);
-            Act("press Action");
-            UiWindowContainer container = (UiWindowContainer)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Container);
-            PointerClick(container.containerInventoryContainer, "Seed0");
+            Act("press Action", "click Seed0");
             Assert.Equal(new[] { "Seed0" }, Ids(InventoryOf(grower)));
             Assert.Empty(Backpack().GetInsideWorldObjects());
         }
