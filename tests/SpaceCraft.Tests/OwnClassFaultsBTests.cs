@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SpaceCraft.Example;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace SpaceCraft.Tests
@@ -18,33 +16,20 @@ namespace SpaceCraft.Tests
     {
         static List<string> InformationLines() => Managers.GetManager<DisplayersHandler>().GetInformationsDisplayer().grid.GetComponentsInChildren<InformationDisplayer>().Select(line => line.textContainer.text).ToList();
 
-        static GroupInfosDisplayer Hover(GameObject image)
+        /// <summary>Makes a Custom game with the rows set in its panel and loads it with the menu (its row shows "Standard-1").</summary>
+        static void StartCustom(params string[] rows)
         {
-            image.GetComponent<EventHoverShowGroup>().OnPointerEnter(Pointer());
-            return Managers.GetManager<DisplayersHandler>().GetGroupInfosDisplayer();
+            Game.Reset();
+            StartIntro();
+            Act("click Play", "click New game", "choose DropDownGameMode Custom");
+            Act(rows);
+            Act("click Validate", "click Create", "click Standard-1", "wait 3", "press SkipIntro", "wait 3");
         }
 
         [Fact]
         public void A4_B8_ACustomGameSetInItsPanelKeepsItsModifierDeathAndRandomOres()
         {
-            Game.Reset();
-            Intro intro = StartIntro();
-            Act("click ButtonPlay");
-            Game.Frames(3);
-            SaveFilesSelector selector = intro.saveFileSelector;
-            selector.newGame.onClick.Invoke();
-            selector.newGameContainer.GetComponent<SaveFilesCreateNew>().dropDownGameMode.dropdown.value = (int)DataConfig.GameSettingMode.Custom;
-            GameSettingsUi settingsUi = Find<GameSettingsUi>();
-            Assert.True(settingsUi.gameObject.activeSelf);
-            Transform rows = settingsUi.rowsContainer.transform;
-            rows.Find("modifierGaugeDrain").GetComponent<Slider>().value = 2;
-            rows.Find("dyingConsequencesLabel").GetComponent<TMP_Dropdown>().value = (int)DataConfig.GameSettingDyingConsequences.None;
-            rows.Find("randomizeMineables").GetComponent<Toggle>().isOn = true;
-            PointerClick(settingsUi.validateButton);
-            Act("click ButtonCreate");
-            Game.Frames(2);
-
-            Open("Custom-1");
+            StartCustom("choose modifierGaugeDrain 2", "choose dyingConsequencesLabel None", "click randomizeMineables");
             JsonableGameState settings = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings();
             Assert.Equal(2f, settings.GetModifierGaugeDrain());
             Assert.Equal(DataConfig.GameSettingDyingConsequences.None, settings.GetDyingConsequences());
@@ -66,49 +51,35 @@ namespace SpaceCraft.Tests
         public void E2_E3_E7_AHoveredGroupShowsItsRecipeUnitsAndTrait()
         {
             StartSession();
-            Aim(GameObject.Find("Crafter").transform.position);
-            Act("press Action");
-            UiWindowCraft craft = (UiWindowCraft)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Craft);
-            GroupInfosDisplayer infos = null;
-            foreach (Transform image in craft.grid.transform)
-            {
-                infos = Hover(image.gameObject);
-                if (infos.textName.text == "OxygenTank1")
-                {
-                    break;
-                }
-            }
+            GroupInfosDisplayer infos = Managers.GetManager<DisplayersHandler>().GetGroupInfosDisplayer();
+            Act("look Crafter", "press Action", "hover OxygenTank1");
             Assert.Equal("Iron, Iron", infos.textRecipe.text);
 
-            UiWindowConstruction construction = (UiWindowConstruction)Managers.GetManager<WindowsHandler>().OpenAndReturnUi(DataConfig.UiType.Construction);
-            infos = Hover(construction.GetComponentsInChildren<GroupListGridDisplayer>().Select(grid => grid.transform.Find("Heater1")).First(image => image != null).gameObject);
+            Act("click ButtonClose", "click ButtonConstruction", "hover Heater1");
             Assert.Equal("Iron, Silicon", infos.textRecipe.text);
             Assert.Contains("Heat : 0.3 /s", infos.textUnits.text);
 
-            UiWindowDNAExtractor extractor = (UiWindowDNAExtractor)Managers.GetManager<WindowsHandler>().OpenAndReturnUi(DataConfig.UiType.DNAExtractor);
-            infos = Hover(extractor.GetComponentInChildren<GroupList>().grid.transform.Find("Bacteria1").gameObject);
+            MoveTo(new Vector3(8, 1.5f, -5.5f));
+            Act("click ButtonClose", "look DNAExtractor", "press Action", "hover Bacteria1");
             Assert.Equal("Species", infos.textGeneticTrait.text);
         }
 
         [Fact]
         public void E2_AFreeCraftWithAFullBackpackIsNoCraft()
         {
-            StartSession();
-            Managers.GetManager<GameSettingsHandler>().TogglePlayMode();
-            for (int i = 0; i < Backpack().GetSize(); i++)
+            StartCustom("click freeCraft");
+            int crafted = CraftManager.GetTotalCraftedObjects();
+            Act("look Crafter", "press Action", "click OxygenTank1");
+            Assert.Equal(new[] { "OxygenTank1" }, Ids(Backpack()));
+            for (int i = 1; i < Backpack().GetSize(); i++)
             {
                 Add("Silicon", Backpack());
             }
-            int crafted = CraftManager.GetTotalCraftedObjects();
-            Aim(GameObject.Find("Crafter").transform.position);
-            Act("press Action");
-            UiWindowCraft craft = (UiWindowCraft)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Craft);
-            GameObject tank = craft.grid.transform.Cast<Transform>().First(image => Hover(image.gameObject).textName.text == "OxygenTank1").gameObject;
 
-            PointerDown(tank);
-            Assert.True(craft.IsOpen);
-            Assert.Equal(crafted, CraftManager.GetTotalCraftedObjects());
-            Assert.DoesNotContain("OxygenTank1", Ids(Backpack()));
+            Act("press Action", "click OxygenTank1");
+            Assert.True(((UiWindowCraft)Managers.GetManager<WindowsHandler>().GetWindowViaUiId(DataConfig.UiType.Craft)).IsOpen);
+            Assert.Equal(crafted + 1, CraftManager.GetTotalCraftedObjects());
+            Assert.Single(Ids(Backpack()), "OxygenTank1");
         }
 
         [Fact]
@@ -172,7 +143,7 @@ namespace SpaceCraft.Tests
             Assert.Contains("+ Iron", InformationLines());
 
             WalkAndAim(MainScene.BuildGroundCenter + new Vector3(16, 0, 0), MainScene.BuildGroundCenter + new Vector3(10, 0, 0));
-            Choose("Foundation");
+            Act("click ButtonConstruction", "click Foundation");
             Game.Frames(20);
             Act("press Action");
             Assert.Single(Placed("Foundation"));

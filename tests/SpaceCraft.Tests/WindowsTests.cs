@@ -2,47 +2,32 @@ using System.Linq;
 using SpaceCraft.Example;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// The windows (jobs E1–E12): a session started from the menu, windows opened by the player's actions or by the
-    /// windows handler, clicked and typed into as the engine would.
+    /// The windows (jobs E1–E12): a session started from the menu, windows opened by the HUD buttons or the machines,
+    /// clicked and typed into as the player would.
     /// </summary>
     public class WindowsTests
     {
         static WindowsHandler Windows() => Managers.GetManager<WindowsHandler>();
-        static T Open<T>(DataConfig.UiType uiType) where T : UiWindow => (T)Windows().OpenAndReturnUi(uiType);
-
-        /// <summary>The image of a group in a grid, found by hovering each as a player would and reading the infos shown.</summary>
-        static GameObject Hovered(GameObject grid, string groupId)
-        {
-            string name = Readable.GetGroupName(GroupsHandler.GetGroupViaId(groupId));
-            foreach (Transform image in grid.transform)
-            {
-                image.GetComponent<EventHoverShowGroup>().OnPointerEnter(Pointer());
-                if (Managers.GetManager<DisplayersHandler>().GetGroupInfosDisplayer().textName.text == name)
-                {
-                    return image.gameObject;
-                }
-            }
-            return null;
-        }
 
         [Fact]
         public void E1_AWindowOpensAndClosesAndCloseAllClosesAll()
         {
             StartSession();
-            UiWindowMessages messages = Open<UiWindowMessages>(DataConfig.UiType.Messages);
+            Act("click ButtonMessages");
+            UiWindowMessages messages = Find<UiWindowMessages>();
             Assert.True(messages.IsOpen && messages.gameObject.activeSelf && Windows().GetHasUiOpen());
 
-            UiWindowConstruction construction = Open<UiWindowConstruction>(DataConfig.UiType.Construction);
+            Act("click ButtonConstruction");
+            UiWindowConstruction construction = Find<UiWindowConstruction>();
             Assert.False(messages.IsOpen || messages.gameObject.activeSelf);
             Assert.True(construction.IsOpen);
 
-            construction.CloseAll();
+            Act("click ButtonClose");
             Assert.False(construction.IsOpen || construction.gameObject.activeSelf || Windows().GetHasUiOpen());
         }
 
@@ -53,27 +38,18 @@ namespace SpaceCraft.Tests
             Add("Iron", Backpack());
             Add("Iron", Backpack());
             int crafted = CraftManager.GetTotalCraftedObjects();
-            Aim(GameObject.Find("Crafter").transform.position);
-            Act("press Action");
+            Act("look Crafter", "press Action");
             UiWindowCraft craft = (UiWindowCraft)Windows().GetWindowViaUiId(DataConfig.UiType.Craft);
             Assert.True(craft.IsOpen);
 
-            PointerDown(Hovered(craft.grid.gameObject, "OxygenTank1"));
+            Act("click OxygenTank1");
             Assert.Equal(new[] { "OxygenTank1" }, Ids(Backpack()));
             Assert.False(craft.IsOpen);
             Assert.Equal(crafted + 1, CraftManager.GetTotalCraftedObjects());
 
-            Game.Frames(1);
-            Act("press Action");
-            PointerDown(Hovered(craft.grid.gameObject, "OxygenTank1"));
+            Act("press Action", "click OxygenTank1");
             Assert.Equal(new[] { "OxygenTank1" }, Ids(Backpack()));
             Assert.True(craft.IsOpen);
-
-            // The creative toggle makes crafting free.
-            Managers.GetManager<GameSettingsHandler>().TogglePlayMode();
-            PointerDown(Hovered(craft.grid.gameObject, "OxygenTank1"));
-            Assert.Equal(new[] { "OxygenTank1", "OxygenTank1" }, Ids(Backpack()));
-            Assert.Equal(crafted + 2, CraftManager.GetTotalCraftedObjects());
         }
 
         [Fact]
