@@ -28,9 +28,7 @@ namespace SpaceCraft.Tests
         public static void Seconds(float seconds, float deltaSeconds = 0.1f) => Game.Frames((int)System.Math.Ceiling(seconds / deltaSeconds), deltaSeconds);
 
         public static PointerEventData Pointer() => new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-        public static void PointerDown(GameObject image) => image.GetComponent<EventTrigger>().OnPointerDown(Pointer());
-        public static void PointerClick(Button button) => button.OnPointerClick(Pointer());
-        public static void PointerClick(GameObject parent, string path) => PointerClick(parent.transform.Find(path).GetComponent<Button>());
+        public static void PointerClick(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().OnPointerClick(Pointer());
 
         /// <summary>Performs the acts one after another, as the player types them at the start, and lets a frame pass after the last.</summary>
         public static void Act(params string[] lines)
@@ -150,21 +148,6 @@ namespace SpaceCraft.Tests
         {
             MoveTo(position);
             Aim(target);
-        }
-
-        /// <summary>Chooses the building in the construction window, as a click on its image would.</summary>
-        public static void Choose(string groupId)
-        {
-            UiWindowConstruction construction = (UiWindowConstruction)Managers.GetManager<WindowsHandler>().OpenAndReturnUi(DataConfig.UiType.Construction);
-            foreach (GroupListGridDisplayer grid in construction.GetComponentsInChildren<GroupListGridDisplayer>())
-            {
-                Transform image = grid.transform.Find(groupId);
-                if (image != null)
-                {
-                    PointerDown(image.gameObject);
-                    return;
-                }
-            }
         }
 
         /// <summary>Makes a constructible at the place, as a placed ghost does.</summary>
