@@ -114,7 +114,7 @@ namespace SpaceCraft.Tests
             Assert.True(intro.multiplayerMenu.activeSelf);
             Act("click ButtonBack");
             Assert.Contains("twitter.com/ExampleStudio", Url(() => Act("click ButtonTwitter")));
-            Act("hover Quit");
+            Assert.Contains("Nothing to click: Nowhere", Url(() => Act("click Nowhere", "hover Quit")));
             Assert.Equal(1.05f, intro.baseContainer.transform.Find("ButtonQuit").localScale.x, 3);
             Act("click ButtonPlay");
             Assert.True(intro.saveFilesContainer.activeSelf);
@@ -150,15 +150,14 @@ namespace SpaceCraft.Tests
             OpenSaveList(intro);
             SaveFilesSelector selector = intro.saveFileSelector;
 
-            selector.newGame.onClick.Invoke();
+            Act("click New game");
             SaveFilesCreateNew createNew = selector.newGameContainer.GetComponent<SaveFilesCreateNew>();
             Assert.True(selector.newGameContainer.activeSelf);
             Assert.Equal("Standard-1", createNew.newNameInput.text);
 
-            createNew.dropDownGameMode.dropdown.value = (int)DataConfig.GameSettingMode.Hardcore;
+            Act("choose DropDownGameMode Hardcore");
             Assert.Equal("Hardcore-1", createNew.newNameInput.text);
-            Act("click ButtonCreate");
-            Game.Frames(2);
+            Act("click Create");
 
             JsonableGameState saved = ScriptableObject.CreateInstance<JsonableGameState>();
             Assert.True(JSONExport.ReadSectionOverwrite("Hardcore-1", "gameState", saved));

@@ -63,6 +63,24 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void A4_A5_D1_E2_TheReadmeSessionPastedAtTheStartCraftsABottle()
+        {
+            string folder = System.AppContext.BaseDirectory;
+            while (!System.IO.File.Exists(System.IO.Path.Combine(folder, "README.md")))
+            {
+                folder = System.IO.Path.GetDirectoryName(folder);
+            }
+            string readme = System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "README.md"));
+            string session = readme.Split("```")[1];
+            Game.Reset();
+            StartIntro();
+
+            Act(session.Split('\n', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries));
+            Assert.Equal(new[] { "WaterBottle1" }, Ids(Backpack()));
+            Assert.Equal(DataConfig.GameSettingMode.Chill, Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetGameMode());
+        }
+
+        [Fact]
         public void B2_TheAutosavedWorldIsLoadedAgain()
         {
             StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
