@@ -68,7 +68,7 @@ namespace SpaceCraft.Tests
             Game.Reset();
             GameObject newsletter = StartIntro().transform.Find("Newsletter").gameObject;
 
-            Input(newsletter, "Form/EmailInput").text = "ada@example.com";
+            Act("click EmailInput", "type ada@example.com");
             Act("click ButtonSubmit");
 
             Assert.StartsWith("GET /subscribe?mail=ada@example.com&source=", Request(server, 0));

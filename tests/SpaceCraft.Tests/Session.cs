@@ -119,7 +119,7 @@ namespace SpaceCraft.Tests
 
         public static void Open(string save)
         {
-            StartIntro().saveFileSelector.SelectedSaveFile(save);
+            ClickLoad(StartIntro(), save);
             Seconds(4);
         }
 
