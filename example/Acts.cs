@@ -52,9 +52,16 @@ namespace SpaceCraft.Example
                 action.Release();
                 _held.Remove(action);
             }
-            if (Time.unscaledTime >= _waitUntil && _lines.TryDequeue(out string line))
+            if (Time.unscaledTime >= _waitUntil && _lines.TryDequeue(out string line) && line.Trim().Length > 0)
             {
-                Do(line.Trim());
+                try
+                {
+                    Do(line.Trim());
+                }
+                catch (Exception exception) when (exception is FormatException || exception is IndexOutOfRangeException)
+                {
+                    Console.WriteLine("? " + line);
+                }
             }
         }
 
