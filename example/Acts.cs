@@ -134,7 +134,14 @@ namespace SpaceCraft.Example
                 {
                     foreach (T handler in handlers)
                     {
-                        handle(handler);
+                        try
+                        {
+                            handle(handler);
+                        }
+                        catch (Exception exception)
+                        {
+                            Debug.LogException(exception);
+                        }
                     }
                     return true;
                 }

@@ -41,8 +41,8 @@ namespace UnityEngine.InputSystem
                 return;
             _value = value ?? 1f;
             _pressed = true;
-            started?.Invoke(new CallbackContext(this, InputActionPhase.Started));
-            performed?.Invoke(new CallbackContext(this, InputActionPhase.Performed));
+            Notify(started, InputActionPhase.Started);
+            Notify(performed, InputActionPhase.Performed);
         }
 
         public void Release()
@@ -51,7 +51,13 @@ namespace UnityEngine.InputSystem
                 return;
             _pressed = false;
             _value = null;
-            canceled?.Invoke(new CallbackContext(this, InputActionPhase.Canceled));
+            Notify(canceled, InputActionPhase.Canceled);
+        }
+
+        void Notify(Action<CallbackContext> callbacks, InputActionPhase phase)
+        {
+            try { callbacks?.Invoke(new CallbackContext(this, phase)); }
+            catch (Exception exception) { Debug.LogException(exception); }
         }
 
         public T ReadValue<T>() where T : struct

@@ -56,7 +56,7 @@ namespace UnityEngine
         public static void Log(object message, Object context) => Write(LogType.Log, message);
         internal static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        internal static void LogException(Exception exception) => Write(LogType.Exception, exception, exception.StackTrace);
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception, exception.StackTrace);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 

@@ -65,6 +65,8 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
         {
+            if (original is null)
+                throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>();
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null)
