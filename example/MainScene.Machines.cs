@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace SpaceCraft.Example
 {
@@ -36,8 +38,9 @@ namespace SpaceCraft.Example
 
             GameObject worldInstance = new GameObject("WorldInstance");
             worldInstance.transform.position = WorldInstancePosition;
-            worldInstance.AddComponent<WorldInstanceScene>();
-            Child("PlayerSpawn", worldInstance).transform.localPosition = new Vector3(0, 2, 0);
+            GameObject playerSpawn = Child("PlayerSpawn", worldInstance);
+            playerSpawn.transform.localPosition = new Vector3(0, 2, 0);
+            worldInstance.AddComponent<WorldInstanceScene>().playerSpawn = playerSpawn;
 
             DecorateConstructibles();
         }
@@ -151,7 +154,8 @@ namespace SpaceCraft.Example
         {
             MachineGrower grower = vegetube.AddComponent<MachineGrower>();
             grower.spawnPoint = Child("SpawnPoint", vegetube);
-            grower.spawnPoint.transform.localPosition = new Vector3(0, 1, 0);
+            // Behind the screen: a harvest turned any way stays clear of it.
+            grower.spawnPoint.transform.localPosition = new Vector3(0, 1, -0.3f);
             grower.growSpeed = 0.1f;
             grower.rotateSpeed = 1;
             grower.chanceOfGettingSeedsOnHundred = 50;
@@ -175,7 +179,7 @@ namespace SpaceCraft.Example
             GroupSelector(incubator);
         }
 
-        /// <summary>Opens a portal into the world instance, with a way back at the instance's spawn.</summary>
+        /// <summary>Opens a portal into the world instance, with a way back at the instance's spawn, by the on/off buttons of its screen, which frees the cursor.</summary>
         static void BuildPortalGenerator(GameObject portalGenerator)
         {
             MachinePortalGenerator generator = portalGenerator.AddComponent<MachinePortalGenerator>();
@@ -187,6 +191,16 @@ namespace SpaceCraft.Example
             generator.returnPortalGameObject = GameObject.CreatePrefab("ReturnPortal");
             Portal(generator.returnPortalGameObject);
             portalGenerator.AddComponent<RequireEnergy>();
+            GameObject screen = Child("Screen", portalGenerator);
+            screen.transform.localPosition = new Vector3(0, 1, 0.6f);
+            screen.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.1f);
+            screen.AddComponent<ActionFreeCursor>();
+            UiOnOffButtons onOff = screen.AddComponent<UiOnOffButtons>();
+            onOff.buttonOn = Ui<Button>("ButtonOn", screen);
+            UnityEventTools.AddBoolPersistentListener(onOff.buttonOn.onClick, onOff.OnClick, true);
+            onOff.buttonOff = Ui<Button>("ButtonOff", screen);
+            UnityEventTools.AddBoolPersistentListener(onOff.buttonOff.onClick, onOff.OnClick, false);
+            portalGenerator.AddComponent<WorldInstanceUpdater>().uiOnOffButtons = onOff;
         }
 
         /// <summary>Grows vegetables on the ground around it while powered, up to three standing at once.</summary>

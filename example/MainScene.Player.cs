@@ -287,7 +287,7 @@ namespace SpaceCraft.Example
                 buttonInteractive.disableOnHover = new List<GameObject>();
                 buttonInteractive.soundsOnAction = new List<AudioSource>();
                 buttonInteractive.particlesOnAction = new List<ParticleSystem>();
-                buttonInteractive.enableOnAction = new List<GameObject> { Child("Light", button) };
+                buttonInteractive.enableOnAction = new List<GameObject> { Child(name + "Light", button) };
                 buttonInteractive.enableOnAction[0].SetActive(false);
             }
 

@@ -7,5 +7,7 @@ namespace SpaceCraft
     /// </summary>
     public class WorldInstanceScene : MonoBehaviour
     {
+        [Tooltip("Where a portal into this instance sets its way back")]
+        public GameObject playerSpawn;
     }
 }

@@ -101,15 +101,15 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void G5_APortalOpensTakesThePlayerThroughAndCloses()
+        public void G5_APortalSwitchedOnAtItsScreenTakesThePlayerThroughAndClosesWhenOff()
         {
             StartSession();
             MachinePortalGenerator generator = Create("PortalGenerator1", Site).GetGameObject().GetComponent<MachinePortalGenerator>();
             Assert.False(generator.machinePortal.gameObject.activeSelf);
-            GameObject worldInstance = GameObject.Find("WorldInstance");
-            GameObject playerSpawn = worldInstance.transform.Find("PlayerSpawn").gameObject;
+            GameObject playerSpawn = GameObject.Find("WorldInstance").transform.Find("PlayerSpawn").gameObject;
 
-            generator.OpenPortal(worldInstance.GetComponent<WorldInstanceScene>(), playerSpawn, true);
+            WalkAndAim(Site + new Vector3(0, 0, 3), generator.transform.Find("Screen").position);
+            Act("click ButtonOn");
             Assert.True(generator.machinePortal.gameObject.activeSelf);
             Assert.Equal(2, Object.FindObjectsByType<MachinePortal>(FindObjectsSortMode.None).Length);
             Player.SetPlayerPlacement(generator.machinePortal.transform.position, Quaternion.identity);
@@ -118,7 +118,9 @@ namespace SpaceCraft.Tests
             Assert.Equal(arrival.x, Player.transform.position.x, 2);
             Assert.Equal(arrival.z, Player.transform.position.z, 2);
 
-            generator.ClosePortal();
+            MoveTo(Site + new Vector3(0, 0, 3));
+            Aim(generator.transform.Find("Screen").position);
+            Act("click ButtonOff");
             Game.Frames(1);
             Assert.False(generator.machinePortal.gameObject.activeSelf);
             Assert.Empty(Object.FindObjectsByType<MachinePortal>(FindObjectsSortMode.None));

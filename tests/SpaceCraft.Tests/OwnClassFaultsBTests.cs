@@ -130,8 +130,8 @@ namespace SpaceCraft.Tests
             WalkAndAim(new Vector3(4.5f, 2, -2.2f), panel.Find("ButtonA").position);
             Act("press Action");
 
-            Assert.True(panel.Find("ButtonA/Light").gameObject.activeSelf);
-            Assert.False(panel.Find("ButtonB/Light").gameObject.activeSelf);
+            Assert.True(panel.Find("ButtonA/ButtonALight").gameObject.activeSelf);
+            Assert.False(panel.Find("ButtonB/ButtonBLight").gameObject.activeSelf);
         }
 
         [Fact]
@@ -166,9 +166,10 @@ namespace SpaceCraft.Tests
         public void G5_ThroughTheEntryThePlayerRespawnsBackAtThePortal()
         {
             StartSession();
-            MachinePortalGenerator generator = Create("PortalGenerator1", MainScene.BuildGroundCenter + new Vector3(0, 0, 8)).GetGameObject().GetComponent<MachinePortalGenerator>();
-            GameObject playerSpawn = GameObject.Find("WorldInstance").transform.Find("PlayerSpawn").gameObject;
-            generator.OpenPortal(playerSpawn.GetComponentInParent<WorldInstanceScene>(), playerSpawn, true);
+            Vector3 site = MainScene.BuildGroundCenter + new Vector3(0, 0, 8);
+            MachinePortalGenerator generator = Create("PortalGenerator1", site).GetGameObject().GetComponent<MachinePortalGenerator>();
+            WalkAndAim(site + new Vector3(0, 0, 3), generator.transform.Find("Screen").position);
+            Act("click ButtonOn");
             MoveTo(generator.machinePortal.transform.position);
 
             MoveTo(new Vector3(0, -50, 0));

@@ -141,11 +141,13 @@ namespace SpaceCraft.Tests
             {
                 GeneticTraitHandler.Instance.CreateNewTraitWorldObject(trait, synthetizer);
             }
+            // With any trait of the machine's loot.
+            int traits = synthetizer.GetInsideWorldObjects().Count(item => item.GetGroup().GetId() == "GeneticTrait");
             MoveTo(new Vector3(10, 1.5f, -5.5f));
             Act("click ButtonClose", "look DNASynthetizer", "press Action", "click ButtonSynthetize");
 
             Assert.Equal(new[] { "DNASequence" }, Ids(synthetizer));
-            Assert.Equal(3, InventoryOf(synthetizer.GetInsideWorldObjects()[0]).GetInsideWorldObjects().Count(item => item.GetGroup().GetId() == "GeneticTrait"));
+            Assert.Equal(traits, InventoryOf(synthetizer.GetInsideWorldObjects()[0]).GetInsideWorldObjects().Count(item => item.GetGroup().GetId() == "GeneticTrait"));
         }
 
         [Fact]

@@ -14,13 +14,20 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => _listeners.Clear();
         protected void Add(Delegate d) => _listeners.Add(d);
         protected Delegate[] Snapshot() => _listeners.ToArray();
+
+        /// <summary>A call saved in a prefab with its argument: an instance's copy calls the instance's own component.</summary>
+        [Serializable]
+        protected class PersistentCall { public Delegate call; public object argument; }
+        protected readonly List<PersistentCall> _persistentCalls = new List<PersistentCall>();
+        internal void AddPersistentListener(Delegate call, object argument) => _persistentCalls.Add(new PersistentCall { call = call, argument = argument });
+        protected void InvokePersistentCalls() { foreach (PersistentCall p in _persistentCalls.ToArray()) p.call.DynamicInvoke(p.argument); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
+        public void Invoke() { foreach (UnityAction a in Snapshot()) a(); InvokePersistentCalls(); }
     }
 
     [Serializable]

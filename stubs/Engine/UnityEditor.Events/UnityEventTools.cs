@@ -1,0 +1,9 @@
+// Stand-in for UnityEditor.Events.UnityEventTools: the editor's way of saving a listener with its argument in a prefab.
+using UnityEngine.Events;
+namespace UnityEditor.Events
+{
+    public static class UnityEventTools
+    {
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) => unityEvent.AddPersistentListener(call, argument);
+    }
+}
