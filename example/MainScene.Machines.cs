@@ -41,6 +41,9 @@ namespace SpaceCraft.Example
             GameObject playerSpawn = Child("PlayerSpawn", worldInstance);
             playerSpawn.transform.localPosition = new Vector3(0, 2, 0);
             worldInstance.AddComponent<WorldInstanceScene>().playerSpawn = playerSpawn;
+            GameObject instanceGround = Child("Ground", worldInstance);
+            instanceGround.transform.localPosition = new Vector3(0, -0.5f, 0);
+            instanceGround.AddComponent<BoxCollider>().size = new Vector3(60, 1, 60);
 
             DecorateConstructibles();
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
@@ -218,6 +219,17 @@ namespace SpaceCraft.Example
             GameObject rubble = Child("Rubble", wall);
             rubble.SetActive(false);
             SetField(exploded, "_toShowOnExplode", rubble);
+            GameObject device = SceneWorldObject("WardenDevice", root, 101000009, new Vector3(4, 2.8f, 1.5f));
+            device.layer = wall.layer;
+            device.AddComponent<BoxCollider>();
+            ExplodedEvent deviceEvent = device.AddComponent<ExplodedEvent>();
+            deviceEvent.OnExploded = new UnityEvent<GameObject, float, float>();
+            UnityEventTools.AddVoidPersistentListener(deviceEvent.OnExploded, Resources.Load<StoryEventData>("StoryEvents/DeviceExplosion").ActivateEvent);
+            Exploded deviceExploded = device.AddComponent<Exploded>();
+            SetField(deviceExploded, "_toHideOnExplode", Child("Intact", device));
+            GameObject wreck = Child("Wreck", device);
+            wreck.SetActive(false);
+            SetField(deviceExploded, "_toShowOnExplode", wreck);
 
             GameObject sign = SceneWorldObject("Sign", root, 101000007, new Vector3(-1.8f, 2.8f, 1.8f));
             sign.AddComponent<Unity.Netcode.NetworkObject>();
@@ -244,8 +256,7 @@ namespace SpaceCraft.Example
             doorEvent.particlesOnEvent = new List<ParticleSystem>();
             doorEvent.soundsOnEvent = new List<AudioSource> { door.AddComponent<AudioSource>() };
             doorEvent.enableOnEvent = new List<GameObject>();
-            doorEvent.linkedStoryEvent = ScriptableObject.CreateInstance<StoryEventData>();
-            doorEvent.linkedStoryEvent.id = "OpenTheDoor";
+            doorEvent.linkedStoryEvent = Resources.Load<StoryEventData>("StoryEvents/OpenTheDoor");
             GameEventBlink doorLights = Child("DoorLights", root).AddComponent<GameEventBlink>();
             doorLights.transform.position = new Vector3(-4.5f, 4, 6);
             doorLights.toBlinkGameObjects = new List<GameObject> { Child("Light", doorLights.gameObject) };

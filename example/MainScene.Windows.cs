@@ -149,7 +149,9 @@ namespace SpaceCraft.Example
             box.AddComponent<SVBoxSlider>().picker = picker;
             SetField(colorPicker, "_colorSlider", box.GetComponent<BoxSlider>());
             GameObject hue = Child("HueSlider", picker.gameObject);
-            hue.AddComponent<ColorSlider>().hsvpicker = picker;
+            ColorSlider hueSlider = hue.AddComponent<ColorSlider>();
+            hueSlider.hsvpicker = picker;
+            hueSlider.type = ColorValues.Hue;
             SetField(colorPicker, "_hueSlider", hue.GetComponent<Slider>());
             SetField(colorPicker, "_inputNavigate", Controls.Reference("ColorNavigate"));
             SetField(colorPicker, "_inputHue", Controls.Reference("ColorHue"));

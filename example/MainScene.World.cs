@@ -56,7 +56,7 @@ namespace SpaceCraft.Example
             StoryEventsHandler storyEvents = networked.AddComponent<StoryEventsHandler>();
             storyEvents.eventsTryEveryHour = 12;
             storyEvents.availableEvents = new List<StoryEventData> { Resources.Load<StoryEventData>("StoryEvents/Signal"), Resources.Load<StoryEventData>("StoryEvents/Reply") };
-            storyEvents.manualEvents = new List<StoryEventData>();
+            storyEvents.manualEvents = new List<StoryEventData> { Resources.Load<StoryEventData>("StoryEvents/OpenTheDoor"), Resources.Load<StoryEventData>("StoryEvents/DeviceExplosion") };
             EnvironmentDayNightCycle dayNight = networked.AddComponent<EnvironmentDayNightCycle>();
             dayNight.fullDayStayTime = 1f;
             dayNight.nightFallSpeed = 2f;

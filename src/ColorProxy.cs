@@ -36,7 +36,10 @@ namespace SpaceCraft
         [ServerRpc(RequireOwnership = false)]
         private void SetColorServerRpc(Color color)
         {
-            GetComponentInParent<WorldObjectAssociated>().GetWorldObject().SetColor(color);
+            WorldObject worldObject = GetComponentInParent<WorldObjectAssociated>().GetWorldObject();
+            worldObject.SetColor(color);
+            // A scene object is saved once its colour changes.
+            worldObject.SetDontSaveMe(false);
             _color.Value = color;
         }
     }

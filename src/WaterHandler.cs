@@ -12,7 +12,7 @@ namespace SpaceCraft
 
         public void InitWaterVolumes()
         {
-            _waterVolumes = new List<WaterVolume>(FindObjectsByType<WaterVolume>(FindObjectsSortMode.None));
+            _waterVolumes = new List<WaterVolume>(FindObjectsByType<WaterVolume>(FindObjectsInactive.Include, FindObjectsSortMode.None));
         }
 
         public List<WaterVolume> GetAllWaterVolumes() => _waterVolumes;

@@ -18,6 +18,7 @@ namespace SpaceCraft.Tests
         {
             Vector3 position = machine.GetPosition();
             WalkAndAim(position + new Vector3(2.5f, 0, 0), machine.GetGameObject().transform.Find("Selector").position);
+            Assert.Equal("Choose what to craft", Managers.GetManager<BaseHudHandler>().textCursor.text);
             Act("press Action", "click " + groupId, "click ButtonClose");
         }
 

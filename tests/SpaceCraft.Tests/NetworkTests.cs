@@ -69,10 +69,11 @@ namespace SpaceCraft.Tests
             GameObject newsletter = StartIntro().transform.Find("Newsletter").gameObject;
 
             Act("click EmailInput", "type ada@example.com");
-            Act("click ButtonSubmit");
+            Act("click Subscribe");
 
             Assert.StartsWith("GET /subscribe?mail=ada@example.com&source=", Request(server, 0));
             Assert.True(newsletter.transform.Find("Thanks").gameObject.activeSelf);
+            Assert.Equal("Thank you for subscribing!", newsletter.transform.Find("Thanks").GetComponent<TMP_Text>().text);
             Assert.False(newsletter.transform.Find("Form").gameObject.activeSelf);
         }
 

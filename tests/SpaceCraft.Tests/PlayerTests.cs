@@ -299,10 +299,13 @@ namespace SpaceCraft.Tests
             Act("press Action");
             UiWindowColorPicker picker = Object.FindFirstObjectByType<UiWindowColorPicker>();
             Assert.True(picker.gameObject.activeInHierarchy);
-            picker.GetComponentInChildren<HSVPicker.ColorPicker>().CurrentColor = Color.red;
+            Act("hold ColorNavigate 1.2 1,0", "wait 1.3", "choose HueSlider 0.5");
 
-            Assert.Equal(Color.red, sign.GetColor());
-            Assert.Equal(Color.red, World("Sign/Panel").GetComponent<MeshRenderer>().sharedMaterials[0].GetColor("_BaseColor"));
+            Color cyan = new Color(0, 1, 1);
+            Assert.Equal(cyan, sign.GetColor());
+            Assert.Equal(cyan, World("Sign/Panel").GetComponent<MeshRenderer>().sharedMaterials[0].GetColor("_BaseColor"));
+            SaveAndReload();
+            Assert.Equal(cyan, World("Sign").GetComponent<WorldObjectAssociated>().GetWorldObject().GetColor());
         }
 
         [Fact]
@@ -343,6 +346,9 @@ namespace SpaceCraft.Tests
             Assert.False(door.GetComponent<GameEvent>().enabled);
             Game.Frames(31);
             Assert.True(light.activeSelf);
+
+            SaveAndReload();
+            Assert.True(World("DoorSigns/Open").activeSelf);
         }
 
         [Fact]
@@ -360,10 +366,17 @@ namespace SpaceCraft.Tests
             Assert.False(explosive.transform.Find("Model").gameObject.activeSelf);
             Assert.False(wall.transform.Find("Intact").gameObject.activeSelf);
             Assert.True(wall.transform.Find("Rubble").gameObject.activeSelf);
+            Assert.True(World("WardenDevice/Wreck").activeSelf);
             Assert.InRange(Gauge("Health"), 0.01f, 0.6f);
             Seconds(21, Time.maximumDeltaTime);
             Assert.Null(World("Explosive"));
             Assert.Null(World("RockWall"));
+
+            // The warden device destroyed, kept in the save, opens the Sentinel ending.
+            SaveAndReload();
+            MoveTo(new Vector3(12.5f, 1.5f, -5.5f));
+            Act("look DeparturePlatform", "press Action", "click ButtonSentinel");
+            Assert.True(GameObject.Find("DeparturePlatform").transform.Find("EndingSentinel").gameObject.activeSelf);
         }
 
         [Fact]

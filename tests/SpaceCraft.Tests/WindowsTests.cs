@@ -179,6 +179,7 @@ namespace SpaceCraft.Tests
             Act("click ButtonBalancing");
 
             Assert.Contains("BlueSky : 1 kTi<br>Clouds : 10 kTi<br>", Find<UiWindowBalancing>().terraStageMoreInfos.text);
+            Assert.Equal("Lake : Water > Moss<br>", Find<UiWindowBalancing>().waterInfos.text);
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace UnityEngine.Events
         protected class PersistentCall { public Delegate call; public object argument; }
         protected readonly List<PersistentCall> _persistentCalls = new List<PersistentCall>();
         internal void AddPersistentListener(Delegate call, object argument) => _persistentCalls.Add(new PersistentCall { call = call, argument = argument });
-        protected void InvokePersistentCalls() { foreach (PersistentCall p in _persistentCalls.ToArray()) p.call.DynamicInvoke(p.argument); }
+        protected void InvokePersistentCalls() { foreach (PersistentCall p in _persistentCalls.ToArray()) p.call.DynamicInvoke(p.call.Method.GetParameters().Length == 0 ? null : new[] { p.argument }); }
     }
 
     [Serializable]
@@ -48,6 +48,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> a in Snapshot()) a(arg0, arg1, arg2); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> a in Snapshot()) a(arg0, arg1, arg2); InvokePersistentCalls(); }
     }
 }
