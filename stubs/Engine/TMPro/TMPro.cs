@@ -34,8 +34,7 @@ namespace TMPro
             }
         }
 
-        public bool isFocused { get; private set; }
-        public void ActivateInputField() { isFocused = true; Select(); }
+        public void ActivateInputField() => Select();
     }
 
     public class TMP_Dropdown : Selectable

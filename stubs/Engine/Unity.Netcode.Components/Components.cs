@@ -4,12 +4,10 @@ namespace Unity.Netcode.Components
     public class NetworkTransform : NetworkBehaviour
     {
         protected virtual bool OnIsServerAuthoritative() => true;
-        public bool IsServerAuthoritative() => OnIsServerAuthoritative();
     }
 
     public class NetworkAnimator : NetworkBehaviour
     {
         protected virtual bool OnIsServerAuthoritative() => true;
-        public bool IsServerAuthoritative() => OnIsServerAuthoritative();
     }
 }

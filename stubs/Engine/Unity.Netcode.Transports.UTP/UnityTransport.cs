@@ -12,8 +12,8 @@ namespace Unity.Netcode.Transports.UTP
             public ushort Port;
         }
 
-        public int MaxConnectAttempts = 60;
-        public int ConnectTimeoutMS = 1000;
+        internal int MaxConnectAttempts = 60;
+        internal int ConnectTimeoutMS = 1000;
         public ConnectionAddressData ConnectionData = new ConnectionAddressData { Address = "127.0.0.1", Port = 7777 };
     }
 }

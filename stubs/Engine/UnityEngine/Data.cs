@@ -24,7 +24,8 @@ namespace UnityEngine
     {
         class Store { public Dictionary<string, int> i = new(); public Dictionary<string, float> f = new(); public Dictionary<string, string> s = new(); }
         static Store _store;
-        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        // As the engine on Linux: a "prefs" file beside the save files, not a ".json" one that a save list would take in.
+        static string FilePath => Path.Combine(Application.persistentDataPath, "prefs");
         static Store Data => _store ??= File.Exists(FilePath) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(FilePath)) : new Store();
         internal static void ResetCache() => _store = null;
 

@@ -44,7 +44,7 @@ namespace UnityEngine
         static readonly Dictionary<Type, int> _orders = new Dictionary<Type, int>();
         static MonoBehaviour[] _sorted;
         static int _defer, _stepDepth;
-        static bool _endOfFramePhase, _started, _afterSceneLoadDone, _quitFired, _dirty;
+        static bool _started, _afterSceneLoadDone, _quitFired, _dirty;
         static float _fixedAcc;
 
         internal static bool InStep => _stepDepth > 0;
@@ -70,23 +70,19 @@ namespace UnityEngine
                     _fixedAcc -= Time.fixedDeltaTime;
                     Time.deltaTime = Time.fixedDeltaTime;
                     foreach (var b in Sorted()) if (b._on && b._started) Call(b, "FixedUpdate");
-                    RunCoroutines(3);
                 }
                 Time.deltaTime = frameDelta;
                 foreach (var b in Sorted()) if (b._on && b._started) Call(b, "Update");
                 RunInvokes();
-                RunCoroutines(0);
+                RunCoroutines();
                 foreach (var b in Sorted()) if (b._on && b._started) Call(b, "LateUpdate");
                 EngineSystems.Step();
-                _endOfFramePhase = true;
-                RunCoroutines(2);
-                _endOfFramePhase = false;
                 OnFrameEnd?.Invoke();
                 ProcessDestroys();
                 SceneManager.ProcessPending();
                 Compact();
             }
-            finally { _stepDepth--; _endOfFramePhase = false; }
+            finally { _stepDepth--; }
         }
 
         public static void Run(float dt = 1f / 60f)
@@ -400,19 +396,17 @@ namespace UnityEngine
                 {
                     case null: co._kind = 0; return;
                     case WaitForSeconds w: co._kind = 1; co._until = Time.time + w._seconds; return;
-                    case WaitForEndOfFrame _: co._kind = 2; if (!_endOfFramePhase) co._readyFrame = Time.frameCount; return;
-                    case WaitForFixedUpdate _: co._kind = 3; co._readyFrame = Time.frameCount; return;
-                    case Coroutine _: case AsyncOperation _: co._kind = 4; return;
+                    case Coroutine _: case AsyncOperation _: co._kind = 2; return;
                     case IEnumerator n: co._stack.Push(n); continue;
                     default: co._kind = 0; return;
                 }
             }
             co._done = true;
             _dirty = true;
-            foreach (var w in _coroutines.ToArray()) if (!w._done && w._wait == co && w._kind == 4) Advance(w);
+            foreach (var w in _coroutines.ToArray()) if (!w._done && w._wait == co && w._kind == 2) Advance(w);
         }
 
-        static void RunCoroutines(int phase)
+        static void RunCoroutines()
         {
             foreach (var co in _coroutines.ToArray())
             {
@@ -421,11 +415,9 @@ namespace UnityEngine
                 if (Time.frameCount < co._readyFrame) continue;
                 bool ready = co._kind switch
                 {
-                    0 => phase == 0,
-                    1 => phase == 0 && Time.time >= co._until,
-                    2 => phase == 2,
-                    3 => phase == 3,
-                    _ => phase == 0 && (co._wait is Coroutine c ? c._done : ((AsyncOperation)co._wait).isDone),
+                    0 => true,
+                    1 => Time.time >= co._until,
+                    _ => co._wait is Coroutine c ? c._done : ((AsyncOperation)co._wait).isDone,
                 };
                 if (ready) Advance(co);
             }

@@ -104,7 +104,7 @@ namespace UnityEngine
             return c;
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public void SendMessage(string methodName) { foreach (var b in GetComponents<MonoBehaviour>()) if (b._on) EngineLoop.Call(b, methodName); }
+        internal void SendMessage(string methodName) { foreach (var b in GetComponents<MonoBehaviour>()) if (b._on) EngineLoop.Call(b, methodName); }
 
         public Component GetComponent(Type type) => _components.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponent<T>() { foreach (var c in _components) if (c is T t) return t; return default; }

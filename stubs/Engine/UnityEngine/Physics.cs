@@ -96,17 +96,21 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        public float height = 2f, radius = 0.5f;
+        public float height = 2f, radius = 0.5f, stepOffset = 0.3f;
         public Vector3 center;
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
+        Vector3 _movedTo;
+        bool _placed = true;
         protected override Bounds LocalBox => new Bounds(center, new Vector3(2f * radius, Mathf.Max(height, 2f * radius), 2f * radius));
         public CollisionFlags Move(Vector3 motion)
         {
             Vector3 start = transform.position;
+            Bounds s = bounds;
+            // Placed (put where it is by something else than its own moves), it rises out of what it is sunk in, as the engine's overlap recovery does.
+            _placed |= start != _movedTo;
             transform.position = start + motion;
-            collisionFlags = CollisionFlags.None;
+            CollisionFlags collisionFlags = CollisionFlags.None;
             if (motion.y <= 0f)
             {
                 Bounds b = bounds;
@@ -115,8 +119,8 @@ namespace UnityEngine
                 {
                     if (c == this || c.isTrigger || c.transform.IsChildOf(transform)) continue;
                     Bounds o = c.bounds;
-                    // A top below the body's middle is stood on: landed on, stepped on, or risen out of when sunk in it.
-                    if (o.max.y > start.y + center.y || o.max.y < b.min.y - 0.01f) continue;
+                    // Stood on: a top landed on, or stepped up on if at most stepOffset above the feet before the move; once placed, any top below the body's middle.
+                    if (o.max.y > (_placed ? start.y + center.y : s.min.y + stepOffset) || o.max.y < b.min.y - 0.01f) continue;
                     if (o.min.x > b.max.x || o.max.x < b.min.x || o.min.z > b.max.z || o.max.z < b.min.z) continue;
                     best = Mathf.Max(best, o.max.y);
                 }
@@ -125,7 +129,9 @@ namespace UnityEngine
                     transform.position += new Vector3(0f, best - b.min.y, 0f);
                     collisionFlags = CollisionFlags.Below;
                 }
+                _placed = false;
             }
+            _movedTo = transform.position;
             isGrounded = collisionFlags == CollisionFlags.Below;
             velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
             return collisionFlags;
