@@ -94,16 +94,22 @@ namespace SpaceCraft.Example
 
         /// <summary>
         /// The active object that the words name: a visible label, a name, or an item image's group, in that order; the first that
-        /// can take the act's event, else the first.
+        /// can take the act's event, else the first; "what#2" the second in that order.
         /// </summary>
         static GameObject Find(string what, Func<GameObject, bool> takes, bool labels = true)
         {
+            int skip = 0, mark = what.LastIndexOf('#');
+            if (mark > 0 && int.TryParse(what.Substring(mark + 1), out int nth) && nth > 0)
+            {
+                skip = nth - 1;
+                what = what.Substring(0, mark);
+            }
             List<GameObject> active = UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Select(transform => transform.gameObject).ToList();
             bool Same(string text) => string.Equals(text?.Trim(), what, StringComparison.OrdinalIgnoreCase);
             List<GameObject> named = (labels ? active.Where(o => Same(o.GetComponent<TMP_Text>()?.text) || Same(o.GetComponent<Text>()?.text)) : Enumerable.Empty<GameObject>())
                 .Concat(active.Where(o => Same(o.name)))
-                .Concat(active.Where(o => GroupOf(o) is Group group && (Same(group.GetId()) || Same(Readable.GetGroupName(group))))).ToList();
-            return named.FirstOrDefault(takes) ?? named.FirstOrDefault();
+                .Concat(active.Where(o => GroupOf(o) is Group group && (Same(group.GetId()) || Same(Readable.GetGroupName(group))))).Distinct().ToList();
+            return named.Where(takes).Concat(named.Where(o => !takes(o))).Skip(skip).FirstOrDefault();
         }
 
         /// <summary>The group that an item image or a world object stands for.</summary>

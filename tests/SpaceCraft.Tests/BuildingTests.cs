@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using SpaceCraft.Example;
 using UnityEngine;
 using Xunit;
@@ -128,6 +129,23 @@ namespace SpaceCraft.Tests
             WorldObjectMultipleStates states = Find<WorldObjectMultipleStates>();
             Assert.Equal(1, states.GetStateIndex());
             Assert.Equal(new[] { false, true }, states.states.ConvertAll(state => state.activeSelf));
+        }
+
+        [Fact]
+        public void F2_ASceneContainerKeepsWhatIsPutInItThroughASave()
+        {
+            StartSession();
+            Add("OxygenTank1", Backpack());
+            WalkAndAim(new Vector3(0, 2, -3.5f), new Vector3(0, 2.8f, -6));
+            Act("press Action", "click OxygenTank1", "click ButtonClose");
+            Inventory inventory = null;
+            GameObject.Find("PlayerWorld").transform.Find("Container1").GetComponent<InventoryAssociated>().GetInventory(result => inventory = result);
+            List<string> inside = Ids(inventory);
+            Assert.Contains("OxygenTank1", inside);
+
+            SaveAndReload();
+            GameObject.Find("PlayerWorld").transform.Find("Container1").GetComponent<InventoryAssociated>().GetInventory(result => inventory = result);
+            Assert.Equal(inside, Ids(inventory));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using SpaceCraft.Example;
 using UnityEngine;
@@ -12,6 +13,8 @@ namespace SpaceCraft.Tests
     public class MachinesTests
     {
         static readonly Vector3 Site = MainScene.BuildGroundCenter + new Vector3(0, 0, 8);
+
+        static List<WorldObject> Grown() => WorldObjectsHandler.Instance.GetAllWorldObjects().Values.Where(worldObject => worldObject.GetIsPlaced() && worldObject.GetGroup().GetId() == "Vegetable0Growable").ToList();
 
         /// <summary>Walks to the machine's lever, pulls it and picks the group in the selector window.</summary>
         static void LinkWithLever(WorldObject machine, string groupId)
@@ -79,9 +82,36 @@ namespace SpaceCraft.Tests
             Vector3 spawnPoint = grower.GetGameObject().transform.Find("SpawnPoint").position;
             Assert.Equal(spawnPoint, harvest.GetGameObject().transform.position);
 
+            // The seed of a grown harvest is locked in its grower.
+            Act("press Action", "click Seed0", "click ButtonClose");
+            Assert.Equal(new[] { "Seed0" }, Ids(InventoryOf(grower)));
+            Assert.Empty(Backpack().GetInsideWorldObjects());
+
             WalkAndAim(Site + new Vector3(2.5f, 0, 0), spawnPoint);
             Act("press Action");
             Assert.Equal(new[] { "Vegetable0Growable" }, Ids(Backpack()));
+        }
+
+        [Fact]
+        public void G3_ASeedSpreaderGrowsVegetablesOnTheGroundAroundItAndAPickedOneGrowsBack()
+        {
+            StartSession();
+            Create("Foundation", Site);
+            Create("SeedSpreader1", Site + new Vector3(0, 0.5f, 0));
+            Create("WindTurbine1", Site + new Vector3(8, 0, 0));
+            Seconds(20);
+            List<WorldObject> grown = Grown();
+            Assert.Equal(3, grown.Count);
+            // Each stands on what is right under it (the ground, or the foundation near the spreader), not in the air.
+            Assert.All(grown, worldObject => Assert.True(Physics.Raycast(worldObject.GetPosition() + new Vector3(0, 0.01f, 0), Vector3.down, out _, 0.02f)));
+
+            Vector3 picked = grown.OrderBy(worldObject => Vector3.Distance(worldObject.GetPosition(), Site)).Last().GetPosition();
+            MoveTo(picked + Vector3.Scale(picked - Site, new Vector3(1, 0, 1)).normalized * 2);
+            Act(System.FormattableString.Invariant($"look {picked.x} {picked.y} {picked.z}"), "press Action");
+            Assert.Equal(new[] { "Vegetable0Growable" }, Ids(Backpack()));
+            Assert.Equal(2, Grown().Count);
+            Seconds(6);
+            Assert.Equal(3, Grown().Count);
         }
 
         [Fact]
@@ -117,6 +147,12 @@ namespace SpaceCraft.Tests
             Vector3 arrival = playerSpawn.transform.position + new Vector3(0, 1.5f, 3);
             Assert.Equal(arrival.x, Player.transform.position.x, 2);
             Assert.Equal(arrival.z, Player.transform.position.z, 2);
+
+            // Fallen under the ground beyond the entry, the player respawns back at the portal.
+            MoveTo(new Vector3(0, -50, 0));
+            Vector3 portalExit = generator.machinePortal.GetExitPosition().transform.position;
+            Assert.Equal(portalExit.x, Player.transform.position.x, 1);
+            Assert.Equal(portalExit.z, Player.transform.position.z, 1);
 
             MoveTo(Site + new Vector3(0, 0, 3));
             Aim(generator.transform.Find("Screen").position);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using SpaceCraft.Example;
 using TMPro;
 using UnityEngine;
@@ -166,6 +167,27 @@ namespace SpaceCraft.Tests
             Assert.Equal("Hardcore-1", saved.saveDisplayName);
             Assert.Equal("Hardcore-1", Assert.Single(Displayers(intro)).nameText.text);
             Assert.True(selector.filesListContainer.activeSelf);
+        }
+
+        [Fact]
+        public void A4_B8_ACustomGameSetInItsPanelKeepsItsModifierDeathAndRandomOres()
+        {
+            StartCustom("choose modifierGaugeDrain 2", "choose dyingConsequencesLabel None", "click randomizeMineables");
+            JsonableGameState settings = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings();
+            Assert.Equal(2f, settings.GetModifierGaugeDrain());
+            Assert.Equal(DataConfig.GameSettingDyingConsequences.None, settings.GetDyingConsequences());
+
+            // Veins far apart get their ores from their places, not the same one everywhere.
+            List<MachineGenerationGroupVein> veins = new List<MachineGenerationGroupVein>();
+            for (int i = 0; i < 16; i++)
+            {
+                MachineGenerationGroupVein vein = new GameObject("FarVein").AddComponent<MachineGenerationGroupVein>();
+                vein.transform.position = new Vector3(100 + 37 * i, -2, 200 + 53 * i);
+                vein.groups = new List<GroupData> { Resources.Load<GroupData>("GroupsData/Iron") };
+                veins.Add(vein);
+            }
+            Game.Frames(3);
+            Assert.Equal(2, veins.Select(vein => vein.GetGroups()[0].id).Distinct().Count());
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using SpaceCraft.Example;
 using TMPro;
@@ -18,6 +20,7 @@ namespace SpaceCraft.Tests
         static GameObject World(string name) => GameObject.Find("PlayerWorld").transform.Find(name)?.gameObject;
         static string CursorText() => Managers.GetManager<BaseHudHandler>().textCursor.text;
         static float Gauge(string name) => GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase/Gauges/" + name).GetComponent<Image>().fillAmount;
+        static List<string> InformationLines() => Managers.GetManager<DisplayersHandler>().GetInformationsDisplayer().grid.GetComponentsInChildren<InformationDisplayer>().Select(line => line.textContainer.text).ToList();
         static WorldObject Canister() => WorldObjectsHandler.Instance.GetAllWorldObjects().Values.FirstOrDefault(worldObject => worldObject.GetGroup().GetId() == "Container1" && !WorldObjectsIdHandler.IsWorldObjectFromScene(worldObject.GetId()));
 
         /// <summary>Runs frames until the camera has moved from where it was.</summary>
@@ -128,6 +131,13 @@ namespace SpaceCraft.Tests
                 Game.Frames(5);
                 Assert.Equal("Intro", SceneManager.GetActiveScene().name);
                 Assert.False(JSONExport.SaveFileExists("Hardcore-1"));
+
+                // A Hardcore save of an older version has no dying label: its player, out of oxygen, loses the save all the same.
+                File.WriteAllText(SavePath("Old"), "{\n\"gameState\":{\"saveDisplayName\":\"Old\",\"planetId\":\"Prime\",\"gameMode\":\"Hardcore\"},\n\"worldState\":{},\n\"worldObjects\":[]\n}\n");
+                Open("Old");
+                Seconds(60, Time.maximumDeltaTime);
+                Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+                Assert.False(JSONExport.SaveFileExists("Old"));
                 return;
             }
             Assert.Equal(mode == DataConfig.GameSettingMode.Chill ? new[] { "Iron" } : new string[0], Ids(Backpack()));
@@ -171,6 +181,36 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void C_ThePlayerWalksRunsJumpsFallsSwimsAndFlies()
+        {
+            StartSession();
+            Vector3 start = Player.transform.position;
+            Act("hold Move 0.5 0,1", "wait 0.5");
+            float walked = Player.transform.position.z - start.z;
+            Act("hold Move 0.5 0,1", "hold Run 0.5", "wait 0.5");
+            float ran = Player.transform.position.z - start.z - walked;
+            Assert.InRange(walked, 2f, 3f);
+            Assert.True(ran > 1.5f * walked);
+            Assert.Equal(start.y, Player.transform.position.y, 3);
+
+            Act("press Jump", "wait 0.1");
+            Assert.True(Player.transform.position.y > start.y + 0.5f);
+            Game.Frames(60);
+            Assert.Equal(start.y, Player.transform.position.y, 3);
+
+            Player.SetPlayerPlacement(new Vector3(20, 4, 0), Quaternion.identity);
+            Game.Frames(60);
+            Assert.Equal(4f, Player.transform.position.y, 1);
+            Player.GetPlayerMovable().SetFlyMode(true);
+            MoveTo(new Vector3(8, 6, 8));
+            Game.Frames(60);
+            Assert.Equal(6f, Player.transform.position.y, 1);
+            MoveTo(new Vector3(10, 6, 20));
+            Game.Frames(60);
+            Assert.Equal(start.y, Player.transform.position.y, 3);
+        }
+
+        [Fact]
         public void D1_AnItemPickedUpLandsInTheBackpackAndAFullBackpackRefusesIt()
         {
             StartSession();
@@ -190,6 +230,34 @@ namespace SpaceCraft.Tests
             Game.Frames(2);
             Assert.Contains("Iron", Ids(Backpack()));
             Assert.Null(World("Iron"));
+        }
+
+        [Fact]
+        public void D1_D3_F1_InformationLinesTellWhatCameInWentOutOrFell()
+        {
+            StartSession();
+            Aim("Iron");
+            Act("press Action");
+            Assert.Contains("+ Iron", InformationLines());
+
+            WalkAndAim(MainScene.BuildGroundCenter + new Vector3(16, 0, 0), MainScene.BuildGroundCenter + new Vector3(10, 0, 0));
+            Act("click ButtonConstruction", "click Foundation");
+            Game.Frames(20);
+            Act("press Action");
+            Assert.Single(Placed("Foundation"));
+            Assert.Contains("- Iron", InformationLines());
+
+            for (int i = 0; i < Backpack().GetSize(); i++)
+            {
+                Add("Silicon", Backpack());
+            }
+            Add("MultiDeconstruct2", Player.GetPlayerEquipment().GetInventory());
+            MoveTo(new Vector3(0, 2, 0));
+            Act("press DeconstructMode");
+            Aim("Pod");
+            Act("press Action");
+            Game.Frames(90);
+            Assert.Contains("Iron (on the floor)", InformationLines());
         }
 
         [Fact]
@@ -384,6 +452,18 @@ namespace SpaceCraft.Tests
             Assert.False(worldText.gameObject.activeSelf);
             Assert.Equal("Rock", rock.sharedMaterials[0].name);
             Assert.Null(GameObject.Find("Pointer(Clone)"));
+        }
+
+        [Fact]
+        public void D11_APanelButtonPlaysItsOwnEffectsOnly()
+        {
+            StartSession();
+            Transform panel = GameObject.Find("ControlPanel").transform;
+            WalkAndAim(new Vector3(4.5f, 2, -2.2f), panel.Find("ButtonA").position);
+            Act("press Action");
+
+            Assert.True(panel.Find("ButtonA/ButtonALight").gameObject.activeSelf);
+            Assert.False(panel.Find("ButtonB/ButtonBLight").gameObject.activeSelf);
         }
 
         [Fact]

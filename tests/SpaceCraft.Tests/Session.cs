@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using SpaceCraft.Example;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 namespace SpaceCraft.Tests
 {
@@ -26,9 +24,6 @@ namespace SpaceCraft.Tests
         public static T Find<T>() where T : Object => Object.FindFirstObjectByType<T>(FindObjectsInactive.Include);
         public static string SavePath(string name) => Path.Combine(Application.persistentDataPath, name + ".json");
         public static void Seconds(float seconds, float deltaSeconds = 0.1f) => Game.Frames((int)System.Math.Ceiling(seconds / deltaSeconds), deltaSeconds);
-
-        public static PointerEventData Pointer() => new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-        public static void PointerClick(GameObject parent, string path) => parent.transform.Find(path).GetComponent<Button>().OnPointerClick(Pointer());
 
         /// <summary>Performs the acts one after another, as the player types them at the start, and lets a frame pass after the last.</summary>
         public static void Act(params string[] lines)
@@ -99,6 +94,16 @@ namespace SpaceCraft.Tests
                 ChangeGameState(mode + "-1", gameState => gameState.dyingConsequencesLabel = dyingConsequences);
             }
             LoadSave(intro, mode + "-1");
+        }
+
+        /// <summary>Makes a Custom game with the rows set in its panel and loads it with the menu (its row shows "Standard-1").</summary>
+        public static void StartCustom(params string[] rows)
+        {
+            Game.Reset();
+            StartIntro();
+            Act("click Play", "click New game", "choose DropDownGameMode Custom");
+            Act(rows);
+            Act("click Validate", "click Create", "click Standard-1", "wait 3", "press SkipIntro", "wait 3");
         }
 
         /// <summary>Saves, goes back to the menu and loads the standard game again.</summary>

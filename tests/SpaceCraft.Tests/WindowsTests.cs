@@ -53,6 +53,41 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
+        public void E2_AFreeCraftWithAFullBackpackIsNoCraft()
+        {
+            StartCustom("click freeCraft");
+            int crafted = CraftManager.GetTotalCraftedObjects();
+            Act("look Crafter", "press Action", "click OxygenTank1");
+            Assert.Equal(new[] { "OxygenTank1" }, Ids(Backpack()));
+            for (int i = 1; i < Backpack().GetSize(); i++)
+            {
+                Add("Silicon", Backpack());
+            }
+
+            Act("press Action", "click OxygenTank1");
+            Assert.True(((UiWindowCraft)Windows().GetWindowViaUiId(DataConfig.UiType.Craft)).IsOpen);
+            Assert.Equal(crafted + 1, CraftManager.GetTotalCraftedObjects());
+            Assert.Single(Ids(Backpack()), "OxygenTank1");
+        }
+
+        [Fact]
+        public void E2_E3_E7_AHoveredGroupShowsItsRecipeUnitsAndTrait()
+        {
+            StartSession();
+            GroupInfosDisplayer infos = Managers.GetManager<DisplayersHandler>().GetGroupInfosDisplayer();
+            Act("look Crafter", "press Action", "hover OxygenTank1");
+            Assert.Equal("Iron, Iron", infos.textRecipe.text);
+
+            Act("click ButtonClose", "click ButtonConstruction", "hover Heater1");
+            Assert.Equal("Iron, Silicon", infos.textRecipe.text);
+            Assert.Contains("Heat : 0.3 /s", infos.textUnits.text);
+
+            MoveTo(new Vector3(8, 1.5f, -5.5f));
+            Act("click ButtonClose", "look DNAExtractor", "press Action", "hover Bacteria1");
+            Assert.Equal("Species", infos.textGeneticTrait.text);
+        }
+
+        [Fact]
         public void E4_AContainerOpenedByItsDoorTakesAnItemAndGivesItBackAndItsSettingRowSetsItsState()
         {
             StartSession();
@@ -129,9 +164,8 @@ namespace SpaceCraft.Tests
             StartSession();
             Add("Bacteria1", Backpack());
             MoveTo(new Vector3(8, 1.5f, -5.5f));
-            Act("look DNAExtractor", "press Action");
-            PointerClick(Find<UiWindowDNAExtractor>().playerInventoryContainer, "Bacteria1");
-            Act("click ButtonExtract");
+            // The window's list shows Bacteria1 too: the second is the backpack's.
+            Act("look DNAExtractor", "press Action", "click Bacteria1#2", "click ButtonExtract");
             Inventory extractor = MachineInventory("DNAExtractor");
             Assert.DoesNotContain("Bacteria1", Ids(extractor));
             Assert.Contains(extractor.GetInsideWorldObjects(), item => item.GetGroup().GetId() == "GeneticTrait" && item.GetGeneticTraitType() == DataConfig.GeneticTraitType.Species);
@@ -148,6 +182,20 @@ namespace SpaceCraft.Tests
 
             Assert.Equal(new[] { "DNASequence" }, Ids(synthetizer));
             Assert.Equal(traits, InventoryOf(synthetizer.GetInsideWorldObjects()[0]).GetInsideWorldObjects().Count(item => item.GetGroup().GetId() == "GeneticTrait"));
+        }
+
+        [Fact]
+        public void E7_RandomTraitsComeByTheirRarity()
+        {
+            StartSession();
+            Inventory loot = null;
+            InventoriesHandler.Instance.CreateNewInventory(300, 0, 0, null, null, inventory => loot = inventory);
+            for (int i = 0; i < 300; i++)
+            {
+                Add("GeneticTrait", loot);
+            }
+            // Colour B has rarity 10: about one in twenty, where an even pick gives one in three.
+            Assert.InRange(loot.GetInsideWorldObjects().Count(trait => trait.GetGeneticTraitType() == DataConfig.GeneticTraitType.ColorB), 1, 40);
         }
 
         [Fact]

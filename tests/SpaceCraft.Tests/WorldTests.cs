@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using SpaceCraft.Example;
 using UnityEngine;
@@ -65,6 +66,19 @@ namespace SpaceCraft.Tests
             Assert.Null(Object.FindFirstObjectByType<GenerateOnTrigger>());
             Assert.Equal(MainScene.BuildGroundCenter.x, Player.transform.position.x, 1);
             Assert.Equal(MainScene.BuildGroundCenter.z, Player.transform.position.z, 1);
+        }
+
+        [Fact]
+        public void B8_AWreckSiteSavedInAWorldInstanceKeepsItsOwner()
+        {
+            StartSession();
+            Managers.GetManager<SavedDataHandler>().SaveWorldData(null);
+            List<JsonableProceduralInstance> instances = JSONExport.ReadSectionList<JsonableProceduralInstance>("Standard-1", JSONExport.SectionProceduralInstances);
+            instances[0].owner = 7;
+            JSONExport.WriteSections("Standard-1", new Dictionary<string, object> { { JSONExport.SectionProceduralInstances, instances } });
+
+            Open("Standard-1");
+            Assert.Equal(7, Assert.Single(ProceduralInstancesHandler.Instance.SerializeInstances()).owner);
         }
     }
 }
