@@ -148,6 +148,9 @@ namespace SpaceCraft.Tests
             Vector3 arrival = playerSpawn.transform.position + new Vector3(0, 1.5f, 3);
             Assert.Equal(arrival.x, Player.transform.position.x, 2);
             Assert.Equal(arrival.z, Player.transform.position.z, 2);
+            // The world instance's seed owns what its procedural instance generated there.
+            int seed = Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData().GetSeed();
+            Assert.Contains(ProceduralInstancesHandler.Instance.SerializeInstances(), instance => instance.owner == seed && instance.woIdsGenerated != "");
 
             // Fallen under the ground beyond the entry, the player respawns back at the portal.
             MoveTo(new Vector3(0, -50, 0));
@@ -155,10 +158,14 @@ namespace SpaceCraft.Tests
             Assert.Equal(portalExit.x, Player.transform.position.x, 1);
             Assert.Equal(portalExit.z, Player.transform.position.z, 1);
 
-            MoveTo(Site + new Vector3(0, 0, 3));
-            Aim(generator.transform.Find("Screen").position);
+            // Switched off with the player inside, the instance unloads and the player is back at the portal.
+            Player.SetPlayerPlacement(generator.machinePortal.transform.position, Quaternion.identity);
+            Game.Frames(2);
             Act("click ButtonOff");
             Game.Frames(1);
+            Assert.Equal(portalExit.x, Player.transform.position.x, 1);
+            Assert.Equal(portalExit.z, Player.transform.position.z, 1);
+            Assert.DoesNotContain(ProceduralInstancesHandler.Instance.SerializeInstances(), instance => instance.owner == seed);
             Assert.False(generator.machinePortal.gameObject.activeSelf);
             Assert.Empty(Object.FindObjectsByType<MachinePortal>(FindObjectsSortMode.None));
         }
