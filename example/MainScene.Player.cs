@@ -200,9 +200,16 @@ namespace SpaceCraft.Example
             explosive.AddComponent<SettingProxy>();
             Explode explode = explosive.AddComponent<Explode>();
             explosive.GetComponent<ExplodedEvent>().OnExploded = new UnityEvent<GameObject, float, float>();
+            explosive.layer = LayerMask.NameToLayer(GameConfig.layerExplositionName);
+            explosive.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
             GameObject model = Child("Model", explosive);
             model.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
             model.AddComponent<ActionExplodable>();
+            Exploded explosiveExploded = explosive.AddComponent<Exploded>();
+            SetField(explosiveExploded, "_toHideOnExplode", model);
+            GameObject debris = Child("Debris", explosive);
+            debris.SetActive(false);
+            SetField(explosiveExploded, "_toShowOnExplode", debris);
             GameObject timer = Child("Timer", explosive);
             timer.SetActive(false);
             SetField(explode, "_toHideOnExplode", model);

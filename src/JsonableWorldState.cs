@@ -15,5 +15,6 @@ namespace SpaceCraft
         public int allTimeTerraTokens;
         public bool tradingActivated;
         public string unlockedGroups;
+        public int openedWorldInstanceSeed;
     }
 }

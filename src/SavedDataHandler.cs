@@ -113,9 +113,10 @@ namespace SpaceCraft
             StoryEventsHandler storyEventsHandler = Managers.GetManager<StoryEventsHandler>();
             storyEventsHandler.SetTriggeredEvents(JSONExport.ReadSectionList<JsonableStoryEvent>(saveFileName, JSONExport.SectionStoryEvents).ConvertAll(storyEvent => storyEventsHandler.GetStoryEventDataViaId(storyEvent.id)).FindAll(storyEvent => storyEvent != null));
             Managers.GetManager<TerrainVisualsHandler>().StoreTerrainDataFromDb(JSONExport.ReadSectionList<JsonableTerrainLayer>(saveFileName, JSONExport.SectionTerrainLayers));
+            JsonableWorldState worldState = _savedWorldState ?? new JsonableWorldState();
+            Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData().seed = worldState.openedWorldInstanceSeed;
             ProceduralInstancesHandler.Instance.DeserializeInstances(JSONExport.ReadSectionList<JsonableProceduralInstance>(saveFileName, JSONExport.SectionProceduralInstances));
             MessagesHandler.Instance.SetReceivedMessages(JSONExport.ReadSectionList<Message>(saveFileName, JSONExport.SectionMessages));
-            JsonableWorldState worldState = _savedWorldState ?? new JsonableWorldState();
             TokensHandler.Instance.SetTotalTokens(worldState.terraTokens);
             TokensHandler.Instance.SetAllTimeTokensNumber(worldState.allTimeTerraTokens);
             TokensHandler.Instance.SetIsTradingActivated(worldState.tradingActivated);
@@ -136,6 +137,7 @@ namespace SpaceCraft
             worldState.allTimeTerraTokens = TokensHandler.Instance.GetAllTimeTokensNumber();
             worldState.tradingActivated = TokensHandler.Instance.GetIsTradingActivated();
             worldState.unlockedGroups = string.Join(",", UnlockedGroupsHandler.Instance.GetGloballyUnlockedGroups().ConvertAll(group => group.id));
+            worldState.openedWorldInstanceSeed = Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData().GetSeed();
             List<Message> messages = new List<Message>();
             for (int i = 0; i < MessagesHandler.Instance.GetReceivedMessageCount(); i++)
             {

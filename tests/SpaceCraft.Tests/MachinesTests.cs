@@ -158,6 +158,15 @@ namespace SpaceCraft.Tests
             Assert.Equal(portalExit.x, Player.transform.position.x, 1);
             Assert.Equal(portalExit.z, Player.transform.position.z, 1);
 
+            // Saved and reloaded, the generator reopens that same instance.
+            int instances = ProceduralInstancesHandler.Instance.SerializeInstances().Count;
+            SaveAndReload();
+            generator = Object.FindFirstObjectByType<MachinePortalGenerator>();
+            WalkAndAim(Site + new Vector3(0, 0, 3), generator.transform.Find("Screen").position);
+            Act("click ButtonOn");
+            Assert.Equal(seed, Managers.GetManager<WorldInstanceHandler>().GetOpenedWorldInstanceData().GetSeed());
+            Assert.Equal(instances, ProceduralInstancesHandler.Instance.SerializeInstances().Count);
+
             // Switched off with the player inside, the instance unloads and the player is back at the portal.
             Player.SetPlayerPlacement(generator.machinePortal.transform.position, Quaternion.identity);
             Game.Frames(2);

@@ -440,8 +440,9 @@ namespace SpaceCraft.Tests
             Assert.Null(World("Explosive"));
             Assert.Null(World("RockWall"));
 
-            // The warden device destroyed, kept in the save, opens the Sentinel ending.
+            // The warden device destroyed, kept in the save, opens the Sentinel ending; the explosive stays gone.
             SaveAndReload();
+            Assert.Null(World("Explosive"));
             MoveTo(new Vector3(12.5f, 1.5f, -5.5f));
             Act("look DeparturePlatform", "press Action", "click ButtonSentinel");
             Assert.True(GameObject.Find("DeparturePlatform").transform.Find("EndingSentinel").gameObject.activeSelf);
