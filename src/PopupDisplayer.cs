@@ -19,8 +19,8 @@ namespace SpaceCraft
             textPlaceholder.text = _popupData.text;
             gameObject.SetActive(true);
             GetComponentsInParent<Canvas>(true)[0].gameObject.SetActive(true);
-            // Invoke is not cancelled by HideNow, so a popup replaced early can still be hidden by
-            // the older timer.
+            // A popup replaced early drops the older timer, so only its own hides it.
+            CancelInvoke("HideAfterDelay");
             Invoke("HideAfterDelay", _popupData.displayTime);
         }
 

@@ -240,7 +240,7 @@ namespace SpaceCraft
             {
                 foreach (var instanceData in instance.Value)
                 {
-                    if (instanceData.Item2.GetComponent<GenerateOnTrigger>().IsGeneratedByThisInstance(id))
+                    if (instanceData.Item2 != null && instanceData.Item2.GetComponent<GenerateOnTrigger>().IsGeneratedByThisInstance(id))
                     {
                         return true;
                     }
@@ -273,6 +273,8 @@ namespace SpaceCraft
             {
                 foreach (var instanceData in instance.Value)
                 {
+                    if (instanceData.Item2 == null)
+                        continue;
                     var trigger = instanceData.Item2.GetComponent<GenerateOnTrigger>();
                     if (trigger.IsInsideTriggers(wo.GetPosition()))
                     {
@@ -285,7 +287,7 @@ namespace SpaceCraft
 
         public void GenerateRandomPropsFromRoot(int owner, GameObject root, ref Unity.Mathematics.Random random)
         {
-            if (_instances[owner].Count > 0) // We suppose that randomize props aren't inside instances with chest or other instance specific stuff
+            if (_instances[owner].Count > 0 && _instances[owner][0].Item2 != null) // We suppose that randomize props aren't inside instances with chest or other instance specific stuff
             {
                 _instances[owner][0].Item2.GetComponent<GenerateOnTrigger>().GenerateExternalProps(root, ref random);
             }
@@ -321,6 +323,8 @@ namespace SpaceCraft
             {
                 foreach (var instanceData in instance.Value)
                 {
+                    if (instanceData.Item2 == null)
+                        continue;
                     var triggerData = instanceData.Item2.GetComponent<GenerateOnTrigger>();
 
                     instancesData.Add(new JsonableProceduralInstance(instance.Key, instanceData.Item1, triggerData.GetSeed(), triggerData.GetHasGeneratedWorldObjects(), GetListToString(triggerData.GetGeneratedNetworkObjectIds()), GetListToString(triggerData.GetDroppedNetworkObjectIds()), DataTreatments.Vector3ToString(triggerData.transform.position), DataTreatments.QuaternionToString(triggerData.transform.rotation)));

@@ -89,6 +89,7 @@ namespace SpaceCraft
 			}
 			dropDownGameMode.AddOptions(optionNames, optionDescription);
 			dropDownGameMode.SelectOption((int)_jsonableGameSettings.gameMode);
+			dropDownGameMode.onChangeSelection -= OnChangeSelectionGameMode;
 			dropDownGameMode.onChangeSelection += OnChangeSelectionGameMode;
 		}
 
@@ -104,6 +105,7 @@ namespace SpaceCraft
 			}
 			dropDownPlanet.AddOptions(optionNames, optionDescription);
 			dropDownPlanet.SelectOption(0);
+			dropDownPlanet.onChangeSelection -= OnChangeSelectionPlanet;
 			dropDownPlanet.onChangeSelection += OnChangeSelectionPlanet;
 		}
 

@@ -56,7 +56,7 @@ namespace SpaceCraft
                     ushort port = GameConfig.defaultMultiplayerPort;
                     if(address.IndexOf(':') > 0)
                     {
-                        port = ushort.Parse(address.Substring(address.IndexOf(':') + 1));
+                        port = ushort.TryParse(address.Substring(address.IndexOf(':') + 1), out var parsedPort) ? parsedPort : port;
                         address = address.Substring(0, address.IndexOf(':'));
                     }
                     NetworkManager.Singleton.GetComponent<UnityTransport>().ConnectionData.Port = port;

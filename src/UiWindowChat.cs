@@ -1,5 +1,6 @@
 using System.Collections;
 using TMPro;
+using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -120,7 +121,10 @@ namespace SpaceCraft
 
         private void OnTextReceived(PlayerData? player, string message)
         {
-            Managers.GetManager<SavedDataHandler>().SaveWorldData("Server-1");
+            if (NetworkManager.Singleton.IsServer)
+            {
+                Managers.GetManager<SavedDataHandler>().SaveWorldData(null);
+            }
 
             // Index 1 is removed, never 0, so the first child stays; about historySize + 1 entries
             // remain after adding.

@@ -37,8 +37,8 @@ namespace SpaceCraft
 
        public override void SetInventories(Inventory inventoryLeft, Inventory inventoryRight, bool isObjectFromScene)
         {
-            // The handler is added on every call and never removed in this class, so it fires for
-            // each time this method has run.
+            // Removed first, so a window opened again on the same inventory listens once.
+            inventoryRight.inventoryContentModified -= OnInventoryModified;
             inventoryRight.inventoryContentModified += OnInventoryModified;
             base.SetInventories(inventoryLeft, inventoryRight, isObjectFromScene);
 

@@ -400,7 +400,7 @@ namespace SpaceCraft
                     }
                 }
                 var group = GroupsHandler.GetGroupFromHash(groupHash);
-                var worldObject = CreateNewWorldObject(group, WorldObjectsIdHandler.GetNewWorldObjectIdForDb(), save: save);
+                var worldObject = CreateNewWorldObject(group, save: save);
                 worldObject.SetPositionAndRotation(position, rotation);
                 var instance = InstantiateWorldObject(worldObject, false);
                 if (disolve)

@@ -58,6 +58,13 @@ namespace SpaceCraft.Tests
             // Joining by code goes through Steam, which is not here: its panel stays hidden.
             Act("click Back", "click Play");
             Assert.False(intro.saveFileSelector.joinContainer.activeInHierarchy);
+
+            // A port that is no number: the client starts on the default port.
+            Act("click Back", "click ButtonMultiplayer", "click ServerInput", "type 127.0.0.1:77x80", "click ButtonJoin");
+            Game.Frames(1);
+            Assert.True(NetworkManager.Singleton.IsClient);
+            var connection = NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData;
+            Assert.Equal(("127.0.0.1", GameConfig.defaultMultiplayerPort), (connection.Address, connection.Port));
         }
 
         [Fact]

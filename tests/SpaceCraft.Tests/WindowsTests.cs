@@ -145,6 +145,9 @@ namespace SpaceCraft.Tests
             Transform lines = chat.transform.Find("Content/ScrollView/TextContent");
             Assert.Contains("Hello <\u200Bb>", lines.GetChild(lines.childCount - 1).GetComponentInChildren<TMP_Text>().text);
             Assert.Equal("", chat.GetComponentInChildren<TMP_InputField>().text);
+            // The line saves the session's own save, no other slot.
+            Assert.False(JSONExport.SaveFileExists("Server-1"));
+            Assert.Single(JSONExport.ReadSectionList<JsonablePlayerState>("Standard-1", JSONExport.SectionPlayerStates));
 
             Act("click ButtonEmote2");
             Assert.False(Windows().GetHasUiOpen());
