@@ -31,10 +31,8 @@ namespace SpaceCraft
             );
         }
 
-        public static Vector3 RandomPointInBounds(Bounds bounds, Unity.Mathematics.Random random)
+        public static Vector3 RandomPointInBounds(Bounds bounds, ref Unity.Mathematics.Random random)
         {
-            // The caller's random struct is passed by value, so its state is not advanced for the
-            // caller; the same struct always gives the same point.
             return (Vector3)random.NextFloat3(bounds.min, bounds.max);
         }
     }

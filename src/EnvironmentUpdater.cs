@@ -228,9 +228,12 @@ namespace SpaceCraft
                 }
             }
 
-            // colorAdjustments must not be null when a layer turns on changePostProcess.
+            // colorAdjustments must not be null when a layer turns on changePostProcess; when no
+            // layer does, the hue goes back to the profile's own.
             if(finalEnvironmentValues.changePostProcess)
             colorAdjustments.hueShift.value = finalEnvironmentValues.hueShift;
+            else if (colorAdjustments != null)
+            colorAdjustments.hueShift.value = globalVolumeOriginHue;
 
             // Keeps a snapshot of the applied values for the next pass's change checks.
             EnvironmentVolumeLerper.LerpEnvironmentVariables(previousFinalEnvironmentValues, finalEnvironmentValues, finalEnvironmentValues,0);

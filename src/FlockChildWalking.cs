@@ -116,7 +116,7 @@ namespace SpaceCraft
             }
 
             // Leaving the area or a 1 percent chance stops walking and snaps back to the ground.
-            if (isOutOfBounds || (isWalking && RandomPercentChance(1f)))
+            if (isWalking && (isOutOfBounds || RandomPercentChance(1f)))
             {
                 isWalking = false;
                 animator.SetBool(animParamWalking, false);

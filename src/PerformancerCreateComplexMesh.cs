@@ -59,7 +59,7 @@ namespace SpaceCraft
                     // performancer unregisters and disables itself.
                     if (!complexMesh.GetComponent<MeshFilter>().sharedMesh.isReadable)
                     {
-                        Debug.Log("Mesh is not readable so cant be used in Create Complex Mesh : " + complexMesh.GetComponent<MeshFilter>().name + " (" + complexMesh.transform.parent.gameObject.name + ")", complexMesh.transform.parent.gameObject);
+                        Debug.Log("Mesh is not readable so cant be used in Create Complex Mesh : " + complexMesh.GetComponent<MeshFilter>().name + " (" + gameObject.name + ")", gameObject);
                         Debug.Log("Enable Read/Write on the mesh.", null);
                         Managers.GetManager<PerformancersManager>().RemovePerformancer(this);
                         this.enabled = false;

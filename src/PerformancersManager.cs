@@ -41,7 +41,7 @@ namespace SpaceCraft
             if (playerMainController != null)
             {
                 // Distance-based performancers are skipped when the player moved under 2 units
-                // since the last check.
+                // since they were last checked.
                 bool playerNotMoved = Vector3.Distance(playerMainController.gameObject.transform.position, lastKnowPlayerPosition) < 2;
                 //we set the playerMainCOntroller in the first useful performancer
                 if (allPerformancers.Count > 0)
@@ -61,7 +61,8 @@ namespace SpaceCraft
                     currentPerformancer.CheckPerformancerConditions();
                 }
 
-                lastKnowPlayerPosition = playerMainController.gameObject.transform.position;
+                if (!playerNotMoved)
+                    lastKnowPlayerPosition = playerMainController.gameObject.transform.position;
             }
         }
 

@@ -33,11 +33,11 @@ namespace SpaceCraft
                 return null;
             }
             // Apply effect in function of ratio
-            int propRatio = random.NextInt(0, 101); // Between 0 and 100
+            int propRatio = random.NextInt(0, 100); // Between 0 and 99
             int inc = 0;
             foreach (var instance in randomProp.props)
             {
-                if (propRatio >= inc && propRatio <= inc + instance.chancePourcentage)
+                if (propRatio >= inc && propRatio < inc + instance.chancePourcentage)
                 {
                     foreach (var propToIgnore in randomProp.ignoreIfGenerated)
                     {

@@ -68,9 +68,9 @@ namespace SpaceCraft
                 foreach (var p in particles)
                 {
                     var psEmission = p.emission;
-                    psEmission.rateOverTime = p.emission.rateOverTime.constant + Time.time * sparklesValueChange;
+                    psEmission.rateOverTime = p.emission.rateOverTime.constant + sparklesValueChange;
                 }
-                colorsVolume.contrast = new ClampedFloatParameter(-100, 100, -100, true);
+                colorsVolume.contrast.Override(-100);
                 colorsVolume.postExposure.value += postExposureIncrease;
 
                 lightExtorior.intensity += lightExteriorChange;

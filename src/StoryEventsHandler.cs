@@ -83,7 +83,7 @@ namespace SpaceCraft
 
                 if (_worldUnitsHandler.IsWorldValuesAreBetweenStages(tmpStoryEvent.GetStoryEventStartTerraformStage(),
                         tmpStoryEvent.GetStoryEventStopTerraformStage()) &&
-                    tmpStoryEvent.GetChanceToAppear() >= UnityEngine.Random.Range(0, 100))
+                    tmpStoryEvent.GetChanceToAppear() > UnityEngine.Random.Range(0, 100))
                 {
                     if (tmpStoryEvent.CanBeTriggeredMultipleTimes() || EventHasBeenTriggered(tmpStoryEvent) == false)
                     {

@@ -90,6 +90,7 @@ namespace SpaceCraft
 
             float maxValue = 0f;
             float minValue = float.MaxValue;
+            nextGlobalStage = null;
             foreach (TerraformStage terraformStage in allGlobalTerraStage)
             {
                 if (currentGlobalTerraformation >= terraformStage.GetStageStartValue() && terraformStage.GetStageStartValue() >= maxValue)

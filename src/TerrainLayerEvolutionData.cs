@@ -14,7 +14,7 @@ namespace SpaceCraft
         public Color startColor;
         public Color stopColor;
 
-        private Color originalColor;
+        private List<Color> originalColors;
         private static TerrainVisualsHandler terrainVisualsHandler;
 
         public override void SetEvolutionnerLerpValue(float lerpValue)
@@ -47,17 +47,14 @@ namespace SpaceCraft
 
         public override void SetOriginalValues()
         {
-            // Takes the first layer's colour as the original for all of them; the list must not be
-            // empty.
-            originalColor = terrainLayers[0].diffuseRemapMax;
+            originalColors = terrainLayers.ConvertAll(terrainLayer => (Color)terrainLayer.diffuseRemapMax);
         }
 
         public override void ResetToOriginalValues()
         {
-            // All layers get that single saved colour, whatever colours they had before.
             foreach (TerrainLayer terrainLayer in terrainLayers)
             {
-                terrainLayer.diffuseRemapMax = originalColor;
+                terrainLayer.diffuseRemapMax = originalColors[terrainLayers.IndexOf(terrainLayer)];
             }
         }
     }

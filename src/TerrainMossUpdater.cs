@@ -76,10 +76,6 @@ namespace SpaceCraft
                             if(layerDataInProgress == null)
                             {
                                 layerData.SetColorBase(mossPotentialColors[Random.Range(0, mossPotentialColors.Count)]);
-                                // A freshly picked layer sits at 0, so its progress is measured
-                                // against the next slot's thresholds instead of the one just
-                                // completed.
-                                timeIncrement++;
                             }
 
                             float mossColvertageBasedOnWorldTerraformationCompletion = 0;
@@ -104,8 +100,9 @@ namespace SpaceCraft
                             {
                                 // Each tick adds 100 divided by the number of ticks in the grow
                                 // time. Example: 2 minutes with a 5 second tick is 24 ticks, about
-                                // 4.2 per tick.
-                                mossColvertageBasedOnWorldTerraformationCompletion = layerData.GetColorBaseLerp() + 100 / (mossTimeToGrowAfterRocket * 60 / updateEvery);
+                                // 4.2 per tick, at least 1 as the value is whole. The 1 added below
+                                // is already in the layer's value.
+                                mossColvertageBasedOnWorldTerraformationCompletion = layerData.GetColorBaseLerp() - 1 + Mathf.Max(1, 100 / (mossTimeToGrowAfterRocket * 60 / updateEvery));
                             }
 
                             // The added 1 keeps a just-started layer above 0, so the next tick

@@ -112,6 +112,7 @@ namespace SpaceCraft
             // Stops any coroutines left from an earlier run before the new build and evolution
             // loops start.
             StopAllCoroutines();
+            currentTiFactor = 1;
 
             // Build units
             StartCoroutine(BuildObjectsCoroutine(buildEvery));
@@ -120,7 +121,6 @@ namespace SpaceCraft
             StartCoroutine(EvolutionCoroutine(terraformationSpeed));      
        
             // Set the water to evolve
-            currentTiFactor = 1;
             allWaterPositioning = new List<WorldUnitPositioning>();
             // Every WaterVolume must carry a WorldUnitPositioning; each is sent to its start
             // position and then given the stage range to rise between.

@@ -88,9 +88,8 @@ namespace SpaceCraft
                     planet.sharedMaterials[0].SetColor("_AtmosphereColor", Color.Lerp(origAtmoPlanet, atmosphereFinalColor, changeFactor));
                     planet.sharedMaterials[0].SetColor("_WaterColor", Color.Lerp(origWaterColor, waterFinalColor, changeFactor));
                     planet.sharedMaterials[0].SetColor("_BaseColormodifier", Color.Lerp(origBaseColor, baseFinalColor, changeFactor));
-                    // This lerp scales its factor by Time.time, unlike the three above, so its
-                    // progress also depends on how long the game has been running.
-                    atmosphere.sharedMaterials[0].SetColor("_AtmosphereColor", Color.Lerp(origAtmo, atmosphereFinalColor, Time.time * changeFactor));
+                    planet.sharedMaterials[0].SetColor("_ColorA", Color.Lerp(origCloudsColor, cloudsFinalColor, changeFactor));
+                    atmosphere.sharedMaterials[0].SetColor("_AtmosphereColor", Color.Lerp(origAtmo, atmosphereFinalColor, changeFactor));
 
                     changeFactor += changeSpeed;
                 }

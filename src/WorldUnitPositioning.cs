@@ -23,6 +23,7 @@ namespace SpaceCraft
 
         private static WorldUnitsHandler worldUnitsHandler;
         private bool hasMadeFirstInit;
+        private float lastLerpValue;
 
         private void Start()
         {
@@ -81,11 +82,11 @@ namespace SpaceCraft
                 }
             }
 
-            // After the first placement, only values strictly between 0 and 1 move it, which skips
-            // rewriting a pose already clamped at either end. Because && binds tighter than ||,
-            // the first placement applies at any value.
-            if(!hasMadeFirstInit || lerpValue > 0 && lerpValue < 1)
+            // After the first placement, only a changed value moves it, which skips rewriting a
+            // pose already clamped at either end.
+            if(!hasMadeFirstInit || lerpValue != lastLerpValue)
             {
+                lastLerpValue = lerpValue;
                 transform.position = Vector3.Lerp(startPosition, endPosition, lerpValue);
                 if (changeScale) {
                     transform.localScale = Vector3.Lerp(startScale, endScale, lerpValue);

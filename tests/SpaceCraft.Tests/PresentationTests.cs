@@ -126,18 +126,25 @@ namespace SpaceCraft.Tests
         public void I5_TrailerToolsReplayTheWorldAndFlickerTheHud()
         {
             StartSession();
+            GameObject heater = Create("Heater1", new Vector3(5, 0, 5)).GetGameObject();
             GameObject tools = Named("TrailerTools"), hud = Named("TrailerHud");
             tools.SetActive(true);
             Game.Frames(2);
             Assert.Equal("Trailer", Managers.GetManager<SavedDataHandler>().saveFileName);
+            TrailerPlanetChanging planet = tools.GetComponentInChildren<TrailerPlanetChanging>();
+            for (int i = 0; i < 30; i++)
+            {
+                Game.Frames(1);
+                Assert.Equal(planet.planet.sharedMaterials[0].GetColor("_AtmosphereColor"), planet.atmosphere.sharedMaterials[0].GetColor("_AtmosphereColor"));
+            }
 
             tools.GetComponentInChildren<TrailerAsteroid>().LaunchTrailerEvents();
             Assert.Equal("Rain", Managers.GetManager<MeteoHandler>().GetCurrentMeteoEvent().name);
             tools.GetComponentInChildren<TrailerEvolution>().ToggleBuild();
             Seconds(2);
             Assert.True(Unit(DataConfig.WorldUnitType.Terraformation).GetValue() > 1);
+            Assert.True(heater.activeSelf);
             Assert.True(hud.activeSelf);
-            TrailerPlanetChanging planet = tools.GetComponentInChildren<TrailerPlanetChanging>();
             Assert.Equal(planet.waterFinalColor, planet.planet.sharedMaterials[0].GetColor("_WaterColor"));
 
             TrailerPodDoor podDoor = tools.GetComponentInChildren<TrailerPodDoor>();

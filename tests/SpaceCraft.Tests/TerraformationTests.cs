@@ -31,6 +31,14 @@ namespace SpaceCraft.Tests
             Assert.Equal("BlueSky", stages.GetCurrentGlobalStage().GetTerraId());
             Assert.Equal("Clouds", stages.GetNextGlobalStage().GetTerraId());
             Assert.Equal((terraformation - 1000) / 9000 * 100, stages.GetNextGlobalStageCompletion(), 1);
+
+            Start("\"unitHeatLevel\":999995", Heater);
+            stages = Managers.GetManager<TerraformStagesHandler>();
+            Assert.Equal("Trees", stages.GetNextGlobalStage().GetTerraId());
+            Seconds(30);
+            Assert.Equal("Trees", stages.GetCurrentGlobalStage().GetTerraId());
+            Assert.Null(stages.GetNextGlobalStage());
+            Assert.InRange(stages.GetNextGlobalStageCompletion(), 0f, 100f);
         }
 
         [Fact]
@@ -99,7 +107,7 @@ namespace SpaceCraft.Tests
         [Fact]
         public void H5_TerrainLayerColoursFollowTheStageAndSurviveAReload()
         {
-            Start("\"unitHeatLevel\":750000");
+            Start("\"unitHeatLevel\":750000", "{\"id\":201000002,\"gId\":\"RocketMoss1\",\"pos\":\"8:0:5\",\"rot\":\"0:0:0:1\"}");
             TerrainLayer ground = Find<Terrain>().terrainData.terrainLayers[0];
             TerrainLayerEvolutionData tint = Resources.Load<TerrainLayerEvolutionData>("Evolutionners/GroundTint");
             MaterialEvolutionnerData vegetation = Resources.Load<MaterialEvolutionnerData>("Evolutionners/Vegetation");
@@ -116,6 +124,20 @@ namespace SpaceCraft.Tests
             Assert.Contains("\"colorBaseLerp\":51", File.ReadAllText(JSONExport.GetSaveFilePath("World")));
             Assert.Equal(51, Managers.GetManager<TerrainVisualsHandler>().GetTerrainLayerData(0).GetColorBaseLerp());
             Assert.Equal((Vector4)Color.Lerp(Color.white, moss, 0.51f), Find<Terrain>().terrainData.terrainLayers[0].diffuseRemapMax);
+
+            // Past the natural layers the rocket greens the ground over its grow time: 100 / 24 ticks, 4 a tick.
+            Find<TerrainMossUpdater>().naturalMossLayersCount = 0;
+            int coverage = 51;
+            List<int> steps = new List<int>();
+            for (int i = 0; i < 150; i++)
+            {
+                Seconds(0.1f);
+                int now = Managers.GetManager<TerrainVisualsHandler>().GetTerrainLayerData(0).GetColorBaseLerp();
+                if (now != coverage) steps.Add(now - coverage);
+                coverage = now;
+            }
+            Assert.NotEmpty(steps);
+            Assert.All(steps, step => Assert.Equal(4, step));
         }
 
         [Fact]
