@@ -76,6 +76,10 @@ namespace SpaceCraft
                             if(layerDataInProgress == null)
                             {
                                 layerData.SetColorBase(mossPotentialColors[Random.Range(0, mossPotentialColors.Count)]);
+                                // A freshly picked layer sits at 0, so its progress is measured
+                                // against the next slot's thresholds instead of the one just
+                                // completed.
+                                timeIncrement++;
                             }
 
                             float mossColvertageBasedOnWorldTerraformationCompletion = 0;
