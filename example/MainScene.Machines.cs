@@ -171,9 +171,10 @@ namespace SpaceCraft.Example
             MachineParts(vegetube);
         }
 
-        /// <summary>Grows while powered and linked, then turns its inventory into the linked group.</summary>
+        /// <summary>Grows while powered and linked, its grow light on meanwhile, then turns its inventory into the linked group.</summary>
         static void BuildConverter(GameObject incubator)
         {
+            incubator.AddComponent<MachineGrowerInteractive>().toShowOnGrowing = new List<GameObject> { Child("GrowLight", incubator) };
             incubator.AddComponent<MachineGrowerIfLinkedGroup>().timeToGrow = 0.1f;
             incubator.AddComponent<MachineConvertRecipe>();
             incubator.AddComponent<GrowthProxy>();

@@ -56,9 +56,8 @@ namespace SpaceCraft
                 return;
             }
 
-            // Only the value 2 is checked. Any other required tier is never checked against the
-            // equipment level.
-            if (levelRequiredToDeconstruct == 2 && playerEquipment.GetDeconstructorLevel() < 2)
+            // Any required tier above the equipment level blocks; the one message names tier 2.
+            if (playerEquipment.GetDeconstructorLevel() < levelRequiredToDeconstruct)
             {
                 _hudHandler.DisplayCursorText("UI_Deconstruct_chip2_required", 3);
                 Managers.GetManager<GlobalAudioHandler>().PlayCantDo();
@@ -149,12 +148,12 @@ namespace SpaceCraft
                 if (gameObjectRoot.GetComponent<InventoryAssociated>() != null)
                 {
                     // The inventory arrives through a callback. A non-empty one blocks removal
-                    // whatever canDeconstructIfContainerNotEmpty says.
+                    // unless canDeconstructIfContainerNotEmpty, as on the server.
                     gameObjectRoot.GetComponent<InventoryAssociated>().GetInventory((inventory) =>
                     {
-                        if (inventory.GetInsideWorldObjects().Count > 0)
+                        if (!canDeconstructIfContainerNotEmpty && inventory.GetInsideWorldObjects().Count > 0)
                         {
-                            DisplayStatus(DeconstructStatus.SomethingInside);
+                            DisplayStatus(DeconstructStatus.InventoryNotEmpty);
                             return;
                         }
 

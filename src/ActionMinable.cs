@@ -149,9 +149,13 @@ namespace SpaceCraft
         public override void OnHoverOut()
         {
 
-            // Recorded so a still pending FinishMining sees the mining as interrupted.
+            // Recorded so a still pending FinishMining sees the mining as interrupted; it is also
+            // cancelled, as a new mining started before it fires would reset the times.
             timeMineStoped = Time.time;
+            CancelInvoke("FinishMining");
             StopAllCoroutines();
+            // Reset so the next mining again waits one interval before the first shrink.
+            firstReduceDelay = false;
             OnDestroy();
             base.OnHoverOut();
         }

@@ -113,7 +113,9 @@ namespace SpaceCraft
             if (_collidersTriggered.Contains(other))
             {
                 _collidersTriggered.Remove(other);
-                // Placement stays blocked until the last overlapped collider has left.
+                // Placement stays blocked until the last overlapped collider has left; destroyed
+                // ones never leave, so they are pruned first.
+                _collidersTriggered.RemoveWhere(content => content == null);
                 SetConstraintRespected(_collidersTriggered.Count > 0);
                 _collidersTriggeredHasChanged = true;
             }

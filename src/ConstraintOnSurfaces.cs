@@ -66,8 +66,8 @@ namespace SpaceCraft
                     transform.localPosition = hitInfo.point;
                     if (notAuthorizedSurfaceFound)
                     {
-                        // Re-aligning only after the hit point moves more than 0.2 units keeps
-                        // small jitter from spinning the ghost.
+                        // Re-aligning only after the hit point moves more than 0.2 units from the
+                        // last alignment keeps small jitter from spinning the ghost.
                         if (rotateWithRaycastNormal && Vector3.Distance(previousHitPoint, hitInfo.point) > 0.2f)
                         {
                             // First levels the ghost's up axis to world up, then tilts it to match
@@ -75,8 +75,8 @@ namespace SpaceCraft
                             transform.rotation = transform.rotation * Quaternion.FromToRotation(transform.up, Vector3.up);
                             Vector3 local = transform.InverseTransformDirection(hitInfo.normal);
                             transform.localRotation = transform.localRotation * Quaternion.FromToRotation(Vector3.up, local);
+                            previousHitPoint = hitInfo.point;
                         }
-                        previousHitPoint = hitInfo.point;
                     }
                 }
                 // A missed raycast leaves the flag false, so aiming at nothing blocks placement.

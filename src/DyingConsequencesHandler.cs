@@ -103,9 +103,9 @@ namespace SpaceCraft
                                 invAssoc.GetInventory(canisterInventory =>
                                 {
                                     canister.AddComponent<InventoryDestroyWhenEmpty>().SetReferenceInventory(canisterInventory);
-                                    // The canister is resized to 15 slots before the transfer,
-                                    // fewer than the 30-item cap above.
-                                    InventoriesHandler.Instance.SetInventorySize(canisterInventory, 15, Vector3.zero, success =>
+                                    // The canister is resized to the 30-item cap above before the
+                                    // transfer.
+                                    InventoriesHandler.Instance.SetInventorySize(canisterInventory, 30, Vector3.zero, success =>
                                     {
                                         foreach (WorldObject wo in droppedObjects)
                                         {

@@ -75,7 +75,7 @@ namespace SpaceCraft
                 if (rend == null) continue;
                 if (rend.sharedMaterials.Length > 0)
                 {
-                    if (rend.sharedMaterials[0].HasProperty("_threshold"))
+                    if (rend.sharedMaterials[0] != null && rend.sharedMaterials[0].HasProperty("_threshold"))
                     {
                         // Reads the threshold from the last renderer whose first material has one;
                         // all are set the same value.
@@ -133,10 +133,9 @@ namespace SpaceCraft
                 
                 for (int i = 0; i<rend.sharedMaterials.Length; i++)
                 {
-                    // A null slot is skipped and not added, so the new array can be shorter and
-                    // later slots move up.
-                    if (rend.sharedMaterials[i] == null) continue;
-                    if (rend.sharedMaterials[i].HasProperty(materialProperty))
+                    // A null slot stays null through the else branch, so the new array keeps the
+                    // original's slots and the reset maps them by index.
+                    if (rend.sharedMaterials[i] != null && rend.sharedMaterials[i].HasProperty(materialProperty))
                     {
                         Texture textureSaved = rend.sharedMaterials[i].GetTexture(materialProperty);
                         Texture textureNormal = rend.sharedMaterials[i].GetTexture("_BumpMap");

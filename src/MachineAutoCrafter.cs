@@ -132,12 +132,12 @@ namespace SpaceCraft
             {
                 // Inventory Associated
                 InventoryAssociated inventoryAssociated = go.GetComponentInChildren<InventoryAssociated>();
-                // A proxy alone adds the group to the listing, but the server branch below reads
+                // A proxy alone adds the group to the listing; the server takes items only from an
                 // inventoryAssociated.
                 if (inventoryAssociated != null || go.GetComponentInChildren<InventoryAssociatedProxy>() != null)
                 {
                     _groupsInRangeForListing.Add(group);
-                    if (NetworkManager.Singleton.IsServer)
+                    if (NetworkManager.Singleton.IsServer && inventoryAssociated != null)
                     {
                         foreach (WorldObject worldObject in InventoriesHandler.Instance
                                      .GetInventoryById(inventoryAssociated.GetInventoryId())

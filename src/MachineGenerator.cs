@@ -192,10 +192,10 @@ namespace SpaceCraft
                 }
             }
 
-            if (base.gameObject.GetComponentInChildren<ActionOpenable>() != null
+            if (groupDatas.Count > 0 && base.gameObject.GetComponentInChildren<ActionOpenable>() != null
                 && base.gameObject.GetComponentInChildren<ActionOpenable>().GetGroupLoading() == null)
             {
-                // Uses the last group added; groupDatas must not be empty here.
+                // Uses the last group added; with no vein under the rays there is none.
                 base.gameObject.GetComponentInChildren<ActionOpenable>().SetGroupLoading(groupDatas[groupDatas.Count-1]);
             }
         }

@@ -59,6 +59,10 @@ namespace SpaceCraft
                         _growthProxy.SetGrowth(100);
                     }
                 }
+                else
+                {
+                    SetInteractiveStatus(false);
+                }
 
                 yield return wait;
             }

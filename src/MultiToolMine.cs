@@ -73,7 +73,7 @@ namespace SpaceCraft
         public void StartMining(GameObject target, bool aimToTarget = false)
         {
             ParticleSystemRenderer particlesRocksRenderer = particlesRocks.GetComponent<ParticleSystemRenderer>();
-            particlesRocksRenderer.mesh = target.GetComponentInChildren<MeshFilter>().mesh;
+            particlesRocksRenderer.mesh = target.GetComponentInChildren<MeshFilter>().sharedMesh;
             particlesRocksRenderer.material = target.GetComponentInChildren<MeshRenderer>().sharedMaterials[0];
 
             particlesRocks.Play();

@@ -95,7 +95,12 @@ namespace SpaceCraft
             if (other.GetComponent<HomemadeTag>() != null)
             {
                 if (other.GetComponent<HomemadeTag>().GetHomemadeTag() == DataConfig.HomemadeTag.StopCameraShaking)
+                {
                     isShaking = false;
+                    // Back to where the shake started; Start may have found no camera.
+                    if (camera != null)
+                        camera.transform.localPosition = originalCamPosition;
+                }
             }
         }
     }

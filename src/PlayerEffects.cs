@@ -47,10 +47,6 @@ namespace SpaceCraft
         {
             while (true)
             {
-                // Stops every coroutine on this component, ending the loop when no effects remain.
-                if (activeEffects.Count == 0)
-                    this.StopAllCoroutines();
-
                 for (int i = activeEffects.Count - 1; i > -1; i--)
                 {
                     var effect = activeEffects[i];
@@ -70,6 +66,10 @@ namespace SpaceCraft
                         activeEffectsUi.RemoveAt(i);
                     }
                 }
+                // Stops every coroutine on this component, ending the loop as soon as no effects
+                // remain, so the next effect starts the only countdown.
+                if (activeEffects.Count == 0)
+                    this.StopAllCoroutines();
                 yield return new WaitForSeconds(timeRepeat);
             }
         }

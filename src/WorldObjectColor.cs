@@ -14,6 +14,7 @@ namespace SpaceCraft
         public List<ParticleSystem> particles;
         
         private ColorProxy _proxy;
+        private Material _colorMaterial;
         /// <summary>
         /// Shared by every instance, so a newly built machine takes the colour last chosen on any
         /// machine.
@@ -69,7 +70,7 @@ namespace SpaceCraft
                 }
                 light.color = GetColor();
             }
-            Material material = null;
+            Material material = _colorMaterial;
             
             foreach (GameObject gameObjectToColor in gameObjectsToColor)
             {
@@ -84,11 +85,12 @@ namespace SpaceCraft
                         continue;
                     }
                     
-                    // One cloned material is reused for every matching slot on every renderer, so
-                    // all tinted parts share a single instance and shared assets stay unmodified.
+                    // One cloned material, kept for later updates, is reused for every matching slot
+                    // on every renderer, so all tinted parts share a single instance and shared
+                    // assets stay unmodified.
                     if (material == null)
                     {
-                        material = new Material(sharedMaterial);
+                        material = _colorMaterial = new Material(sharedMaterial);
                     }
                     
                     material.SetColor("_BaseColor", GetColor());

@@ -48,6 +48,15 @@ namespace SpaceCraft.Tests
             Game.Frames(400, 0.1f);
             Assert.True(inventory.IsFull());
             Assert.Equal(inventory.GetSize(), inventory.GetInsideWorldObjects().Count);
+
+            // A powered drill off the vein mines nothing and the saved game loads as ever: a drill placed then mines its vein.
+            Create("Drill1", MainScene.VeinPosition + new Vector3(10, 0, 0));
+            Game.Frames(10);
+            SaveAndReload();
+            Create("WindTurbine1", MainScene.VeinPosition + new Vector3(-5, 0, 0));
+            WorldObject second = Create("Drill1", MainScene.VeinPosition);
+            Game.Frames(50, 0.1f);
+            Assert.NotEmpty(InventoryOf(second).GetInsideWorldObjects());
         }
 
         [Fact]
@@ -120,10 +129,19 @@ namespace SpaceCraft.Tests
         {
             StartSession();
             WorldObject incubator = Create("Incubator1", Site);
-            Create("WindTurbine1", Site + new Vector3(5, 0, 0));
+            WorldObject turbine = Create("WindTurbine1", Site + new Vector3(5, 0, 0));
             Add("Iron", InventoryOf(incubator));
             Add("Silicon", InventoryOf(incubator));
             LinkWithLever(incubator, "WaterBottle1");
+
+            // Its grow light is on while it grows and goes off when the power does.
+            GameObject growLight = incubator.GetGameObject().transform.Find("GrowLight").gameObject;
+            Game.Frames(30, 0.1f);
+            Assert.True(growLight.activeSelf);
+            WorldObjectsHandler.Instance.DestroyWorldObject(turbine, true);
+            Game.Frames(30, 0.1f);
+            Assert.False(growLight.activeSelf);
+            Create("WindTurbine1", Site + new Vector3(5, 0, 0));
 
             Game.Frames(150, 0.1f);
             Assert.Equal(new[] { "WaterBottle1" }, Ids(InventoryOf(incubator)));

@@ -102,7 +102,16 @@ namespace SpaceCraft.Tests
             Transform effects = GameObject.Find("BaseStack").transform.Find("UI/HUD/CanvasHudBase/Effects");
             Assert.Equal(2, effects.childCount);
             Assert.Same(effect.effectIcon, effects.GetChild(1).GetComponent<UiActiveEffectIcon>().image.sprite);
-            Seconds(5, Time.maximumDeltaTime);
+            for (int i = 0; i < 300 && effects.childCount > 1; i++)
+            {
+                Game.Frames(1);
+            }
+            Assert.Equal(1, effects.childCount);
+            // An effect taken just as the last one ran out lasts its whole time.
+            player.GetComponent<PlayerEffects>().ActivateEffect(effect);
+            Seconds(1.5f);
+            Assert.Equal(2, effects.childCount);
+            Seconds(1);
             Assert.Equal(1, effects.childCount);
 
             Add("Iron", Backpack());
@@ -273,9 +282,15 @@ namespace SpaceCraft.Tests
             Assert.Empty(Backpack().GetInsideWorldObjects());
             Assert.NotNull(World("Silicon"));
 
+            // Mined again before an interrupted mining's time is out, the rock still takes its own mining time.
             Aim("Silicon");
             Act("press Action");
-            Game.Frames(60);
+            AimAway();
+            Aim("Silicon");
+            Act("press Action");
+            Game.Frames(20);
+            Assert.Empty(Backpack().GetInsideWorldObjects());
+            Game.Frames(40);
             Assert.Equal(new[] { "Silicon" }, Ids(Backpack()));
             Assert.Null(World("Silicon"));
         }
@@ -302,7 +317,7 @@ namespace SpaceCraft.Tests
 
             Aim("Container1");
             Act("press Action");
-            Assert.Equal("Something is inside", CursorText());
+            Assert.Equal("Empty the inventory first", CursorText());
             Assert.NotNull(World("Container1"));
 
             GameObject builtObject = null;
