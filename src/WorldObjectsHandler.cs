@@ -490,7 +490,7 @@ namespace SpaceCraft
                     return;
                 }
 
-                worldObject.SetPositionAndRotation(position, new Quaternion(0, 0, 0, 0));
+                worldObject.SetPositionAndRotation(position, Quaternion.identity);
                 if (settingValue != 0)
                 {
                     worldObject.SetSetting(settingValue);
