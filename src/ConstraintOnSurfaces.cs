@@ -34,7 +34,7 @@ namespace SpaceCraft
             }
             if (playerAimController != null)
             {
-                bool notAuthorizedSurfaceFound = false;
+                bool authorizedSurfaceFound = false;
                 if (Physics.Raycast(playerAimController.GetAimRay(), out RaycastHit hitInfo, distanceHitLimit, layerMask))
                 {
                     // previousGameObjectAimed is never assigned in this class, so this early
@@ -48,9 +48,9 @@ namespace SpaceCraft
                             {
                                 if (allowedSurface.GetHomemadeTag() == tag)
                                 {
-                                    // Despite its name, this flag is true when an allowed surface
-                                    // was hit, and it becomes the constraint result.
-                                    notAuthorizedSurfaceFound = true;
+                                    // This flag is true when an allowed surface was hit, and it
+                                    // becomes the constraint result.
+                                    authorizedSurfaceFound = true;
                                     break;
                                 }
                             }
@@ -58,13 +58,13 @@ namespace SpaceCraft
                     }
                     else
                     {
-                        notAuthorizedSurfaceFound = true;
+                        authorizedSurfaceFound = true;
                     }
 
                     // The ghost is placed at the hit point even on a forbidden surface, so the
                     // player still sees where it is aiming.
                     transform.localPosition = hitInfo.point;
-                    if (notAuthorizedSurfaceFound)
+                    if (authorizedSurfaceFound)
                     {
                         // Re-aligning only after the hit point moves more than 0.2 units from the
                         // last alignment keeps small jitter from spinning the ghost.
@@ -80,7 +80,7 @@ namespace SpaceCraft
                     }
                 }
                 // A missed raycast leaves the flag false, so aiming at nothing blocks placement.
-                isConstraintRespected = notAuthorizedSurfaceFound;
+                isConstraintRespected = authorizedSurfaceFound;
             }
         }
     }
