@@ -103,7 +103,7 @@ namespace SpaceCraft
             {
                 // The argument means "is touching", so true here marks the constraint as not
                 // respected.
-                SetConstraintRespected(true);
+                SetConstraintBroken(true);
                 _collidersTriggeredHasChanged = true;
             }
         }
@@ -116,7 +116,7 @@ namespace SpaceCraft
                 // Placement stays blocked until the last overlapped collider has left; destroyed
                 // ones never leave, so they are pruned first.
                 _collidersTriggered.RemoveWhere(content => content == null);
-                SetConstraintRespected(_collidersTriggered.Count > 0);
+                SetConstraintBroken(_collidersTriggered.Count > 0);
                 _collidersTriggeredHasChanged = true;
             }
         }
@@ -124,7 +124,7 @@ namespace SpaceCraft
         /// <summary>
         /// Inverts the flag: touching anything means the constraint is broken.
         /// </summary>
-        private void SetConstraintRespected(bool isTouching)
+        private void SetConstraintBroken(bool isTouching)
         {
             isConstraintRespected = !isTouching;
         }
