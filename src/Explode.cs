@@ -105,8 +105,8 @@ namespace SpaceCraft
             // locally.
             if (NetworkManager.Singleton.IsServer)
             {
-                WorldObject worldObjandle = GetComponentInParent<WorldObjectAssociated>().GetWorldObject();
-                WorldObjectsHandler.Instance.DestroyWorldObject(worldObjandle.GetId(), false);
+                WorldObject worldObject = GetComponentInParent<WorldObjectAssociated>().GetWorldObject();
+                WorldObjectsHandler.Instance.DestroyWorldObject(worldObject.GetId(), false);
             }
 
             Vector3 position = transform.position;
