@@ -29,7 +29,7 @@ namespace SpaceCraft
             int level = 1;
             for (int i = 0; i < deconstructionChips.Count; i++)
             {
-                if (HasEquiped(deconstructionChips[i]))
+                if (HasEquipped(deconstructionChips[i]))
                 {
                     level = i + 2;
                 }
@@ -39,10 +39,10 @@ namespace SpaceCraft
 
         public bool GetHasCleanConstructionChip()
         {
-            return HasEquiped(cleanConstructionChip);
+            return HasEquipped(cleanConstructionChip);
         }
 
-        private bool HasEquiped(GroupData groupData)
+        private bool HasEquipped(GroupData groupData)
         {
             foreach (WorldObject worldObject in _playerEquipment.GetInsideWorldObjects())
             {
