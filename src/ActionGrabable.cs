@@ -93,7 +93,6 @@ namespace SpaceCraft
 
         void OnDestroy()
         {
-            var scene = gameObject.scene;
             // Skipped when the scene is unloading, so teardown does not touch HUD objects or raise
             // the grabbed event.
             if (gameObject.scene.isLoaded)

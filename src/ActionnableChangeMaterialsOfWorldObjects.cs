@@ -102,7 +102,6 @@ namespace SpaceCraft
         {
             if (_hovering)
             {
-                var scene = gameObject.scene;
                 // Skipped while the scene unloads, when the listed objects may already be gone.
                 if (gameObject.scene.isLoaded)
                     ResetGameObjectsMaterial();
