@@ -265,17 +265,17 @@ namespace SpaceCraft
         {
             // Removes the seed when its vegetable is taken; it is returned only on the seed
             // chance.
-            WorldObject vegetableWorldObject = _inventory.GetInsideWorldObjects()[0];
-            InventoriesHandler.Instance.RemoveItemFromInventory(vegetableWorldObject, _inventory, false);
+            WorldObject seedWorldObject = _inventory.GetInsideWorldObjects()[0];
+            InventoriesHandler.Instance.RemoveItemFromInventory(seedWorldObject, _inventory, false);
             // Chance of obtaining Seed 2 times More
             if (chanceOfGettingSeedsOnHundred >= UnityEngine.Random.Range(0, 100))
             {
-                vegetableWorldObject.SetLockInInventoryTime(0);
-                InventoriesHandler.Instance.AddItemToInventory(vegetableWorldObject, _inventory);
+                seedWorldObject.SetLockInInventoryTime(0);
+                InventoriesHandler.Instance.AddItemToInventory(seedWorldObject, _inventory);
             }
             else
             {
-                WorldObjectsHandler.Instance.DestroyWorldObject(vegetableWorldObject);
+                WorldObjectsHandler.Instance.DestroyWorldObject(seedWorldObject);
             }
         }
 
@@ -286,7 +286,7 @@ namespace SpaceCraft
         /// </summary>
         private void HandleAlreadyGrownObject()
         {
-            WorldObject vegetableWorldObject = _inventory.GetInsideWorldObjects()[0];
+            WorldObject seedWorldObject = _inventory.GetInsideWorldObjects()[0];
             // find the spawned object
             Dictionary<int, WorldObject> allActualWorldObject = WorldObjectsHandler.Instance.GetAllWorldObjects();
             // Object must sit within 0.2 units of the spawn point to be taken as the grown
@@ -305,7 +305,7 @@ namespace SpaceCraft
                         {
                             actionGrabable.grabedEvent += OnVegetableGrabed;
                         }
-                        vegetableWorldObject.SetLockInInventoryTime(Time.time + 0.01f);
+                        seedWorldObject.SetLockInInventoryTime(Time.time + 0.01f);
                         // Only the first match is reattached.
                         break;
                     }
