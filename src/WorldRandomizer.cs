@@ -48,7 +48,7 @@ namespace SpaceCraft
 
         private Unity.Mathematics.Random GetRandom(Vector3 position)
         {
-            int seed = (int)Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetWorldSeed() ^ ((int)position.x * 73856093) ^ ((int)position.z * 19349663);
+            int seed = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings().GetWorldSeed() ^ ((int)position.x * 73856093) ^ ((int)position.z * 19349663);
             return new Unity.Mathematics.Random((uint)seed | 1);
         }
     }
