@@ -207,7 +207,7 @@ namespace SpaceCraft
             // A multiplier at or below float epsilon counts as unset and acts as 1, so a reset
             // multiplier of 0 leaves base output untouched. Example: base 2, energy 0.5,
             // multiplier 0 gives 1; multiplier 3 gives 3.
-            return _unitsGenerations[worldUnitType] * _energyLevel * (_unitsMultiplier[worldUnitType] < 1.1920929e-07f ? 1f : _unitsMultiplier[worldUnitType]);
+            return _unitsGenerations[worldUnitType] * _energyLevel * (_unitsMultiplier[worldUnitType] < math.EPSILON ? 1f : _unitsMultiplier[worldUnitType]);
         }
 
         public float GetUnitMultiplier(DataConfig.WorldUnitType worldUnitType)
@@ -225,7 +225,7 @@ namespace SpaceCraft
         {
             // Progress towards the lock runs from 0 to 1 as Time.time nears the lock time.
             // Example: lock time 30, now 25, delay 10 gives 0.5.
-            return _lockInInventoryTime < 1.1920929e-07f ? 0f : 1f - (_lockInInventoryTime - Time.time) / GameConfig.timeBeforeLockInInventory;
+            return _lockInInventoryTime < math.EPSILON ? 0f : 1f - (_lockInInventoryTime - Time.time) / GameConfig.timeBeforeLockInInventory;
         }
         
         public bool HasUnitGeneration()
