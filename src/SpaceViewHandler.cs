@@ -36,7 +36,7 @@ namespace SpaceCraft
             rocketIconTemplate.SetActive(false);
             for (int i = 0; i < rocketNumber; i++)
             {
-                GameObject rocketIcon = Instantiate(rocketIconTemplate, rocketIconsContainer.transform) as GameObject;
+                GameObject rocketIcon = Instantiate(rocketIconTemplate, rocketIconsContainer.transform);
                 rocketIcon.SetActive(true);
                 rocketIcon.transform.rotation = UnityEngine.Random.rotation;
                 rocketIcon.transform.localPosition = new Vector3(0f, 0f, 0f);
