@@ -6,18 +6,18 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// Building (jobs F1, F2): a session started from the menu, a building chosen in the construction window, turned and
+    /// Building: a session started from the menu, a building chosen in the construction window, turned and
     /// placed with the player's input, on the build ground of the main scene.
     /// </summary>
     public class BuildingTests
     {
         static readonly Vector3 Spot = MainScene.BuildGroundCenter + new Vector3(10, 0, 0);
 
-        /// <summary>Opens the construction window with its HUD button and clicks the building's image (jobs E3, F1).</summary>
+        /// <summary>Opens the construction window with its HUD button and clicks the building's image.</summary>
         static void Build(string groupId) => Act("click ButtonConstruction", "click " + groupId);
 
         [Fact]
-        public void F1_ABuildingChosenRotatedAndPlacedIsPaidForAndKeptInTheSave()
+        public void ABuildingChosenRotatedAndPlacedIsPaidForAndKeptInTheSave()
         {
             StartSession();
             Add("Iron", Backpack());
@@ -48,7 +48,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void F1_PlacingOnAnotherBuildingOrOffTheSurfaceIsRefusedCancellingDropsTheGhostAndANeighbourSnaps()
+        public void PlacingOnAnotherBuildingOrOffTheSurfaceIsRefusedCancellingDropsTheGhostAndANeighbourSnaps()
         {
             StartSession();
             Add("Iron", Backpack());
@@ -79,7 +79,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void F1_APodSitsOnTheGridAndADoorTakesItsWallPanel()
+        public void APodSitsOnTheGridAndADoorTakesItsWallPanel()
         {
             StartSession();
             for (int iron = 0; iron < 3; iron++)
@@ -106,7 +106,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void F2_AWorldObjectIsCreatedDroppedFoundByIdAndPositionDestroyedAndKeepsTheStateShown()
+        public void AWorldObjectIsCreatedDroppedFoundByIdAndPositionDestroyedAndKeepsTheStateShown()
         {
             StartSession();
             WorldObject iron = WorldObjectsHandler.Instance.CreateNewWorldObject(GroupsHandler.GetGroupViaId("Iron"));
@@ -132,7 +132,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void F2_ASceneContainerKeepsWhatIsPutInItThroughASave()
+        public void ASceneContainerKeepsWhatIsPutInItThroughASave()
         {
             StartSession();
             Add("OxygenTank1", Backpack());

@@ -7,7 +7,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// Machines (jobs G1–G5): a session started from the menu, machines made on the build ground of the main scene as a
+    /// Machines: a session started from the menu, machines made on the build ground of the main scene as a
     /// placed ghost makes them, powered by wind turbines, set and used by the player with the machines' levers and screens.
     /// </summary>
     public class MachinesTests
@@ -26,7 +26,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void G1_APoweredDrillOverAVeinFillsItsInventoryWithTheVeinsOreUntilFullOrUnpowered()
+        public void APoweredDrillOverAVeinFillsItsInventoryWithTheVeinsOreUntilFullOrUnpowered()
         {
             StartSession();
             WorldObject drill = Create("Drill1", MainScene.VeinPosition);
@@ -60,7 +60,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D7_G2_AnAutoCrafterLinkedWithItsLeverSelectorCraftsItsRecipeFromItemsInRange()
+        public void AnAutoCrafterLinkedWithItsLeverSelectorCraftsItsRecipeFromItemsInRange()
         {
             StartSession();
             WorldObject autoCrafter = Create("AutoCrafter1", Site);
@@ -77,7 +77,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void G3_ASeedInAGrowerGrowsIntoAHarvestThatIsPicked()
+        public void ASeedInAGrowerGrowsIntoAHarvestThatIsPicked()
         {
             StartSession();
             WorldObject grower = Create("Vegetube1", Site);
@@ -103,7 +103,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void G3_ASeedSpreaderGrowsVegetablesOnTheGroundAroundItAndAPickedOneGrowsBack()
+        public void ASeedSpreaderGrowsVegetablesOnTheGroundAroundItAndAPickedOneGrowsBack()
         {
             StartSession();
             Create("Foundation", Site);
@@ -125,7 +125,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void G4_AConverterTurnsItsInventoryIntoItsLinkedGroup()
+        public void AConverterTurnsItsInventoryIntoItsLinkedGroup()
         {
             StartSession();
             WorldObject incubator = Create("Incubator1", Site);
@@ -150,7 +150,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void G5_APortalSwitchedOnAtItsScreenTakesThePlayerThroughAndClosesWhenOff()
+        public void APortalSwitchedOnAtItsScreenTakesThePlayerThroughAndClosesWhenOff()
         {
             StartSession();
             MachinePortalGenerator generator = Create("PortalGenerator1", Site).GetGameObject().GetComponent<MachinePortalGenerator>();

@@ -12,7 +12,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// The main menu (jobs A1–A4, A6–A8, A11) through the Intro scene as the example builds it.
+    /// The main menu through the Intro scene as the example builds it.
     /// </summary>
     public class MenuTests : System.IDisposable
     {
@@ -79,7 +79,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A1_StartShowsTheTranslatedMainMenu()
+        public void StartShowsTheTranslatedMainMenu()
         {
             Intro intro = StartIntro();
 
@@ -92,7 +92,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A1_AServer1SaveIsOpenedStraightAway()
+        public void AServer1SaveIsOpenedStraightAway()
         {
             WriteSave("Server-1", "Standard", "", 0, 0);
             StartIntro();
@@ -102,7 +102,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A2_MenuNavigationLinksHoverAndSaveFolder()
+        public void MenuNavigationLinksHoverAndSaveFolder()
         {
             Intro intro = StartIntro();
 
@@ -126,7 +126,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A3_SavesAreListedWithTheirValues()
+        public void SavesAreListedWithTheirValues()
         {
             WriteSave("Standard-1", "Standard", "", 150000, 50000);
             WriteSave("Hardcore-1", "Hardcore", "My colony", 10, 5);
@@ -145,7 +145,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A4_CreateANewGame()
+        public void CreateANewGame()
         {
             Intro intro = StartIntro();
             OpenSaveList(intro);
@@ -170,7 +170,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A4_B8_ACustomGameSetInItsPanelKeepsItsModifierDeathAndRandomOres()
+        public void ACustomGameSetInItsPanelKeepsItsModifierDeathAndRandomOres()
         {
             StartCustom("choose modifierGaugeDrain 2", "choose dyingConsequencesLabel None", "click randomizeMineables");
             JsonableGameState settings = Managers.GetManager<GameSettingsHandler>().GetCurrentGameSettings();
@@ -191,7 +191,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A6_DeleteASaveAfterConfirmationWithMouseAndGamepad()
+        public void DeleteASaveAfterConfirmationWithMouseAndGamepad()
         {
             WriteSave("Standard-1", "Standard", "", 0, 0);
             WriteSave("Standard-2", "Standard", "", 0, 0);
@@ -217,7 +217,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A7_ViewASavesSettings()
+        public void ViewASavesSettings()
         {
             WriteSave("Hardcore-1", "Hardcore", "My colony", 0, 0);
             Intro intro = StartIntro();
@@ -242,7 +242,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A8_OptionsTabs()
+        public void OptionsTabs()
         {
             Intro intro = StartIntro();
             Act("click ButtonOptions");
@@ -263,7 +263,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A11_TheChosenLanguageIsShownAndSwitched()
+        public void TheChosenLanguageIsShownAndSwitched()
         {
             PlayerPrefs.SetString("GeneralOption", "{\"language\":1}");
             Intro intro = StartIntro();
@@ -280,7 +280,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A11_AStoredLanguagePastTheListFallsBackToTheFirst()
+        public void AStoredLanguagePastTheListFallsBackToTheFirst()
         {
             PlayerPrefs.SetString("GeneralOption", "{\"language\":7}");
             Intro intro = StartIntro();
@@ -289,7 +289,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A3_ACorruptedSaveIsFlaggedAndOpensTheHelpPage()
+        public void ACorruptedSaveIsFlaggedAndOpensTheHelpPage()
         {
             File.WriteAllText(SavePath("Broken"), "{\"gameState\":{\"saveDisplayName\":");
             Intro intro = StartIntro();
@@ -302,7 +302,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A3_TheHiddenAutosaveIsNotListed()
+        public void TheHiddenAutosaveIsNotListed()
         {
             WriteSave("Standard-1", "Standard", "", 0, 0);
             WriteSave(GameConfig.saveHiddenIdentifier, "Standard", "", 0, 0);

@@ -10,7 +10,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// What reaches out of the machine (jobs A9 with B3's client, A10, B9): joining a game from the menu, the newsletter form and the
+    /// What reaches out of the machine: joining a game from the menu, the newsletter form and the
     /// session's metrics, against the stand-in transport and the stand-in servers on 127.0.0.1.
     /// </summary>
     public class NetworkTests : IDisposable
@@ -34,7 +34,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A9_B3_JoiningByAddressWithNoHostReturnsToTheMenu()
+        public void JoiningByAddressWithNoHostReturnsToTheMenu()
         {
             Game.Reset();
             Intro intro = StartIntro();
@@ -68,7 +68,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A10_TheNewsletterFormSendsTheMail()
+        public void TheNewsletterFormSendsTheMail()
         {
             using StandInServer server = new StandInServer("newsletter", StandInServer.FreePort()).Start();
             GameConfig.newsletterUrl = "http://127.0.0.1:" + server.Port + "/subscribe?mail=";
@@ -85,7 +85,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B9_TheSessionSendsItsMetrics()
+        public void TheSessionSendsItsMetrics()
         {
             using StandInServer server = new StandInServer("metrics", StandInServer.FreePort()).Start();
             GameConfig.metricsUrl = "http://127.0.0.1:" + server.Port + "/metrics/";

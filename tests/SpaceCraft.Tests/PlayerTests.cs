@@ -12,7 +12,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// The player and its actions in the world (jobs C1–C5, D1–D12): a session started from the menu, the player aiming
+    /// The player and its actions in the world: a session started from the menu, the player aiming
     /// with its camera and acting with its input actions at the world things of the main scene.
     /// </summary>
     public class PlayerTests
@@ -43,7 +43,7 @@ namespace SpaceCraft.Tests
 
 
         [Fact]
-        public void C1_TheAimHoversAndTheActionGoesToWhatIsAimedAt()
+        public void TheAimHoversAndTheActionGoesToWhatIsAimedAt()
         {
             StartSession();
             GameObject lever = World("Lever");
@@ -58,7 +58,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void C2_ThePlayerActsOnlyWhenFreeAndTheCursorFollows()
+        public void ThePlayerActsOnlyWhenFreeAndTheCursorFollows()
         {
             StartSession();
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
@@ -82,7 +82,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void C3_TheEnvironmentAndTheGaugesActOnThePlayer()
+        public void TheEnvironmentAndTheGaugesActOnThePlayer()
         {
             StartSession();
             PlayerMainController player = Player;
@@ -127,7 +127,7 @@ namespace SpaceCraft.Tests
         [InlineData(DataConfig.GameSettingMode.Chill, null)]
         [InlineData(DataConfig.GameSettingMode.Standard, "DropAllItems")]
         [InlineData(DataConfig.GameSettingMode.Hardcore, null)]
-        public void C3_EachDyingConsequenceDoesWhatItSays(DataConfig.GameSettingMode mode, string dyingConsequences)
+        public void EachDyingConsequenceDoesWhatItSays(DataConfig.GameSettingMode mode, string dyingConsequences)
         {
             StartSession(mode, dyingConsequences);
             Add("Iron", Backpack());
@@ -154,7 +154,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void C4_TheMultitoolScreenTheCameraTheSoundsAndTheTogglesFollowThePlayer()
+        public void TheMultitoolScreenTheCameraTheSoundsAndTheTogglesFollowThePlayer()
         {
             StartSession();
             PlayerMainController player = Player;
@@ -220,7 +220,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D1_AnItemPickedUpLandsInTheBackpackAndAFullBackpackRefusesIt()
+        public void AnItemPickedUpLandsInTheBackpackAndAFullBackpackRefusesIt()
         {
             StartSession();
             for (int i = 0; i < Backpack().GetSize(); i++)
@@ -242,7 +242,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D1_D3_F1_InformationLinesTellWhatCameInWentOutOrFell()
+        public void InformationLinesTellWhatCameInWentOutOrFell()
         {
             StartSession();
             Aim("Iron");
@@ -270,7 +270,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D2_ARockMinedGivesItsItemAndHoveringOutStopsIt()
+        public void ARockMinedGivesItsItemAndHoveringOutStopsIt()
         {
             StartSession();
 
@@ -296,7 +296,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void C5_D3_ABuildingDeconstructedWithTheChipItNeedsRefundsItsRecipeAndOneWithSomethingInsideIsRefused()
+        public void ABuildingDeconstructedWithTheChipItNeedsRefundsItsRecipeAndOneWithSomethingInsideIsRefused()
         {
             StartSession();
             Act("press DeconstructMode");
@@ -337,7 +337,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D4_DrinkingFillsTheWaterGaugeOnlyWithTheWaterFilter()
+        public void DrinkingFillsTheWaterGaugeOnlyWithTheWaterFilter()
         {
             StartSession();
             Game.Frames(10, 1f);
@@ -356,7 +356,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D5_AnInventoryIsEmptied()
+        public void AnInventoryIsEmptied()
         {
             StartSession();
             Inventory trash = InventoriesHandler.Instance.GetInventoryById(World("TrashBin").GetComponent<InventoryAssociated>().GetInventoryId());
@@ -372,7 +372,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D6_AnObjectsColourIsSet()
+        public void AnObjectsColourIsSet()
         {
             StartSession();
             WorldObject sign = World("Sign").GetComponent<WorldObjectAssociated>().GetWorldObject();
@@ -392,7 +392,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D8_ThePlayerIsMoved()
+        public void ThePlayerIsMoved()
         {
             StartSession();
 
@@ -404,7 +404,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D9_AGameEventRunsToItsEnd()
+        public void AGameEventRunsToItsEnd()
         {
             StartSession();
             GameObject door = World("Door");
@@ -435,7 +435,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D10_AnExplosionRunsToItsResults()
+        public void AnExplosionRunsToItsResults()
         {
             StartSession();
             GameObject explosive = World("Explosive");
@@ -464,7 +464,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D11_TheHoverHelpersShowAndClear()
+        public void TheHoverHelpersShowAndClear()
         {
             StartSession();
             TMP_Text worldText = Managers.GetManager<DisplayersHandler>().GetTextWorldDisplayer().textContainer;
@@ -484,7 +484,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D11_APanelButtonPlaysItsOwnEffectsOnly()
+        public void APanelButtonPlaysItsOwnEffectsOnly()
         {
             StartSession();
             Transform panel = GameObject.Find("ControlPanel").transform;
@@ -496,7 +496,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void D12_ASignShowsTheTextThatItsWorldObjectHolds()
+        public void ASignShowsTheTextThatItsWorldObjectHolds()
         {
             Start("", "{\"id\":101000007,\"gId\":\"Sign\",\"pos\":\"-1.8:2.8:1.8\",\"rot\":\"0:0:0:1\",\"text\":\"Base camp\"}");
             WorldObjectText sign = World("Sign").GetComponent<WorldObjectText>();

@@ -7,7 +7,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// Presentation and performance helpers (jobs I1–I5): a session opened from the menu, its intro video skipped, the
+    /// Presentation and performance helpers: a session opened from the menu, its intro video skipped, the
     /// player moved about the things the main scene places.
     /// </summary>
     public class PresentationTests
@@ -29,7 +29,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void I1_FarThingsSleepAndMeshesBehindAWallAreHidden()
+        public void FarThingsSleepAndMeshesBehindAWallAreHidden()
         {
             StartSession();
             GameObject farRock = Named("FarRock"), bigRock = Named("BigRock");
@@ -51,7 +51,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void I2_TheFlockMovesInItsAreaAndTheAnimalTakesItsLook()
+        public void TheFlockMovesInItsAreaAndTheAnimalTakesItsLook()
         {
             StartSession();
             Transform insect = Named("Butterfly").transform, grazer = Named("Grazer").transform;
@@ -70,7 +70,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void I3_HelpersShowHideAndAppearNearThePlayer()
+        public void HelpersShowHideAndAppearNearThePlayer()
         {
             StartSession();
             Material beacon = Named("Beacon").GetComponent<MeshRenderer>().sharedMaterials[0];
@@ -91,7 +91,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void I4_TheIntroVideoIsSkippedAndTheCrashCutscenePlayedFromTheStartLeadsToTheMainScene()
+        public void TheIntroVideoIsSkippedAndTheCrashCutscenePlayedFromTheStartLeadsToTheMainScene()
         {
             Game.Reset();
             StartIntro();
@@ -123,7 +123,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void I5_TrailerToolsReplayTheWorldAndFlickerTheHud()
+        public void TrailerToolsReplayTheWorldAndFlickerTheHud()
         {
             StartSession();
             GameObject heater = Create("Heater1", new Vector3(5, 0, 5)).GetGameObject();

@@ -8,7 +8,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// The session (jobs A5, B1–B6): a save made and loaded through the menu starts the main scene as the example builds it.
+    /// The session: a save made and loaded through the menu starts the main scene as the example builds it.
     /// </summary>
     public class SessionTests
     {
@@ -39,7 +39,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A5_B1_ASaveLoadedFromTheMenuStartsTheSession()
+        public void ASaveLoadedFromTheMenuStartsTheSession()
         {
             Game.Reset();
             System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "Server.conf"), "{\"hostPlayerName\":\"Ada\",\"hostPort\":7790}");
@@ -63,7 +63,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void A4_A5_D1_E2_TheReadmeSessionPastedAtTheStartCraftsABottle()
+        public void TheReadmeSessionPastedAtTheStartCraftsABottle()
         {
             string folder = System.AppContext.BaseDirectory;
             while (!System.IO.File.Exists(System.IO.Path.Combine(folder, "README.md")))
@@ -81,7 +81,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B2_TheAutosavedWorldIsLoadedAgain()
+        public void TheAutosavedWorldIsLoadedAgain()
         {
             StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
             GameObject placed = null;
@@ -107,7 +107,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B3_AVersionMismatchIsRefused()
+        public void AVersionMismatchIsRefused()
         {
             StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
             var response = new NetworkManager.ConnectionApprovalResponse();
@@ -117,7 +117,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B4_AnUnknownPlanetDisconnects()
+        public void AnUnknownPlanetDisconnects()
         {
             Game.Reset();
             Intro intro = StartIntro();
@@ -130,7 +130,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B5_AManagerCreatedLaterIsFound()
+        public void AManagerCreatedLaterIsFound()
         {
             StartSessionWithMenu(DataConfig.GameSettingMode.Standard);
             Assert.Null(Managers.GetManager<WaterVolume>());
@@ -144,7 +144,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B6_SettingsAndGaugeRatesFollowTheSave()
+        public void SettingsAndGaugeRatesFollowTheSave()
         {
             StartSessionWithMenu(DataConfig.GameSettingMode.Chill);
 

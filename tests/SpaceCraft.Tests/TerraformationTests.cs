@@ -8,13 +8,13 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// Terraformation, unlocks, things by stage, environment, terrain, story events and the tutorial (jobs H1–H7), from the
+    /// Terraformation, unlocks, things by stage, environment, terrain, story events and the tutorial, from the
     /// start: the menu opens a save and the session runs frame by frame.
     /// </summary>
     public class TerraformationTests
     {
         [Fact]
-        public void H1_MachinesRaiseTheUnitsAndTheStageMovesOnWithItsCompletion()
+        public void MachinesRaiseTheUnitsAndTheStageMovesOnWithItsCompletion()
         {
             Start("\"unitHeatLevel\":995", Heater);
             TerraformStagesHandler stages = Managers.GetManager<TerraformStagesHandler>();
@@ -42,7 +42,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void H2_CrossingAUnitThresholdUnlocksItsGroupsWithAnAlert()
+        public void CrossingAUnitThresholdUnlocksItsGroupsWithAnAlert()
         {
             Start("\"unitHeatLevel\":995", Heater);
             Group portal = GroupsHandler.GetGroupViaId("PortalGenerator1");
@@ -64,7 +64,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void H3_ThingsAreShownHiddenAndMovedWhenTheirStageIsReached()
+        public void ThingsAreShownHiddenAndMovedWhenTheirStageIsReached()
         {
             Start("\"unitHeatLevel\":99997", Heater);
             GameObject frost = GameObject.Find("Frost"), flowers = Find<ShowDependingOnTerraStage>().toShow;
@@ -85,7 +85,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void H4_TheEnvironmentFollowsTheStageAndTheDayNightValueTurns()
+        public void TheEnvironmentFollowsTheStageAndTheDayNightValueTurns()
         {
             Start("\"unitHeatLevel\":500");
             EnvironmentGlobalValues globalValues = Find<EnvironmentGlobalValues>();
@@ -105,7 +105,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void H5_TerrainLayerColoursFollowTheStageAndSurviveAReload()
+        public void TerrainLayerColoursFollowTheStageAndSurviveAReload()
         {
             Start("\"unitHeatLevel\":750000", "{\"id\":201000002,\"gId\":\"RocketMoss1\",\"pos\":\"8:0:5\",\"rot\":\"0:0:0:1\"}");
             TerrainLayer ground = Find<Terrain>().terrainData.terrainLayers[0];
@@ -141,7 +141,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void H6_StoryEventsByChanceAndByHandDeliverTheirMessageMeteoAndUnlock()
+        public void StoryEventsByChanceAndByHandDeliverTheirMessageMeteoAndUnlock()
         {
             Start("\"unitHeatLevel\":10");
             StoryEventsHandler storyEvents = Managers.GetManager<StoryEventsHandler>();
@@ -174,7 +174,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void H7_TheTutorialTicksItsStepsAsTheyAreDone()
+        public void TheTutorialTicksItsStepsAsTheyAreDone()
         {
             Start("\"unitHeatLevel\":995", Heater);
             TutorialHandler tutorial = Find<TutorialHandler>();

@@ -7,7 +7,7 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// The windows (jobs E1–E12): a session started from the menu, windows opened by the HUD buttons or the machines,
+    /// The windows: a session started from the menu, windows opened by the HUD buttons or the machines,
     /// clicked and typed into as the player would.
     /// </summary>
     public class WindowsTests
@@ -15,7 +15,7 @@ namespace SpaceCraft.Tests
         static WindowsHandler Windows() => Managers.GetManager<WindowsHandler>();
 
         [Fact]
-        public void E1_AWindowOpensAndClosesAndCloseAllClosesAll()
+        public void AWindowOpensAndClosesAndCloseAllClosesAll()
         {
             StartSession();
             Act("click ButtonMessages");
@@ -32,7 +32,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E2_AnItemCraftedAtTheCrafterTakesItsIngredientsAndAMissingOneRefusesIt()
+        public void AnItemCraftedAtTheCrafterTakesItsIngredientsAndAMissingOneRefusesIt()
         {
             StartSession();
             Add("Iron", Backpack());
@@ -53,7 +53,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E2_AFreeCraftWithAFullBackpackIsNoCraft()
+        public void AFreeCraftWithAFullBackpackIsNoCraft()
         {
             StartCustom("click freeCraft");
             int crafted = CraftManager.GetTotalCraftedObjects();
@@ -71,7 +71,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E2_E3_E7_AHoveredGroupShowsItsRecipeUnitsAndTrait()
+        public void AHoveredGroupShowsItsRecipeUnitsAndTrait()
         {
             StartSession();
             GroupInfosDisplayer infos = Managers.GetManager<DisplayersHandler>().GetGroupInfosDisplayer();
@@ -88,7 +88,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E4_AContainerOpenedByItsDoorTakesAnItemAndGivesItBackAndItsSettingRowSetsItsState()
+        public void AContainerOpenedByItsDoorTakesAnItemAndGivesItBackAndItsSettingRowSetsItsState()
         {
             StartSession();
             Add("Iron", Backpack());
@@ -119,7 +119,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E5_ABlueprintChipDecodedUnlocksItsGroup()
+        public void ABlueprintChipDecodedUnlocksItsGroup()
         {
             StartSession();
             Add("BlueprintTeleporter1", Backpack());
@@ -136,7 +136,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E6_AChatLineSentComesBackAndAnEmotePlays()
+        public void AChatLineSentComesBackAndAnEmotePlays()
         {
             StartSession();
             Act("click ButtonChat", "type Hello <b>", "press SendText");
@@ -162,7 +162,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E7_TraitsExtractedAndASequenceSynthesizedAtTheDNAMachines()
+        public void TraitsExtractedAndASequenceSynthesizedAtTheDNAMachines()
         {
             StartSession();
             Add("Bacteria1", Backpack());
@@ -188,7 +188,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E7_RandomTraitsComeByTheirRarity()
+        public void RandomTraitsComeByTheirRarity()
         {
             StartSession();
             Inventory loot = null;
@@ -202,7 +202,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E8_KeysPutInTheDeparturePlatformLaunchTheWardensEnding()
+        public void KeysPutInTheDeparturePlatformLaunchTheWardensEnding()
         {
             StartSession();
             Add("WardenKey", Backpack());
@@ -224,7 +224,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E9_BalancingInfoShowsEachStagesThreshold()
+        public void BalancingInfoShowsEachStagesThreshold()
         {
             StartSession();
             Act("click ButtonBalancing");
@@ -234,7 +234,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E10_AMessageReceivedListedMarkedReadAndKeptInTheSave()
+        public void AMessageReceivedListedMarkedReadAndKeptInTheSave()
         {
             StartSession();
             MessagesHandler.Instance.AddNewReceivedMessage(MessagesHandler.Instance.GetMessageDataViaId("Message_Signal"));
@@ -255,7 +255,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void E11_PopupsQueuedAndShownOneByOne()
+        public void PopupsQueuedAndShownOneByOne()
         {
             StartSession();
             PopupsHandler popups = Managers.GetManager<PopupsHandler>();

@@ -8,13 +8,13 @@ using Xunit;
 namespace SpaceCraft.Tests
 {
     /// <summary>
-    /// The world about the session (jobs B7, B8): a session started from the menu, the player walked into the crater sector
+    /// The world about the session: a session started from the menu, the player walked into the crater sector
     /// and into the wreck site of the main scene.
     /// </summary>
     public class WorldTests
     {
         [Fact]
-        public void B7_EnteringASectorLoadsItsSceneAndLeavingUnloadsIt()
+        public void EnteringASectorLoadsItsSceneAndLeavingUnloadsIt()
         {
             StartSession();
             GameObject decoy = Find<Sector>().decoyGameObjects[0];
@@ -35,7 +35,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B8_AWreckSiteGeneratesOnEntryIsKeptInTheSaveAndUnloads()
+        public void AWreckSiteGeneratesOnEntryIsKeptInTheSaveAndUnloads()
         {
             StartSession();
             JsonableProceduralInstance instance = Assert.Single(ProceduralInstancesHandler.Instance.SerializeInstances());
@@ -69,7 +69,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void B8_AWreckSiteSavedInAWorldInstanceKeepsItsOwner()
+        public void AWreckSiteSavedInAWorldInstanceKeepsItsOwner()
         {
             StartSession();
             Managers.GetManager<SavedDataHandler>().SaveWorldData(null);
