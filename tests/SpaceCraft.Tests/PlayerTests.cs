@@ -190,7 +190,7 @@ namespace SpaceCraft.Tests
         }
 
         [Fact]
-        public void C_ThePlayerWalksRunsJumpsFallsSwimsAndFlies()
+        public void ThePlayerWalksRunsJumpsFallsSwimsAndFlies()
         {
             StartSession();
             Vector3 start = Player.transform.position;
