@@ -30,8 +30,7 @@ namespace UnityEngine
         }
         MinMaxGradient _startColor = Color.white;
         MinMaxCurve _rateOverTime = 10f;
-        bool _loop = true, _emissionEnabled = true;
-        float _duration = 5f, _simulationSpeed = 1f;
+        float _simulationSpeed = 1f;
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public bool isPlaying { get; private set; }
