@@ -219,12 +219,12 @@ namespace SpaceCraft.Example
             GameObject bigRockMesh = Child("Mesh", bigRock);
             bigRockMesh.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[600] };
             bigRock.AddComponent<PerformancerCreateComplexMesh>();
-            GameObject ghost = new GameObject("Beacon");
-            ghost.transform.position = new Vector3(0, 0, 25);
+            GameObject beacon = new GameObject("Beacon");
+            beacon.transform.position = new Vector3(0, 0, 25);
             Material beaconMaterial = new Material((Shader)null);
             beaconMaterial.SetTexture("_BaseMap", new Texture2D(4, 4));
-            ghost.AddComponent<MeshRenderer>().sharedMaterials = new[] { beaconMaterial };
-            AppearWhenPlayerIsNear appear = ghost.AddComponent<AppearWhenPlayerIsNear>();
+            beacon.AddComponent<MeshRenderer>().sharedMaterials = new[] { beaconMaterial };
+            AppearWhenPlayerIsNear appear = beacon.AddComponent<AppearWhenPlayerIsNear>();
             appear.material = new Material((Shader)null);
             appear.startShowingAt = 20;
             appear.fullShowingAt = 5;
