@@ -48,7 +48,7 @@ namespace SpaceCraft.Servers
             get { lock (_received) return new List<string>(_received); }
         }
 
-        /// <summary>Waits until a request has arrived (true) or the time is up (false).</summary>
+        /// <summary>Waits until count requests have arrived (true) or the time is up (false).</summary>
         public bool WaitForRequest(int count, TimeSpan timeout, Action betweenChecks = null)
         {
             DateTime end = DateTime.UtcNow + timeout;
