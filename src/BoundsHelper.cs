@@ -33,7 +33,7 @@ namespace SpaceCraft
 
         public static Vector3 RandomPointInBounds(Bounds bounds, ref Unity.Mathematics.Random random)
         {
-            return (Vector3)random.NextFloat3(bounds.min, bounds.max);
+            return random.NextFloat3(bounds.min, bounds.max);
         }
     }
 }

@@ -77,12 +77,12 @@ namespace SpaceCraft
         public bool available;
         public void AvailabilityCheck()
         {
-            available = (bool)FindFirstObjectByType<StoryEventsHandler>().GetStoryEventDataViaId(this.id);
+            available = FindFirstObjectByType<StoryEventsHandler>().GetStoryEventDataViaId(this.id);
         }
         public void AddToManualEvents()
         {
             StoryEventsHandler storyEventsHandler = FindFirstObjectByType<StoryEventsHandler>();
-            if (!(bool)storyEventsHandler.GetStoryEventDataViaId(this.id))
+            if (!storyEventsHandler.GetStoryEventDataViaId(this.id))
             {
                 storyEventsHandler.manualEvents.Add(this);
             }
@@ -91,7 +91,7 @@ namespace SpaceCraft
         public void AddToAvailableEvents()
         {
             StoryEventsHandler storyEventsHandler = FindFirstObjectByType<StoryEventsHandler>();
-            if (!(bool)storyEventsHandler.GetStoryEventDataViaId(this.id))
+            if (!storyEventsHandler.GetStoryEventDataViaId(this.id))
             {
                 storyEventsHandler.availableEvents.Add(this);
             }
