@@ -49,19 +49,19 @@ namespace SpaceCraft
             }
         }
 
-        public void SetUi(bool _tohide)
+        public void SetUi(bool _show)
         {
             foreach(var ui in uisToHide)
             {
                 if(ui != null)
-                    ui.SetActive(_tohide);
+                    ui.SetActive(_show);
             }
-            MachineBeaconUpdater.HideBeacons = !_tohide;
-            TextWorldDisplayer.HideText = !_tohide;
+            MachineBeaconUpdater.HideBeacons = !_show;
+            TextWorldDisplayer.HideText = !_show;
         }
-        public void SetHand(bool _tohide)
+        public void SetHand(bool _show)
         {
-            _handObjectsToHide.SetActive(_tohide);
+            _handObjectsToHide.SetActive(_show);
         }
     }
 }
