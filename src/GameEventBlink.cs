@@ -10,7 +10,7 @@ namespace SpaceCraft
 
         public List<GameObject> toBlinkGameObjects;
 
-        bool isHidden = false;
+        bool isShown = false;
         void Start()
         {
             StartCoroutine(BlinkCoroutine(blinkEvery));
@@ -25,8 +25,8 @@ namespace SpaceCraft
         {
             while (true)
             {
-                isHidden = !isHidden;
-                SetGameObjectsStatus(isHidden);
+                isShown = !isShown;
+                SetGameObjectsStatus(isShown);
                 yield return new WaitForSeconds(timeRepeat);
             }
         }
