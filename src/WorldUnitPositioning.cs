@@ -38,11 +38,11 @@ namespace SpaceCraft
             GoToStart();
 
 
-            WorldUnitPositioningHandler worldUnitHandler = Managers.GetManager<WorldUnitPositioningHandler>();
-            if (worldUnitHandler == null)
+            WorldUnitPositioningHandler worldUnitPositioningHandler = Managers.GetManager<WorldUnitPositioningHandler>();
+            if (worldUnitPositioningHandler == null)
                 return;
 
-            worldUnitHandler.AddToPositionings(this);
+            worldUnitPositioningHandler.AddToPositionings(this);
             UpdateEvolutionPositioning();
         }
 
@@ -151,11 +151,11 @@ namespace SpaceCraft
         /// </summary>
         private void OnDestroy()
         {
-            WorldUnitPositioningHandler worldUnitHandler = Managers.GetManager<WorldUnitPositioningHandler>();
-            if (worldUnitHandler == null)
+            WorldUnitPositioningHandler worldUnitPositioningHandler = Managers.GetManager<WorldUnitPositioningHandler>();
+            if (worldUnitPositioningHandler == null)
                 return;
 
-            worldUnitHandler.RemoveFromPositionings(this);
+            worldUnitPositioningHandler.RemoveFromPositionings(this);
         }
     }
 }
