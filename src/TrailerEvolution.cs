@@ -264,10 +264,10 @@ namespace SpaceCraft
                         Vector3 spawnPosition = new Vector3(hitFound.point.x + randomCircle.x, hitFound.point.y, hitFound.point.z + randomCircle.y);
         
                         //make sure the tree is on the ground
-                        Vector3 blockBreakingPositionToStartPiece = new Vector3(spawnPosition.x, spawnPosition.y + 1000, spawnPosition.z);                    
+                        Vector3 rayOrigin = new Vector3(spawnPosition.x, spawnPosition.y + 1000, spawnPosition.z);                    
                         Vector3 directionForPhysicRay = Vector3.up * -1;
                         RaycastHit hit;
-                        if (Physics.Raycast(new Ray(blockBreakingPositionToStartPiece, directionForPhysicRay), out hit, 5000f, layerMask))
+                        if (Physics.Raycast(new Ray(rayOrigin, directionForPhysicRay), out hit, 5000f, layerMask))
                         {
                             //spawn
                             GameObject tree = Instantiate(objectsToPlantAround[UnityEngine.Random.Range(0, objectsToPlantAround.Count)]);
