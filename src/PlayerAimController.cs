@@ -195,9 +195,9 @@ namespace SpaceCraft
 
         private void SetOnHover(List<Actionnable> actionnables)
         {
-            foreach (Actionnable patchedActionnable in actionnables)
+            foreach (Actionnable actionnable in actionnables)
             {
-                patchedActionnable.OnHover();
+                actionnable.OnHover();
             }
         }
 
