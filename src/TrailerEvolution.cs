@@ -284,10 +284,10 @@ namespace SpaceCraft
                             Quaternion normalDirection = Quaternion.LookRotation(Vector3.up) * (rot * Quaternion.Euler(90, 0, 0));
                             tree.transform.rotation = normalDirection;
 
-                            float rand = 0.1f;
+                            float startScale = 0.1f;
                             // Every tree starts at scale 0.1, and the evolution loop grows it
                             // toward treesMaxSize.
-                            tree.transform.localScale = new Vector3(rand, rand, rand);
+                            tree.transform.localScale = new Vector3(startScale, startScale, startScale);
                         }
                         
                         // Set on every pass, even when the ground ray misses, so the camera
