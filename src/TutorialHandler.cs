@@ -67,19 +67,19 @@ namespace SpaceCraft
             grid.SetActive(false);
             // Displayed in the tutorial - these statements are placed higher to only translate once to save on performance.
             string buildstring = Localization.GetLocalizedString("Tutorial_craft");
-            string nextString = Localization.GetLocalizedString("Tutorial_equip");
+            string equipString = Localization.GetLocalizedString("Tutorial_equip");
             string reachstring = Localization.GetLocalizedString("Tutorial_construct");
 
 
 
             AddTutorialGroup("Create" + backPackGroup.id, backPackGroup, buildstring + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(backPackGroup.id)));
-            AddTutorialGroup("Equip" + backPackGroup.id, backPackGroup, nextString + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(backPackGroup.id)));
+            AddTutorialGroup("Equip" + backPackGroup.id, backPackGroup, equipString + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(backPackGroup.id)));
 
             AddTutorialGroup("Create" + oxygenTankGroup.id, oxygenTankGroup, buildstring + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(oxygenTankGroup.id)));
-            AddTutorialGroup("Equip" + oxygenTankGroup.id, oxygenTankGroup, nextString + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(oxygenTankGroup.id)));
+            AddTutorialGroup("Equip" + oxygenTankGroup.id, oxygenTankGroup, equipString + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(oxygenTankGroup.id)));
 
             AddTutorialGroup("Create" + buildChipGroup.id, buildChipGroup, buildstring + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(buildChipGroup.id)));
-            AddTutorialGroup("Equip" + buildChipGroup.id, buildChipGroup, nextString + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(buildChipGroup.id)));
+            AddTutorialGroup("Equip" + buildChipGroup.id, buildChipGroup, equipString + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(buildChipGroup.id)));
 
 
             AddTutorialGroup("Create" + podGroup.id, podGroup, buildstring + ": " + Readable.GetGroupName(GroupsHandler.GetGroupViaId(podGroup.id)));
